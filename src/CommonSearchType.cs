@@ -1,0 +1,9 @@
+/// <summary>
+/// Max counts the search kinds and must stay last.
+/// </summary>
+public enum CommonSearchType
+{
+	Video,
+	ARWord,
+	Max,
+}

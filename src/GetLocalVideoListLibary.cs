@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class GetLocalVideoListLibary : BaseLibary
+{
+    private void Start()
+    {
+    }
+
+    private void Update()
+    {
+    }
+}

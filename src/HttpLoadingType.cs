@@ -1,0 +1,9 @@
+/// <summary>
+/// Loading behaviour for a request: synchronous, asynchronous or none.
+/// </summary>
+public enum HttpLoadingType
+{
+	syn,
+	asyn,
+	none,
+}

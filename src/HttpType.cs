@@ -1,0 +1,8 @@
+/// <summary>
+/// HTTP methods used for requests.
+/// </summary>
+public enum HttpType
+{
+	GET,
+	POST
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Where log output goes: shown on screen or written to a file.
+/// </summary>
+public enum LogType
+{
+	show,
+	file
+}

@@ -1,0 +1,164 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+
+public class PopUIResttime : PopUIBase
+{
+    /// <summary>
+    /// Rest-time options in minutes. 0 means no limit.
+    /// </summary>
+    public static int[] lsTimes = new int[5] { 0, 15, 30, 45, 60 };
+
+    Button[] itemBtns = new Button[lsTimes.Length];
+    Text[] itemTxts = new Text[lsTimes.Length];
+
+    int selectedIdx;
+
+  
+    /// <summary>
+    /// 初始化时间选项
+    /// </summary>
+    public static void initResttime()
+    {
+        using (AndroidJavaClass jcon = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject obj = jcon.GetStatic<AndroidJavaObject>("currentActivity"))
+        {
+            obj.Call("initParentalControl");
+        }
+    }
+    int SelectedIdx
+    {
+        get { return selectedIdx; }
+        set
+        {
+            selectedIdx = value;
+            updateItems();
+            // Minutes become milliseconds for the host, e.g. 15 → 900000.
+            long lt = lsTimes[SelectedIdx] * 60000L;
+            // Every assignment through this setter also pushes the limit to the Android activity.
+            using (AndroidJavaClass jcon = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            //当前activity
+            using (AndroidJavaObject obj = jcon.GetStatic<AndroidJavaObject>("currentActivity"))
+            {
+                obj.Call("setParentalControltime", lt.ToString());
+            }
+        }
+    }
+
+
+    protected override void _Start_()
+    {
+        var itemPanel = transform.FindChild("[MainPanel]").FindChild("ItemPanel");
+
+        for (int i = 0; i < lsTimes.Length; i++)
+        {
+            var trf = itemPanel.FindChild("Item1 (" + i + ")");
+            itemTxts[i] = trf.FindChild("Title").GetComponent<Text>();
+            itemBtns[i] = trf.GetComponent<Button>();
+            int j = i;
+            itemBtns[i].onClick.AddListener(delegate ()
+            {
+                LocalAudioPlayer.PlayEFT(0);
+                SelectedIdx = j;
+            });
+            // A value of 0 or less is labelled as no limit.
+            if (lsTimes[i] <= 0)
+                itemTxts[i].text = "不限制";
+            else
+                itemTxts[i].text = lsTimes[i].ToString() + "分钟";
+        }
+        initItems();
+    }
+
+    protected override void _Update_()
+    {
+
+    }
+
+    protected override void _Open_()
+    {
+        
+    }
+
+    /// <summary>
+    /// Returns -1 when the stored milliseconds match no option.
+    /// </summary>
+    int getSel(long _lt)
+    {
+        int ret = -1;
+        for (int i = 0; i < lsTimes.Length; i++)
+        {
+            if (lsTimes[i] * 60000L == _lt)
+            {
+                ret = i;
+                break;
+                
+            }
+        }
+        return ret;
+    }
+    void initItems()
+    {
+        long lt = 0;
+        using (AndroidJavaClass jcon = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject obj = jcon.GetStatic<AndroidJavaObject>("currentActivity"))
+        {
+            // Reads the current limit from the Android host.
+            lt = obj.Call<long>("getParentalControltime");
+        }
+        int sel = getSel(lt);
+        // An unrecognised stored value is reset to "no limit" and written back to the host.
+        if (sel < 0)
+            SelectedIdx = 0;
+        else
+        {
+            // A known value sets the field directly so it is not sent back to the host.
+            selectedIdx = sel;
+            updateItems();
+        }
+    }
+
+    void updateItems()
+    {
+        for (int i = 0; i < lsTimes.Length; i++)
+        {
+            // The selected option's button is disabled to mark it as chosen.
+            itemBtns[i].interactable = (SelectedIdx != i);
+        }
+    }
+
+    private void GetHttpMsgs()
+    {
+        if (!UserInfo.IsLogin)
+        {
+            Invoke("GetHttpMsgs", 1f);
+            return;
+        }
+
+        LoadingPanelEx.Show(this.gameObject.name, true);
+
+        HttpTask task = new HttpTask("/api/0/arw/cats", delegate (string text, bool succ)
+        {
+            if (succ)
+            {
+                ARWordsClassifyMsg msg = JsonUtility.FromJson<ARWordsClassifyMsg>(text);
+                if (msg.status == 0)
+                {
+                }
+            }
+            else
+            {
+                MessageBox.ShowOnlyText(text);
+            }
+
+            LoadingPanelEx.Show(this.gameObject.name, false);
+        });
+
+        HttpMgr.AddTask(task);
+    }
+
+    public void OnGetAward()
+    {
+        UIManager.OpenUI("UICommonRecord", new string[] { "ARWordRecord" });
+    }
+}

@@ -1,0 +1,55 @@
+using UnityEngine;
+
+public class StoragespaceLibary : BaseLibary
+{
+    private static StoragespaceLibary Self = null;
+
+    private const long MinSizeMb = 50L;
+
+    private bool isChecked;
+
+    private void Start()
+    {
+        Self = this;
+    }
+
+    private void _Check()
+    {
+        if (!isChecked)
+        {
+            isChecked = true;
+            if (Application.platform == RuntimePlatform.IPhonePlayer)
+            {
+                long storagespace = AppStore.GetStoragespace();
+                ReceiveMessage("0," + storagespace);
+            }
+            else if (Application.platform == RuntimePlatform.Android)
+            {
+                ReceiveMessage(CallStatic("GetStoragespace"));
+            }
+        }
+    }
+
+    protected override void ReceiveMessage(string str)
+    {
+        string[] array = str.Split(',');
+        if (array != null && array.Length == 2)
+        {
+            long num = System.Convert.ToInt64(array[0]);
+            long num2 = System.Convert.ToInt64(array[1]);
+            long num3 = num2 / 1048576;
+            if (num3 < MinSizeMb)
+            {
+                MessageBox.ShowConfirm("您当前的储存空间不足，可能影响使用！");
+            }
+        }
+    }
+
+    public static void Check()
+    {
+        if (Self != null)
+        {
+            Self._Check();
+        }
+    }
+}

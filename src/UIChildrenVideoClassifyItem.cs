@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+public class UIChildrenVideoClassifyItem : ScrollViewLoopUseItemBase
+{
+    /// <summary>
+    /// Query suffix asking for a 480-pixel-high image.
+    /// </summary>
+    private const string ImgResizeH = "?x-oss-process=image/resize,h_480";
+
+    public WebImage img1;
+    public Transform pnl1;
+    public GameObject new1;
+    public override void Initialize()
+    {
+    }
+
+    public void UpdateItem(string sp1,bool isnew1)
+    {
+        img1.URL = sp1 + ImgResizeH;
+        new1.SetActive(isnew1);
+    }
+}

@@ -1,0 +1,136 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Search result row. It shows the same layout and progress rules as UIMoreVideoListItem.
+/// </summary>
+public class UIMoreVideoSearchListItem: ScrollViewLoopUseItemBase
+{
+    const string ImgResizeH = "?x-oss-process=image/resize,h_320";
+
+    public WebImage imgs;
+
+    public Text names;
+
+    public GameObject newimgs;
+
+    public AutoFitFontSize prices;
+    public Text plays;
+    public GameObject golds;
+
+    public AutoFitFontSize price2;
+    public Text plays2;
+    public GameObject golds2;
+
+    public GameObject dlbtn;
+
+    public GameObject dlpro;
+    public Text dlprotxt;
+
+    MoreVideoSearchListMsg.DataItem DataItem;
+    bool IsCanDownloadVideo;
+
+    public override void Initialize()
+    {
+        
+    }
+
+    void UpdateItem(string _imgs, string _names, bool isnews, bool isplays, int psy_coin, bool candl, bool isplays2, int psy_coin2)
+    {
+        // A price of 0 or less shows the free label even when is_play is set. Otherwise a paid
+        // video shows the play label and an unpaid one shows its price.
+        if (psy_coin <= 0)
+        {
+            plays.gameObject.SetActive(true);
+            plays.text = "免费";
+            golds.SetActive(false);
+            prices.gameObject.SetActive(false);
+        }
+        else if (isplays)
+        {
+            plays.gameObject.SetActive(true);
+            plays.text = "播放";
+            golds.SetActive(false);
+            prices.gameObject.SetActive(false);
+        }
+        else
+        {
+            plays.gameObject.SetActive(false);
+            golds.SetActive(true);
+            prices.gameObject.SetActive(true);
+            prices.StrText = psy_coin.ToString();
+        }
+
+        if (candl)
+        {
+            if (isplays2 || psy_coin2 <= 0)
+            {
+                plays2.gameObject.SetActive(true);
+                golds2.SetActive(false);
+                price2.gameObject.SetActive(false);
+            }
+            else
+            {
+                plays2.gameObject.SetActive(false);
+                golds2.SetActive(true);
+                price2.gameObject.SetActive(true);
+                price2.StrText = psy_coin2.ToString();
+            }
+        }
+
+        imgs.URL = _imgs + ImgResizeH;
+        names.text = Utility.GUFunc.StringLimit_Len(_names, 25);
+        dlbtn.SetActive(candl);
+        newimgs.SetActive(isnews);
+    }
+
+    void UpdateProgress(float pro = -1)
+    {
+        // 0 or less means idle and 1 or more means finished; values in between show a truncated
+        // percent, so 0.5 shows "50%".
+        if (pro > 0)
+        {
+            if (pro >= 1)
+            {
+                dlpro.SetActive(false);
+                dlbtn.SetActive(IsCanDownloadVideo);
+            }
+            else
+            {
+                dlpro.SetActive(true);
+                dlbtn.SetActive(false);
+                int dlpro100 = (int)(pro * 100);
+                dlprotxt.text = dlpro100.ToString() + "%";
+            }
+        }
+        else
+        {
+            dlpro.SetActive(false);
+            dlbtn.SetActive(IsCanDownloadVideo);
+        }
+    }
+
+    /// <summary>
+    /// Reads the progress table that the list screen owns, keyed by video id.
+    /// </summary>
+    void Update()
+    {
+        if (this.DataItem != null)
+        {
+            UpdateProgress(UIMoreVideoList.GetPro(DataItem.id));
+        }
+    }
+
+    public void UpdateItem(MoreVideoSearchListMsg.DataItem _dataItem)
+    {
+        this.DataItem = _dataItem;
+        // Download is allowed per row from the item's own video_type, not from a screen category.
+        this.IsCanDownloadVideo = _dataItem.video_type == "3";
+
+        UpdateItem(_dataItem.image_uri, _dataItem.video_name, 
+            UIDataMgr.IsCheck(_dataItem.id, "UIMoreVideoList"), 
+            _dataItem.is_play == "1", _dataItem.psy_coin, IsCanDownloadVideo,
+            _dataItem.is_buydown == "1", _dataItem.down_coin
+            );
+    }
+}

@@ -1,0 +1,398 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+namespace Utility
+{
+	// Class hosting general-purpose utility functions.
+	public static class GUFunc
+	{
+		/// <summary>
+		/// Appended by StringLimit_Len when it cuts a string short.
+		/// </summary>
+		const string MoreWordsReplacer = "...";
+
+		// Convert different seconds to standrand time like [ 03:48:01 ].
+		public static string SecondToTime(int seconds)
+		{
+			int mins = seconds/ 60;
+			seconds %= 60;
+			int hours = mins/ 60;
+			mins %= 60;
+
+			return string.Format("{0:D2}:{1:D2}:{2:D2}", hours, mins, seconds);
+		}
+
+		/// <summary>
+		/// Parses "h:mm:ss" into seconds. The hours may have any number of digits, but the minutes
+		/// must be exactly two digits right after the first colon. For example, "1:02:03" gives
+		/// 3723.
+		/// </summary>
+		public static int TimeToSecond(string time)
+		{
+			//3600 * hour + 60 * min + sec;
+			int firstsec = time.IndexOf(":");
+			int lastsec = time.LastIndexOf(":");
+
+			int hour = Convert.ToInt32(time.Substring(0, firstsec));
+			int min = Convert.ToInt32(time.Substring(firstsec + 1, 2));
+			int sec = Convert.ToInt32(time.Substring(lastsec + 1));
+			sec += min * 60 + hour * 3600;
+
+			return sec;
+		}
+
+		// Convert byte-size with to Kb or Mb or Gb.
+		public static string ByteToKbMbGb(long size)
+		{
+			if (size < 1024) {
+				return size.ToString() + "b";
+			} else if (size < (1024 * 1024)) {
+				return (size / 1024L).ToString() + "Kb";
+			} else if (size < (1024 * 1024 * 1024)) {
+				return (size / (1024 * 1024)).ToString() + "Mb";
+			}
+
+			return (size / (1024 * 1024 * 1024)).ToString() + "Gb";
+		}
+
+		// Gets a float dot count.
+		public static string GetFloatDotCount(float f, int dot)
+		{
+			string strF = f.ToString();
+			int indexdot = strF.IndexOf(".");
+			if (indexdot < 0) {
+				return strF;
+			}
+
+			int subCount = indexdot + dot + 1;
+			if (subCount > strF.Length) {
+				subCount = strF.Length;
+			}
+
+			return strF.Substring(0, subCount);
+		}
+
+		// Gets the numbers from zero up to count.
+		public static List<int> GetRandomNumbers(int count)
+		{
+			List<int> l = new List<int> ();
+			for (int i = 0; i < count; ++i) {
+				l.Add (i);
+			}
+
+			return l;
+		}
+
+		// Gets a scale value by parameters.
+		public static Vector2 GetScaleValueByParams(int src, int tar)
+		{
+			if (src != 0) {
+				return new Vector2 (256f, 256f * tar / src);
+			}
+
+			return Vector2.zero;
+		}
+
+		// Convert string to unicon-string.
+		public static string StringToUnicon(string str)
+		{
+			string nu = string.Empty;
+
+			if (!string.IsNullOrEmpty(str)) {
+				for (int i = 0; i < str.Length; i++) {
+					nu += "\\u" + ((int)str[i]).ToString("x");
+				}
+			}
+
+			return nu;
+		}
+
+        // Convert unicon-string to string.
+		public static string UniconToString(string str)
+		{
+			string cn = string.Empty;
+
+			if (!string.IsNullOrEmpty(str)) {
+				// Removes every backslash and splits on 'u', so the text before the first 'u' is
+				// dropped.
+				string[] strs = str.Replace("\\", string.Empty).Split('u');
+
+				try {
+					for (int i = 1; i < strs.Length; i++) {
+						cn += (char)int.Parse(
+							strs[i],
+							System.Globalization.NumberStyles.HexNumber
+						);
+					}
+				} catch (FormatException ex) {
+					// If any part is not hex, the exception message is returned instead of the
+					// text.
+					cn = ex.Message;
+				}
+			}
+
+			return cn;
+		}
+
+		// Convert url to file-name.
+		public static string URLToFileName(string _url)
+		{
+			string fileName = _url;
+
+			int lastLine1 = _url.LastIndexOf('/');
+			int lastLine2 = _url.LastIndexOf('\\');
+
+			if (lastLine1 > 0) {
+				fileName = _url.Substring(lastLine1 + 1);
+			}
+			if (lastLine2 > 0) {
+				fileName = _url.Substring(lastLine2 + 1);
+			}
+
+			int endMarkIndex = fileName.IndexOf('?');
+			if (endMarkIndex > 0) {
+				fileName = fileName.Substring(0, endMarkIndex);
+			}
+
+			return fileName;
+		}
+
+		// Convert url to local-video-path.
+		public static string URLToLocalVideoPath(string _url)
+		{
+			string fileName = URLToFileName(_url);
+			return Path.Combine(AppConfig.VideoSavePath, fileName);
+		}
+
+		// Convert url to file-name without dots.
+		public static string URLToFileNameNoext(string _url)
+		{
+			string fileName = URLToFileName(_url);
+			// Every dot is removed, not only the extension. For example, "b.v2.mp4" gives
+			// "bv2mp4".
+			return fileName.Replace(".", string.Empty);
+		}
+
+		// Convert url to local-video-path without dots.
+		public static string URLToLocalVideoPathNoext(string _url)
+		{
+			string fileName = URLToFileNameNoext(_url);
+			return Path.Combine(AppConfig.VideoSavePath, fileName);
+		}
+
+		// Gets a directory of DCIM.
+		public static string GetDCIMPath()
+		{
+			string dcimpath = string.Empty;
+			if (Application.platform == RuntimePlatform.WindowsEditor ||
+				Application.platform == RuntimePlatform.WindowsPlayer
+			) {
+				dcimpath = Application.persistentDataPath;
+			}
+			else if (Application.platform == RuntimePlatform.Android) {
+				dcimpath = "/mnt/sdcard/DCIM/PlanEgg";
+                if (!Directory.Exists(dcimpath)) {
+					Directory.CreateDirectory(dcimpath);
+                }
+			}
+			else if (Application.platform == RuntimePlatform.OSXEditor) {
+				dcimpath = Application.dataPath + "/PlanEgg";
+				if (!Directory.Exists(dcimpath)) {
+					Directory.CreateDirectory(dcimpath);
+				}
+			}
+			else if (Application.platform == RuntimePlatform.IPhonePlayer) {
+				dcimpath = Application.persistentDataPath + "/PlanEgg";
+				if (!Directory.Exists(dcimpath)) {
+					Directory.CreateDirectory(dcimpath);
+				}
+			}
+		
+			return dcimpath;
+		}
+
+		/// <summary>
+		/// Asks the Android activity to rescan the file. Any failure, including on other platforms,
+		/// is logged and ignored.
+		/// </summary>
+		public static void RefreshDCIMPath(string filepath)
+		{	
+			try {
+				using(AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
+					using(AndroidJavaObject jo = player.GetStatic<AndroidJavaObject>("currentActivity")) {
+						jo.Call("freshenPhotos", filepath);
+					}
+				}
+			} catch ( Exception exception ) {
+				Debug.Log(exception.Message);
+			}
+		}
+
+		// Convert url to local-audio-path.
+		public static string URLToLocalAudioPath(string _url)
+		{
+			string fileName = URLToFileName(_url);
+			return Path.Combine(AppConfig.AudioSavePath, fileName);
+		}
+
+
+		// Merge specified-character.
+		public static string mergeStringsByTarget(string[] strs, string tar)
+		{
+			StringBuilder sb = new StringBuilder();
+			if (strs != null) {
+				for (int i = 0; i < strs.Length; i++) {
+					sb.Append(strs[i] + tar);
+				}
+			}
+			
+			string ss = sb.ToString();
+			if (!string.IsNullOrEmpty(ss)) {
+				// Only one character is removed, so tar is expected to be a single character. For
+				// example, ["a","b"] with "," gives "a,b".
+				ss = ss.Remove(ss.Length - 1);
+			}
+			
+			return ss;
+		}
+
+
+		// Gets a mac-address.
+		public static string GetMacAddress()
+		{
+			if (!string.IsNullOrEmpty(AppConfig.MacAddress)) {
+				return AppConfig.MacAddress;
+			}
+
+			string addr = string.Empty;
+
+			System.Net.NetworkInformation.NetworkInterface[] nis = 
+                System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces();
+
+			foreach (System.Net.NetworkInformation.NetworkInterface ni in nis) {
+				Debug.Log(ni.Description);
+
+				if (ni.Description == "en0") {
+					addr = ni.GetPhysicalAddress().ToString();
+					break;
+				}
+
+				addr = ni.GetPhysicalAddress().ToString();
+				if (addr != string.Empty) {
+					break;
+				}
+			}
+
+			return addr;
+		}
+
+		// Limit length for string.
+		public static string StringLimit_Len(string src, int len = 10)
+		{
+			// For example, a 12-character string with len 10 gives its first 10 characters plus
+			// "...". A null string is passed through.
+			if (src != null && src.Length > len) {
+				return src.Substring(0, len) + MoreWordsReplacer;
+			}
+
+			return src;
+		}
+
+		// Gets a apk-path.
+		public static string GetApkPathByVersionCode(string version_code)
+		{
+			return string.Format("{0}/蛋计划_{1}.apk", Application.persistentDataPath, version_code);
+		}
+
+		// Check the permission.
+		public static bool CheckPermission(string permission)
+		{
+			// On iOS, only "camera" and "album" are really checked. Other names and other
+			// platforms report true.
+			if (Application.platform == RuntimePlatform.Android) {
+				using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
+					using (AndroidJavaObject jo = player.GetStatic<AndroidJavaObject>("currentActivity")) {
+						return jo.Call<bool>("CheckPermission", permission);
+					}
+				}
+			}
+			else if (Application.platform == RuntimePlatform.IPhonePlayer) {
+				if (permission == "camera") {
+					return AppStore.CameraEnable();
+				}else if (permission == "album") {
+					return AppStore.EnablePhoto();
+				}else {
+					return true;
+				}
+			}
+			else {
+				return true;
+			}
+		}
+
+		// OpenWebView
+		public static void OpenWebView(string uri, string title)
+		{
+			if (Application.platform == RuntimePlatform.Android) {
+				using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
+					using (AndroidJavaObject jo = player.GetStatic<AndroidJavaObject>("currentActivity")) {
+						jo.Call("OpenWebView", uri, title);
+					}
+				}
+			}
+			else if (Application.platform == RuntimePlatform.IPhonePlayer) {
+				// On iOS, sound is turned off before the web view opens. Other non-Android
+				// platforms use the system browser.
+				Main.DisableSound_WebView();
+				AppStore.openWebView(uri, title);
+			}else {
+				Application.OpenURL(uri);
+			}
+		}
+
+
+		// Convert an app-version string to int.
+		public static int StringAppVersion2Int(string vercode)
+		{
+			string[] strs = vercode.Split('.');
+			int tid = 0;
+			if (strs != null && strs.Length > 0) {
+				int tmpid = 0;
+				for (int i = 0; i < strs.Length; i++) {
+					tmpid = Convert.ToInt32(strs[i]);
+					tid += tmpid * (int)Math.Pow(100, strs.Length - (i + 1));
+				}
+			}
+
+			return tid;
+		}
+
+		// Check a new app-version.
+		public static bool CheckNewAppVersion(string vercode)
+		{
+			return StringAppVersion2Int(vercode) > StringAppVersion2Int(Application.version);
+		}
+
+
+		// ConvertStringToDateTime
+		public static DateTime ConvertStringToDateTime (string timeStamp)  
+		{  
+			//timestamp : milliseconds
+            DateTime d1970 = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970,1,1));  
+			// Appending "0000" multiplies milliseconds by 10,000 to get 100-ns ticks. For example,
+			// "1000" gives 10,000,000 ticks, which is one second after the local-time 1970 epoch.
+			long lTime = long.Parse(timeStamp + "0000");  
+            TimeSpan toNow = new TimeSpan(lTime);          
+			return d1970.Add(toNow);  
+		}  
+		//ConvertStringToDateString  
+		public static string ConvertStringToDateString(string timeStamp)  
+		{  
+			return ConvertStringToDateTime(timeStamp).ToString("yyyy年M月dd日");  
+		}  
+	}
+}

@@ -1,0 +1,175 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.IO;
+using System.Collections.Generic;
+using ICSharpCode.SharpZipLib.Zip;
+
+/// <summary>
+/// Single instance kept in _This by Start. AddTask and Clear do nothing before Start has run.
+/// </summary>
+public class ZipMgr : MonoBehaviour {
+    const float checkTaskTime = 2f;
+    static ZipMgr _This;
+
+    /// <summary>
+    /// URLs ever queued. A URL is accepted once until Clear empties this set; Clear leaves the
+    /// queues as they are.
+    /// </summary>
+    HashSet<string> hasTasks = new HashSet<string> ();
+    List<ZipTask> doingTasks = new List<ZipTask> ();
+    List<ZipTask> waittingTasks = new List<ZipTask> ();
+    int doneCount = 0;
+    int indicatorStep = 1;
+
+
+    void Start () {
+        _This = this;
+        if (!Directory.Exists (AppConfig.ZipFilePath)) {
+            Directory.CreateDirectory (AppConfig.ZipFilePath);
+        }
+
+        // CheckTasks re-arms itself, so the queue is polled every 2 seconds for as long as the
+        // component lives.
+        Invoke ("CheckTasks", checkTaskTime);
+    }
+
+
+    void CheckTasks () { 
+        // Free slots are the limit minus running jobs, capped at the waiting count. Example: limit
+        // 3, 1 running, 5 waiting gives 2 started. A negative result starts nothing.
+        int _freeCount = AppConfig.MaxMediaDownloadCount - doingTasks.Count;
+        _freeCount = _freeCount > waittingTasks.Count ? waittingTasks.Count : _freeCount;
+        if (_freeCount > 0) {
+            List<ZipTask> _all = waittingTasks.GetRange (0, _freeCount);
+            waittingTasks.RemoveRange (0, _freeCount);
+            doingTasks.AddRange (_all);
+            foreach (ZipTask item in _all) {
+                StartCoroutine (GoDowanload (item));
+            }
+        }
+        Invoke ("CheckTasks", checkTaskTime);
+    }
+
+    void addTask (ZipTask task) {
+        if (hasTasks.Contains (task.URL))
+            return;
+
+        hasTasks.Add (task.URL);
+        waittingTasks.Add (task);
+    }
+
+    public static void AddTask (ZipTask task) {
+        if (_This != null) {
+            _This.addTask (task);
+        }
+    }
+
+    IEnumerator GoDowanload (ZipTask task) {
+        string localPath = Path.Combine (AppConfig.ZipFilePath, Utility.GUFunc.URLToFileName (task.URL));
+        // A cached zip is unpacked again without downloading.
+        if (File.Exists (localPath)) {
+            StartCoroutine (UnzipWithPath (task));
+        } else if (Application.internetReachability != NetworkReachability.NotReachable) {
+            WWW dl1 = new WWW (task.URL);
+            yield return dl1;
+
+            if (dl1.isDone && dl1.error == null) {
+                byte[] pix = new byte[dl1.bytes.Length];
+                System.Buffer.BlockCopy (dl1.bytes, 0, pix, 0, dl1.bytes.Length);
+
+                string pngPath = Path.Combine (AppConfig.ZipFilePath, Utility.GUFunc.URLToFileName (task.URL));
+                using (System.IO.FileStream fs = System.IO.File.Open (pngPath, System.IO.FileMode.Create)) {
+                    fs.Write (dl1.bytes, 0, dl1.bytes.Length);
+                    fs.Close ();
+                    StartCoroutine (UnzipWithPath (task)); 
+                }
+            }
+        } else {
+            if (task.OnResult != null)
+                task.OnResult (false, "当前无网络");
+        }
+        // The slot is freed once the download step ends. An unzip started above keeps running
+        // without counting against the limit.
+        doingTasks.Remove (task);
+    }
+
+    IEnumerator UnzipWithPath (ZipTask task) {
+        string zipfilename = Utility.GUFunc.URLToFileName (task.URL);
+        string localPath = Path.Combine (AppConfig.ZipFilePath, zipfilename);
+        string zipfilename_noext = zipfilename.Replace (".zip", string.Empty);
+        ZipEntry zip = null;
+        ZipInputStream zipInStream = null;
+        zipInStream = new ZipInputStream (File.OpenRead (localPath));
+        string filePath = string.Format ("{0}/{1}", AppConfig.ZipFilePath, zipfilename_noext);
+        if (!Directory.Exists (filePath)) {
+            Directory.CreateDirectory (filePath);
+        }
+        // doneCount is shared by all tasks. With indicatorStep 1, each entry gets its own frame.
+        while ((zip = zipInStream.GetNextEntry ()) != null) {
+            UnzipFile (zip, zipInStream, filePath);
+            doneCount++;
+            if (doneCount % indicatorStep == 0)
+                yield return new WaitForEndOfFrame ();
+        }
+
+
+        try {
+            zipInStream.Close ();
+            if (task.OnResult != null)
+                task.OnResult (true, "Succ");
+        } catch (Exception e) {
+            if (task.OnResult != null)
+                task.OnResult (false, e.ToString ());
+        }
+    }
+
+    static void UnzipFile (ZipEntry zip, ZipInputStream zipInStream, string dirPath) {
+        try {
+            // Directory entries and empty names are skipped; only files are written.
+            if (!string.IsNullOrEmpty (zip.Name) && !IsDirectory (zip.Name)) {
+                string fileName = Utility.GUFunc.URLToFileName (zip.Name);
+                string filePathName = string.Format ("{0}/{1}", dirPath, fileName);
+                FileStream fileStream = null;
+                if (File.Exists (filePathName))
+                    File.Delete (filePathName);
+                fileStream = File.Create (filePathName);
+                int size = 2048;
+                byte[] data = new byte[2048];
+                // Copies the current entry in 2048-byte chunks until Read returns 0 at the entry's
+                // end.
+                while (true) {
+                    size = zipInStream.Read (data, 0, data.Length);
+                    if (size > 0) {
+                        fileStream.Write (data, 0, size);
+                    } else {
+                        break;
+                    }
+                }
+
+                fileStream.Close ();
+            }
+        } catch (Exception e) {
+            Debug.Log (e.ToString ());
+        }
+    }
+
+    static bool IsDirectory (string path) {
+        // Callers pass non-empty names only. An empty string would throw here.
+        if ((path[path.Length - 1] == '/') || (path[path.Length - 1] == '\\')) {
+            return true;
+        }
+        return false;
+    }
+
+
+    void _Clear () {
+        hasTasks.Clear ();
+    }
+
+    public static void Clear () {
+        if (_This != null) {
+            _This._Clear ();
+        }
+    }
+}
