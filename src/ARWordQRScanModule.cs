@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions.EventProcessers;
 
 /// <summary>
 /// Camera preview screen that sells and opens word content through the web API.

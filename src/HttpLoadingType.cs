@@ -3,7 +3,7 @@
 /// </summary>
 public enum HttpLoadingType
 {
-	syn,
+	sync,
 	asyn,
 	none,
 }

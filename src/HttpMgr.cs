@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Utility;
-using UnityEngine.Networking;
 using System.Text;
 
 public class HttpMgr : MonoBehaviour

@@ -123,7 +123,7 @@ public class PopUIManager : MonoBehaviour
         loadingUIs.Remove(_name);
     }
 
-    public static void PopUI(string _name, object[] _openParams = null)
+    public static void PopUI(string _name, params object[] _openParams)
     {
         if (Self != null)
         {

@@ -1,14 +1,6 @@
-using LitJson;
-using Next.Extensions.EventProcessers;
-using Proyecto26;
-using ThrowingShapes.Ui2d;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
-using UnityEngine.UI.Extensions.EventProcessers;
 
-using LuaInterface;
 
 /// <summary>
 /// Photo screen; the camera runs only while the screen is open.

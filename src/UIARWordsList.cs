@@ -382,7 +382,7 @@ public class UIARWordsList : UIBase
 		
 		if(!UserInfo.IsLogin)
 		{
-			Invoke("GetHttpVideos",1.0f);
+			Invoke("GetHttpMsgs",1.0f);
 			return;
 		}
 		LoadingPanel.Show(gameObject.name,true);

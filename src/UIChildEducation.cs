@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using DG.Tweening;
 
 /// <summary>
 /// Paged, searchable article list. Read state is stored per id in UIDataMgr under

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Utility;
-using WeChatWASM;
 using UnityEngine.UI;
 
 /// <summary>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// Home screen reply: amounts per video and AR word category, video supports, balance and flags.
 /// </summary>
 [System.Serializable]
-public struct UIMainMsg
+public class UIMainMsg
 {
 	public int status;
 	public string msg;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using Utility;
-using WeChatWASM;
 
 using System;
 using System.Security.Cryptography;
@@ -261,7 +260,7 @@ public class UIManager : MonoBehaviour
         }
     }
 
-    public static void OpenUI(string _name, object[] _openParams = null)
+    public static void OpenUI(string _name, params object[] _openParams)
     {
         if (null != Self)
         {

@@ -1,0 +1,42 @@
+// Stand-in for Unity's engine: events with listeners added in code (see Object.cs).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    /// <summary>A list of listeners; Invoke calls each in the order they were added.</summary>
+    public abstract class UnityEventBase
+    {
+        internal List<Delegate> calls = new List<Delegate>();
+
+        public void RemoveAllListeners() { calls.Clear(); }
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { calls.Add(call); }
+
+        public void RemoveListener(UnityAction call) { calls.Remove(call); }
+
+        public void Invoke()
+        {
+            foreach (Delegate d in calls.ToArray()) ((UnityAction)d)();
+        }
+    }
+
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+
+        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate d in calls.ToArray()) ((UnityAction<T0>)d)(arg0);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace UnityEngine
+{
+    /// <summary>Text held as an asset (Resources/tabs/ tables read by TabReader).</summary>
+    public class TextAsset : Object
+    {
+        public string text;
+    }
+}
