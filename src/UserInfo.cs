@@ -93,7 +93,7 @@ public class UserInfo : InfoSaveBase
             {
                 string[] sa = Gold.Split('/');
                 if (sa != null && sa.Length == 2)
-                    Gold = sa[1] + "/" + value.ToString();
+                    Gold = value.ToString() + "/" + sa[1];
             }
             else
             {
