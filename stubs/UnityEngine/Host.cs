@@ -56,6 +56,9 @@ namespace UnityEngine.StandIn
         /// <summary>The Android back key: Input.GetKeyDown(KeyCode.Escape) is true during the next frame only.</summary>
         public static void PressBack() { backPending = true; }
 
+        /// <summary>A tap at a screen point (pixels, origin bottom left): a touch that begins during the next frame and ends during the one after.</summary>
+        public static void Tap(float x, float y) { Input.Tap(new Vector2(x, y)); }
+
         /// <summary>
         /// What Resources.Load(path) answers (path without extension, e.g. "prefabs/UIs/UIMain"). A GameObject handed here
         /// becomes a prefab: it leaves the scene (no Start/Update, not found by GameObject.Find) and is used through Instantiate.
@@ -236,6 +239,7 @@ namespace UnityEngine.StandIn
             lock (posted) posted.Clear();
             resources.Clear();
             backPending = backDown = quit = false;
+            Input.tapFrame = long.MinValue;
             clock = 0;
             delta = 0;
             frame = 0;

@@ -149,7 +149,7 @@ namespace UnityEngine
 
         public AudioClip audioClip { get { return audioCache ?? (audioCache = AudioClip.FromBytes(bytes, url)); } }
 
-        public AssetBundle assetBundle { get { return bundleCache ?? (bundleCache = AssetBundle.FromBytes(bytes)); } }
+        public AssetBundle assetBundle { get { return bundleCache ?? (bundleCache = AssetBundle.FromBytes(bytes, url)); } }
 
         /// <summary>Aborts an unfinished request.</summary>
         public void Dispose()
