@@ -91,6 +91,8 @@ public class UIRecommendList : UIBase
                             dataItem.isChecked = ison;
                         };
                     }
+                    // A reply that came before the pool was built is shown now.
+                    scrollView.Refresh(recommendListMsg.data.data_list.Count);
                 }
             );
             scrollView.SetHttpCallback(null, () =>
@@ -320,7 +322,7 @@ public class UIRecommendList : UIBase
                 recommendListMsg = JsonUtility.FromJson<RecommendListMsg>(text);
                 if (recommendListMsg.status == 0)
                 {
-                    scrollView.Refresh(recommendListMsg.data.data_list.Count);
+                    if (scrollView.IsInitialized) scrollView.Refresh(recommendListMsg.data.data_list.Count);
                 }
             }
             else
