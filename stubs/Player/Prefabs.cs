@@ -62,7 +62,7 @@ namespace Player
             ["UILogin"] = "",
             ["UICommonSearchList"] = "inputField!OnEditEnd;inputField~OnEditChangeValue;scrollView>UIChildrenVideoListItem,V",
             ["UIImageViewer"] = "pageView>UIImageViewerItem,1000x1000",
-            ["UIGoldInstruction"] = "#UIBase;[BodyPart]/txtInfo:Text/text=龙币是蛋计划里的虚拟货币，充值、每日签到和分享都能获得龙币。观看和下载视频、解锁AR单词时按标价扣除龙币。",
+            ["UIGoldInstruction"] = "#UIBase;[BodyPart]/txtInfo:Text/text=龙币是应用里的虚拟货币，充值、每日签到和分享都能获得龙币。观看和下载视频、解锁AR单词时按标价扣除龙币。",
             ["UILocalVideoList"] = "TempItem>Button+Text,V",
             // ---- end of the issue 5 rows ----
             // modules (Modules/)

@@ -53,7 +53,7 @@ public class SceneTests
                     ["UIImageViewer"] = new object[] { 1, new[] { files + "a.png", files + "b.png" } },
                     ["UIResetPassword"] = new object[] { 1 },
                     ["ARWordModule"] = new object[] { files + "arw/101.zip", files + "w101.png" },
-                    ["PopUINoticeboard"] = new object[] { "欢迎加入蛋计划大家庭，\n作为新用户，您获得了20龙币！" },
+                    ["PopUINoticeboard"] = new object[] { "作为新用户，您获得了20龙币！" },
                     ["PopUISignin"] = new object[] { Msg<SigninMsg>("{\"data\":{\"giveCoin\":5,\"signDays\":3,\"signCount\":1,\"todayFlag\":false}}") },
                     ["PopUIShare"] = new object[] { Msg<UIShareMsg>("{\"data\":{\"todayShareCoin\":0,\"shareTotalCoin\":10}}") },
                 };
