@@ -310,7 +310,7 @@ public class UIMoreVideoSearchList : UIBase
                 videoPlayRequestMsg = JsonUtility.FromJson<VideoPlayRequestMsg>(text);
                 if (videoPlayRequestMsg.status == 0)
                 {
-                    UIDataMgr.SetCheck(_dateitem.id, "UIChildrenVideoList", 1);
+                    UIDataMgr.SetCheck(_dateitem.id, "UIMoreVideoList", 1);
 
                     if (_dateitem.is_play != "1")
                     {

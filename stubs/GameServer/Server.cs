@@ -319,7 +319,7 @@ namespace GameServer
             if (type == "") type = "1";
             return Ok(new { pay_balance = u.coins.ToString(), list = db.products.Where(x => x.type == type).Select(x => new {
                 apple_product_id = x.apple, id = x.id, price = x.price, product_desc = x.desc, product_name = x.name,
-                giveCoin = (mode == 2 ? x.give : 0).ToString(), presentPrice = mode == 1 ? x.present : x.price, discountRate = mode == 1 ? x.rate : 1f }) });
+                giveCoin = mode == 2 ? x.give.ToString() : null, presentPrice = mode == 1 ? x.present : x.price, discountRate = mode == 1 ? x.rate : 1f }) });
         }
 
         string Sign(string token, string price, string product, string salt)

@@ -5,6 +5,8 @@
 //                                     without a method, the Button at the path is clicked
 //   type <object> <field> <text>      types into that InputField and ends the edit (onEndEdit fires)
 //   set <object> <field>[<i>] on|off  a Toggle
+//   pull <list> [start]               drags the list (an object path with a ScrollRect) past its end, which
+//                                     loads the next page, or past its start, which reloads, and lets go
 //   open <screen> [arguments]  popup <name> [arguments]   integers pass as int, [a,b] as string[],
 //                                     Class:{json} as that message
 //   back   wait <seconds>   show   quit
@@ -47,9 +49,10 @@ namespace Player
                     case "tap": Tap(w[1], w.Length > 2 ? w[2] : null, w.Length > 3 ? w[3] : null); break;
                     case "type": Type(w[1], w[2], w.Length > 3 ? w[3] : string.Empty); break;
                     case "set": Set(w[1], w[2], w[3] == "on"); break;
+                    case "pull": Pull(w[1], w.Length < 3 || w[2] != "start"); break;
                     case "open": UIManager.OpenUI(w[1], Args(line, 2)); break;
                     case "popup": PopUIManager.PopUI(w[1], Args(line, 2)); break;
-                    default: output.WriteLine("? commands: tap type set open popup back wait show quit"); return true;
+                    default: output.WriteLine("? commands: tap type set pull open popup back wait show quit"); return true;
                 }
             }
             catch (Exception e)
@@ -133,6 +136,26 @@ namespace Player
         public static void Set(string path, string field, bool on)
         {
             Member<Toggle>(Resolve(path), field).isOn = on;
+        }
+
+        /// <summary>
+        /// Drags the ScrollRect at path half a viewport past its end (or its start), as a finger does
+        /// to load more (or reload), then lets go: the content springs back to that edge.
+        /// </summary>
+        public static void Pull(string path, bool end)
+        {
+            ScrollRect sr = Resolve(path).GetComponent<ScrollRect>();
+            if (!sr) throw new ArgumentException("no list at " + path);
+            RectTransform c = sr.content;
+            bool vertical = sr.vertical && !sr.horizontal;
+            float view = vertical ? sr.viewport.rect.height : sr.viewport.rect.width;
+            float edge = end ? Math.Max(0f, (vertical ? c.sizeDelta.y : c.sizeDelta.x) - view) : 0f;
+            foreach (float d in new[] { edge + (end ? view : -view) / 2f, edge })
+            {
+                // Scrolling down moves a vertical content up (+y), scrolling on moves a horizontal one left (-x).
+                c.anchoredPosition = vertical ? new Vector2(c.anchoredPosition.x, d) : new Vector2(-d, c.anchoredPosition.y);
+                sr.onValueChanged.Invoke(sr.normalizedPosition);
+            }
         }
 
         static object Convert(string s, System.Type t)

@@ -17,7 +17,10 @@ namespace UnityEngine
         {
             ContractResolver = new FieldResolver(),
             MetadataPropertyHandling = MetadataPropertyHandling.Ignore,
-            DateParseHandling = DateParseHandling.None
+            DateParseHandling = DateParseHandling.None,
+            // As Unity's serializer reads what fits: a value of the wrong kind for its field (an array
+            // where an object is declared) is skipped and the field keeps its default.
+            Error = (sender, e) => { if (e.ErrorContext.Error is JsonSerializationException && e.ErrorContext.Member != null) e.ErrorContext.Handled = true; }
         };
 
         public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
