@@ -70,6 +70,8 @@ public class EngineTests : IDisposable
             task.timeOut = 2;
             HttpMgr.AddTask(task);
         }
+        RunUntil(() => results.Count == 2, 0f, 2000);
+        Assert.False(results.ContainsKey("/slow"));
         RunUntil(() => results.Count == 3);
         listener.Close();
 
