@@ -136,6 +136,7 @@ public class CoinsVideoJobsTests : IDisposable
         Assert.Equal("龙币类型：60龙币", pay.nameTxt.text);
         Assert.Equal("金额：6.00RMB", pay.priceTxt.text);
         Assert.Equal(new[] { true, true, false }, pay.payBtn.Select(b => b.gameObject.activeSelf));
+        Assert.Equal(new Vector2(0, -50), Find<FastChargePnl>("UIPay/FastChargePnl").GetComponent<RectTransform>().anchoredPosition);
         Tap("UIPay", "OnClickBTN", "0");
         Assert.NotNull(server.LastOrderId);
         Assert.Null(Dialog);
@@ -181,6 +182,7 @@ public class CoinsVideoJobsTests : IDisposable
         Start("13800000002");
         server.Clock = () => new DateTime(2025, 5, 1, 9, 0, 0);
         Open("UIChildrenVideoList", "1");
+        Assert.False(Find<UIChildrenVideoList>("UIChildrenVideoList").toggles[1].gameObject.activeSelf); // a non-school account gets no tabs
         Tap("UIChildrenVideoList/scrollView/0", "OnItemClicked", "1");
         Tap("MessageBox", "OnConfirm");
         Tap("UIChildrenVideoList", "OnCharge");
