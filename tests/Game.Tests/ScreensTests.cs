@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.Linq;
+using Player;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The screens of issue 5 (UILogin, UICommonSearchList, UIImageViewer) as the start builds them, on the game server stand-in.</summary>
+[Collection("Host")]
+public class ScreensTests : IDisposable
+{
+    readonly string data = Path.Combine(Path.GetTempPath(), "screens-test-" + Guid.NewGuid().ToString("N"));
+    readonly TextWriter stdout = Console.Out;
+    readonly StringWriter log = new StringWriter();
+    readonly Scene scene;
+
+    public ScreensTests()
+    {
+        Console.SetOut(log);
+        scene = Scene.Start(dataPath: data);
+        scene.Settle();
+    }
+
+    public void Dispose()
+    {
+        scene.Dispose();
+        Host.Reset();
+        Console.SetOut(stdout);
+        Directory.Delete(data, true);
+    }
+
+    /// <summary>Taps (Commands.Tap) and runs frames until the requests settle; returns what a person sees.</summary>
+    string Tap(string path, string method, string arg = null)
+    {
+        Commands.Tap(path, method, arg);
+        scene.Settle();
+        return new Commands(scene, TextWriter.Null).Show();
+    }
+
+    string Login(string phone, string password)
+    {
+        Commands.Type("UILogin", "PhoneNumber_InputField", phone);
+        Commands.Type("UILogin", "Password_InputField", password);
+        return Tap("UILogin", "OnLogin");
+    }
+
+    [Fact]
+    public void UILoginRefusesEmptyFieldsAndAWrongPasswordThenARegisteredPhoneLandsOnUIMain()
+    {
+        Assert.Contains("-- dialog: 请输入手机号 [确定]", Login("", "123456"));
+        Tap("MessageBox", "OnConfirm");
+        Assert.Contains("-- dialog: 请输入密码 [确定]", Login("13800000001", ""));
+        Tap("MessageBox", "OnConfirm");
+        Assert.Contains("-- toast: 账号或密码错误", Login("13800000001", "000000"));
+        Assert.Equal("UILogin", UIManager.GetCurrShowUIName());
+
+        string seen = Login("13800000001", "123456");
+        Assert.StartsWith("== UIMain", seen);
+        Assert.Contains("FastChargePnl/txtGold: 50", seen);
+        Assert.Equal("Phone", UserInfo.Self.AccountType);
+    }
+
+    [Fact]
+    public void SearchFindsAVideoByAWordOfItsNameAndPlaysItAfterTheCoinCheck()
+    {
+        Login("13800000001", "123456");
+        UIManager.OpenUI("UIChildrenVideoClassify");
+        scene.Settle();
+        Tap("UIChildrenVideoClassify", "OnSearch");
+        Commands.Type("UICommonSearchList", "inputField", "老虎");
+        scene.Settle();
+        string seen = new Commands(scene, TextWriter.Null).Show();
+        Assert.Contains("oneItem0/names0: 两只老虎", seen);
+        Assert.DoesNotContain("names1", seen);
+
+        Assert.Contains("-- dialog: 5龙币，确认购买？ [确定] [取消]", Tap("UICommonSearchList/scrollView/0", "OnItemClicked", "0"));
+        Tap("MessageBox", "OnConfirm");
+        Assert.Contains("[Android] PlayLocalMedia(\"LocalMediaPlayerLibary\", \"" + scene.Server.Url + "/files/video/2.mp4\")", log.ToString());
+        Assert.Equal(45, UserInfo.Balance);
+    }
+
+    [Fact]
+    public void ANewsArticlesImageOpensUIImageViewerAtTheTappedIndex()
+    {
+        Login("13800000001", "123456");
+        UIManager.OpenUI("UINewsList");
+        scene.Settle();
+        Assert.Contains("== UINewsFullInfo", Tap("UINewsList/scrollView/0", "OnItemClicked"));
+        Tap("UINewsFullInfo/scrollRect/Viewport/Content/pageView/1", "OnItemClicked");
+
+        Assert.Equal("UIImageViewer", UIManager.GetCurrShowUIName());
+        UIImageViewer viewer = Commands.Resolve("UIImageViewer").GetComponent<UIImageViewer>();
+        PageView pages = viewer.pageView;
+        Assert.Equal(2, pages.Items.Count(p => p.gameObject.activeSelf));
+        Assert.EndsWith("/files/img/n2.png", ((UIImageViewerItem)pages.Items[1]).img.URL);
+        Assert.Equal(-pages.TempItem.sizeDelta.x, pages.GetComponent<ScrollRect>().content.anchoredPosition.x);
+        Assert.Equal(new[] { true, false }, viewer.imgPageIdxPanel.GetComponentsInChildren<ImgPageIdx>().OrderBy(d => d.RealIndex).Select(d => d.btnCheck.interactable));
+    }
+}
