@@ -105,14 +105,19 @@ namespace Player
 
         readonly Stopwatch clock = Stopwatch.StartNew();
 
-        /// <summary>One frame; in real time it lasts a thirtieth of a second.</summary>
+        /// <summary>
+        /// One frame; in real time it lasts a thirtieth of a second. Otherwise it ends at once, or when
+        /// the requests in flight are done, but no sooner than real time while they last: the app's
+        /// request timeouts run on the frame clock and a busy machine must not make a reply late.
+        /// </summary>
         public void Frame()
         {
             long start = clock.ElapsedMilliseconds;
             Host.Frame(FrameTime);
             int left = (int)(FrameTime * 1000 - (clock.ElapsedMilliseconds - start));
             if (RealTime && left > 0) Thread.Sleep(left);
-            else if (!RealTime && Host.RequestsInFlight > 0) Thread.Sleep(1);
+            else if (!RealTime)
+                while (Host.RequestsInFlight > 0 && clock.ElapsedMilliseconds - start < FrameTime * 1000) Thread.Sleep(1);
         }
 
         /// <summary>Runs frames for the given seconds of the app's clock.</summary>

@@ -67,7 +67,7 @@ public class EngineTests : IDisposable
         {
             HttpTask task = new HttpTask(path, "token1", (text, succ) => results[path] = succ + ":" + text);
             task.AddValue("pn", "2");
-            task.timeOut = 2;
+            task.timeOut = path == "/slow" ? 2 : 20; // the answered ones are not timed out on a busy machine
             HttpMgr.AddTask(task);
         }
         RunUntil(() => results.Count == 3);
