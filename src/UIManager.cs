@@ -216,15 +216,16 @@ public class UIManager : MonoBehaviour
     {
         //弹出所有打开的UI,直到UIHome这一层
         int n = lsOpenedUIs.Count;
-        // Closes every screen, then reopens only the bottom one and drops the rest from the stack.
+        // Closes every screen, drops all but the bottom one from the stack, then reopens it (as
+        // popCloseUI does, so its _Open_ sees itself alone: IsInMainUI).
         for (int i = 0; i < n; ++i)
         {
             lsOpenedUIs[i].Close();
         }
-        if(n > 0)
-            lsOpenedUIs[0].Open(null);
         if (n > 1)
             lsOpenedUIs.RemoveRange(1, n - 1);
+        if(n > 0)
+            lsOpenedUIs[0].Open(null);
     }
     private void popCloseUI(string _name, bool isDestroy)	//弹出一层打开的UI
     {

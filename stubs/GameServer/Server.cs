@@ -84,6 +84,12 @@ namespace GameServer
             lock (gate) return sent.TryGetValue(phone + "|" + optType, out var c) ? c : null;
         }
 
+        /// <summary>The minutes of use the app has reported for the account (phone or e-mail).</summary>
+        public int Minutes(string login)
+        {
+            lock (gate) return db.users.Where(u => u.phone == login || u.email == login).Select(u => u.minutes).FirstOrDefault();
+        }
+
         /// <summary>The billing side reports the order paid: its coins reach the buyer once. False for an unknown or paid order.</summary>
         public bool MarkPaid(string orderId)
         {

@@ -8,6 +8,7 @@
 //   open <screen> [arguments]  popup <name> [arguments]   integers pass as int, [a,b] as string[],
 //                                     Class:{json} as that message
 //   back   wait <seconds>   show   quit
+//   native <object> <method> <text>    the phone's native side calls a script: UnitySendMessage(object, method, text)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,7 +50,8 @@ namespace Player
                     case "set": Set(w[1], w[2], w[3] == "on"); break;
                     case "open": UIManager.OpenUI(w[1], Args(line, 2)); break;
                     case "popup": PopUIManager.PopUI(w[1], Args(line, 2)); break;
-                    default: output.WriteLine("? commands: tap type set open popup back wait show quit"); return true;
+                    case "native": Host.UnitySendMessage(w[1], w[2], w.Length > 3 ? w[3] : string.Empty); break;
+                    default: output.WriteLine("? commands: tap type set open popup native back wait show quit"); return true;
                 }
             }
             catch (Exception e)

@@ -8,6 +8,7 @@
 // port), --data / UNITY_DATA_PATH (Application.persistentDataPath; default a folder under the home
 // folder), --platform (Android by default), --qrcode (the card held up to the phone's camera when
 // the QR scanner opens; none: the user backs out), --album (the folder of the phone's album).
+// --storage MB: the free storage the phone reports (default: what the data folder's disk has).
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -29,6 +30,7 @@ namespace Player
                 else if (args[i] == "--data") data = args[i + 1];
                 else if (args[i] == "--qrcode") AndroidDevice.QRCodeText = args[i + 1];
                 else if (args[i] == "--album") AndroidDevice.AlbumFolder = args[i + 1];
+                else if (args[i] == "--storage") AndroidDevice.FreeStorage = long.Parse(args[i + 1]) * 1048576;
                 else if (args[i] == "--platform") platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), args[i + 1], true);
                 else { Console.Error.WriteLine("usage: Player [--server URL] [--data DIR] [--platform Android|IPhonePlayer] [--qrcode TEXT] [--album DIR]"); return 2; }
             }

@@ -111,8 +111,9 @@ namespace Player
             long start = clock.ElapsedMilliseconds;
             Host.Frame(FrameTime);
             int left = (int)(FrameTime * 1000 - (clock.ElapsedMilliseconds - start));
-            if (RealTime && left > 0) Thread.Sleep(left);
-            else if (!RealTime && Host.RequestsInFlight > 0) Thread.Sleep(1);
+            // While a request is in flight the clock keeps to real time, so a busy machine can't
+            // run HttpMgr's timeout out before the answer comes.
+            if ((RealTime || Host.RequestsInFlight > 0) && left > 0) Thread.Sleep(left);
         }
 
         /// <summary>Runs frames for the given seconds of the app's clock.</summary>

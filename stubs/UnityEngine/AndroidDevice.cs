@@ -22,6 +22,9 @@ namespace UnityEngine.StandIn
         /// <summary>Folder whose pictures (jpg/png) the album picker shows. Set by the start; empty: an empty album.</summary>
         public static string AlbumFolder { get; set; } = string.Empty;
 
+        /// <summary>Free bytes the phone's storage reports; below 0 (the default): what the data folder's disk has. Set by the start.</summary>
+        public static long FreeStorage { get; set; } = -1;
+
         /// <summary>Uploads started by uploadImg2AliyunOss that have not finished yet.</summary>
         public static int UploadsInFlight { get { return uploadsInFlight; } }
 
@@ -174,6 +177,10 @@ namespace UnityEngine.StandIn
         /// <summary>"&lt;code&gt;,&lt;free bytes&gt;" of the data folder's disk, the form StoragespaceLibary parses.</summary>
         private static string GetStoragespace()
         {
+            if (FreeStorage >= 0)
+            {
+                return "0," + FreeStorage;
+            }
             string root = Path.GetPathRoot(Path.GetFullPath(Application.persistentDataPath));
             long free = 0L;
             try
