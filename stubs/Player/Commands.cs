@@ -1,7 +1,7 @@
 // The start's hands and eyes: runs one command a line (what a person does with the phone) between
 // frames, then prints what a person would see.
 //   tap <object> [method [argument]]  a button's persistent call: the public method of the named screen,
-//                                     pop-up or object path (list rows by index: UINewsList/scrollView/0);
+//                                     pop-up or object path (list rows and PageView pages by index: UINewsList/scrollView/0);
 //                                     without a method, the Button at the path is clicked
 //   type <object> <field> <text>      types into that InputField and ends the edit (onEndEdit fires)
 //   set <object> <field>[<i>] on|off  a Toggle
@@ -10,6 +10,7 @@
 //   open <screen> [arguments]  popup <name> [arguments]   integers pass as int, [a,b] as string[],
 //                                     Class:{json} as that message
 //   back   wait <seconds>   show   quit
+//   native <object> <method> <text>    the phone's native side calls a script: UnitySendMessage(object, method, text)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,7 +53,8 @@ namespace Player
                     case "pull": Pull(w[1], w.Length < 3 || w[2] != "start"); break;
                     case "open": UIManager.OpenUI(w[1], Args(line, 2)); break;
                     case "popup": PopUIManager.PopUI(w[1], Args(line, 2)); break;
-                    default: output.WriteLine("? commands: tap type set pull open popup back wait show quit"); return true;
+                    case "native": Host.UnitySendMessage(w[1], w[2], w.Length > 3 ? w[3] : string.Empty); break;
+                    default: output.WriteLine("? commands: tap type set pull open popup native back wait show quit"); return true;
                 }
             }
             catch (Exception e)
@@ -206,9 +208,12 @@ namespace Player
             {
                 int row;
                 ScrollViewLoopUse list = go.GetComponent<ScrollViewLoopUse>();
+                PageView pages = go.GetComponent<PageView>();
                 GameObject next = null;
                 if (int.TryParse(seg, out row) && list && list.Items != null)
                     next = list.Items.Where(i => i && i.gameObject.activeInHierarchy && i.RealIndex == row).Select(i => i.gameObject).FirstOrDefault();
+                else if (int.TryParse(seg, out row) && pages && row >= 0 && row < pages.Items.Length)
+                    next = pages.Items[row].gameObject;
                 else
                 {
                     Transform t = go.transform.Find(seg);
