@@ -143,8 +143,10 @@ namespace UnityEngine.StandIn
                 behaviours.RemoveAll(b => b.destroyed);
                 foreach (MonoBehaviour mb in behaviours.ToArray())
                     if (!mb.destroyed && mb.live && !mb.started) { mb.started = true; Send(mb, "Start"); }
-                foreach (MonoBehaviour mb in behaviours.ToArray())
-                    if (!mb.destroyed && mb.live && mb.started) Send(mb, "Update");
+                // A behaviour turned active during this pass gets its Update from the next frame on,
+                // so one back key closes one screen, not the one it reveals too.
+                foreach (MonoBehaviour mb in behaviours.Where(b => b.live && b.started).ToArray())
+                    if (!mb.destroyed && mb.live) Send(mb, "Update");
                 RunCoroutines();
                 foreach (Invocation i in invokes.Where(i => i.due <= clock + 1e-5).OrderBy(i => i.due).ThenBy(i => i.seq).ToArray())
                     if (invokes.Remove(i) && !i.owner.destroyed) Call(i.owner, i.method, null);
