@@ -2,7 +2,7 @@
 // frames, then prints what a person would see.
 //   tap <object> [method [argument]]  a button's persistent call: the public method of the named screen,
 //                                     pop-up or object path (list rows by index: UINewsList/scrollView/0);
-//                                     without a method, the Button at the path is clicked
+//                                     without a method, the Button at the path is clicked (names written without spaces)
 //   type <object> <field> <text>      types into that InputField and ends the edit (onEndEdit fires)
 //   set <object> <field>[<i>] on|off  a Toggle
 //   open <screen> [arguments]  popup <name> [arguments]   integers pass as int, [a,b] as string[],
@@ -166,7 +166,8 @@ namespace Player
 
         /// <summary>
         /// The active object at "Name/child/…": Name is a screen, pop-up (its "(Clone)" may be left
-        /// off) or any active object; a number picks the list row showing that data row.
+        /// off) or any active object; a number picks the list row showing that data row; a name with
+        /// spaces ("Number1 (2)") may be written without them.
         /// </summary>
         public static GameObject Resolve(string path)
         {
@@ -189,7 +190,7 @@ namespace Player
                 else
                 {
                     Transform t = go.transform.Find(seg);
-                    next = t ? t.gameObject : go.GetComponentsInChildren<Transform>(true).Where(x => x.name == seg).Select(x => x.gameObject)
+                    next = t ? t.gameObject : go.GetComponentsInChildren<Transform>(true).Where(x => x.name == seg || x.name.Replace(" ", string.Empty) == seg).Select(x => x.gameObject)
                         .OrderBy(x => x.activeInHierarchy ? 0 : 1).FirstOrDefault();
                 }
                 if (!next) throw new ArgumentException("no " + seg + " in " + path);

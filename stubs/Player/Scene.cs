@@ -112,7 +112,7 @@ namespace Player
             Host.Frame(FrameTime);
             int left = (int)(FrameTime * 1000 - (clock.ElapsedMilliseconds - start));
             if (RealTime && left > 0) Thread.Sleep(left);
-            else if (!RealTime && Host.RequestsInFlight > 0) Thread.Sleep(1);
+            else if (!RealTime && Host.RequestsInFlight > 0) Thread.Sleep(Math.Max(1, left)); // HttpMgr's timeouts stay real time
         }
 
         /// <summary>Runs frames for the given seconds of the app's clock.</summary>

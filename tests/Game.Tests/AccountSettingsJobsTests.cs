@@ -1,0 +1,261 @@
+using System;
+using System.IO;
+using System.Linq;
+using Player;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Jobs J14–J25 (Taobao, parental gate, account screens, settings) run from the start on the game
+/// server stand-in, by a person's taps, and the rules their branches rest on.
+/// </summary>
+public class AccountSettingsJobsTests : IDisposable
+{
+    const string Numerals = "零壹贰叁肆伍陆柒捌玖";
+    readonly string data = Path.Combine(Path.GetTempPath(), "account-jobs-" + Guid.NewGuid().ToString("N"));
+    readonly TextWriter stdout = Console.Out;
+    readonly StringWriter log = new StringWriter();
+    Scene scene;
+    Commands cmd;
+
+    public void Dispose()
+    {
+        if (scene != null) scene.Dispose();
+        Host.Reset();
+        Console.SetOut(stdout);
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+    }
+
+    /// <summary>Launches the app (or relaunches it on the same data folder), with these PlayerPrefs saved before.</summary>
+    void Start(string prefs = null)
+    {
+        if (scene != null) scene.Dispose();
+        Directory.CreateDirectory(data);
+        if (prefs != null) File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), prefs);
+        Console.SetOut(log);
+        scene = Scene.Start(dataPath: data);
+        cmd = new Commands(scene, TextWriter.Null);
+        scene.Settle();
+    }
+
+    /// <summary>Runs the start's commands; a command the start can't carry out fails the test.</summary>
+    void Run(params string[] lines)
+    {
+        foreach (string line in lines)
+        {
+            var output = new StringWriter();
+            new Commands(scene, output).Run(line);
+            string error = output.ToString().Split('\n').FirstOrDefault(l => l.StartsWith("! "));
+            Assert.True(error == null, line + ": " + error + "\n" + Seen + log);
+        }
+    }
+
+    string Seen { get { return cmd.Show(); } }
+
+    void Login(string account = "13800000001", string password = "123456")
+    {
+        Start();
+        Run("type UILogin PhoneNumber_InputField " + account, "type UILogin Password_InputField " + password, "tap UILogin OnLogin");
+    }
+
+    static string Top { get { return UIManager.GetCurrShowUIName(); } }
+
+    void IsTop(string screen)
+    {
+        Assert.True(Top == screen, Seen + log);
+    }
+
+    static string Pref(string key) { return PlayerPrefs.GetString("UserInfo_" + key); }
+
+    static T At<T>(string path) where T : Component { return Commands.Resolve(path).GetComponent<T>(); }
+
+    void SeesDialog(string text)
+    {
+        Assert.Contains("-- dialog: " + text + " [确定]", Seen);
+        Run("tap MessageBox OnConfirm");
+    }
+
+    /// <summary>Gets a code for the phone on the screen and types the one the server sent.</summary>
+    void TypeCode(string screen, string phone, string optType)
+    {
+        Run("type " + screen + " PhoneNumber_InputField " + phone, "tap " + screen + " OnGetCode");
+        Run("type " + screen + " Code_InputField " + scene.Server.LastVcode(phone, optType));
+    }
+
+    // ---- one test a job ----
+
+    [Fact]
+    public void J14_ShareButtonOpensTheTaobaoShopInTheBrowserWithoutTheTaobaoApp()
+    {
+        Login();
+        Run("tap UIMain OnClickBTN Share_BTN");
+        Assert.Contains("OpenURL: http://shop.m.taobao.com/shop/shop_index.htm?shop_id=123456789", log.ToString());
+        Assert.DoesNotContain("openTaobao", log.ToString());
+    }
+
+    [Fact]
+    public void J15_ParentalGateOpensSettingsAfterThreeRightDigitsAndRerollsOnAWrongOne()
+    {
+        Login();
+        Run("tap UIMain OnClickBTN Setup_BTN");
+        const string items = "PopUIParentalControl/[MainPanel]/ItemPanel/Item1 (";
+        Func<int, int> digit = i => Numerals.IndexOf(At<Text>(items + i + ")/Title").text);
+        Func<int, bool> open = i => At<Button>(items + i + ")").interactable;
+        Action<int> tap = d => { Commands.Tap("PopUIParentalControl/[MainPanel]/NumberPanel/Number1 (" + d + ")", null, null); scene.Settle(); };
+
+        tap(digit(0));
+        Assert.False(open(0));
+        tap(9); // 玖 is never shown: always wrong
+        Assert.True(open(0) && open(1) && open(2));
+        Assert.True(Enumerable.Range(0, 3).All(i => digit(i) >= 0 && digit(i) <= 8));
+        tap(digit(0));
+        tap(digit(1));
+        tap(digit(2));
+        IsTop("UISetup");
+        Assert.DoesNotContain("PopUIParentalControl", Seen);
+    }
+
+    [Fact]
+    public void J16_RegisterFromLoginThenLogInWithTheNewAccount()
+    {
+        Start();
+        Run("tap UILogin OnRegister");
+        IsTop("UIRegister");
+        TypeCode("UIRegister", "13900000009", "1");
+        Run("tap UIRegister OnNext", "type UIRegister Password1_InputField 654321", "type UIRegister Password2_InputField 654321", "tap UIRegister OnSure");
+        IsTop("UILogin");
+        Assert.Contains("PhoneNumber_InputField [input]: 13900000009", Seen);
+        Assert.False(UserInfo.IsLogin);
+        SeesDialog("注册成功");
+        Run("type UILogin Password_InputField 654321", "tap UILogin OnLogin");
+        IsTop("UIMain");
+    }
+
+    [Fact]
+    public void J17_ThirdPartyLoginSaysTheAppIsMissingAndASavedAccountLogsIn()
+    {
+        Start();
+        foreach (var p in new[] { new[] { "WX", "微信" }, new[] { "QQ", "QQ" }, new[] { "Sina", "微博" } })
+        {
+            Run("tap UILogin OnThirdPlatformLogin " + p[0]);
+            SeesDialog("您未安装" + p[1] + "客户端！");
+        }
+        // The account a phone with WeChat would hand back: UILogin's callback ends the login.
+        ThirdPlatformLoginLibary.SimpleLogin("WX", "wx_openid_demo", v => UserInfo.SendMsg("OnThirdPlatformLoginSucc", v));
+        scene.Settle();
+        IsTop("UIMain");
+        Assert.Equal(new[] { "WX", "wx_openid_demo", "13800000003", "" }, new[] { Pref("AccountType"), Pref("AccountValue"), Pref("PhoneNumber"), Pref("PassWord") });
+    }
+
+    [Fact]
+    public void J18_AnAccountWithoutPhoneBindsOneAndGoesHome()
+    {
+        Login("parent@example.com");
+        IsTop("UIBindPhone");
+        TypeCode("UIBindPhone", "13900000006", "3");
+        Run("tap UIBindPhone OnSure");
+        IsTop("UIMain");
+        Assert.Equal("13900000006", Pref("PhoneNumber"));
+        Run("open UIUserInfo");
+        Assert.Contains("PhoneNumber: 13900000006", Seen);
+    }
+
+    [Fact]
+    public void J19_ForgottenPasswordIsResetFromLoginAndTheNewOneLogsIn()
+    {
+        Start();
+        Run("tap UILogin OnForgetPassword");
+        Assert.True(At<InputField>("UIResetPassword/PhoneNumber_InputField").interactable);
+        TypeCode("UIResetPassword", "13800000002", "2");
+        Run("tap UIResetPassword OnNext", "type UIResetPassword Password1_InputField abcdef", "type UIResetPassword Password2_InputField abcdef", "tap UIResetPassword OnSure");
+        IsTop("UILogin");
+        Assert.Equal(new[] { "Phone", "13800000002", "abcdef" }, new[] { Pref("AccountType"), Pref("AccountValue"), Pref("PassWord") });
+        Run("type UILogin Password_InputField abcdef", "tap UILogin OnLogin");
+        IsTop("UIMain");
+    }
+
+    [Fact]
+    public void J20_LogOutFromSettingsReturnsToLoginWithThePhoneKept()
+    {
+        Login();
+        Run("open UISetup", "tap UISetup OnClickBTN Quit_BTN");
+        IsTop("UILogin");
+        Assert.Contains("PhoneNumber_InputField [input]: 13800000001", Seen);
+        Assert.False(UserInfo.IsLogin);
+        Assert.Equal(new[] { "13800000001", "" }, new[] { Pref("AccountValue"), Pref("PassWord") });
+    }
+
+    [Fact]
+    public void J21_SettingsShowTheSchoolAndTheSoundToggleIsSavedAndStopsTheMusic()
+    {
+        Login();
+        Run("open UISetup");
+        Assert.Contains("schoolNameTxt: 阳光幼儿园", Seen);
+        Func<bool> music = () => GameObject.Find("LocalAudioPlayer").GetComponentsInChildren<AudioSource>(true).Any(a => a.loop && a.isPlaying);
+        Assert.True(music());
+        Run("set UISetup soundToggle off");
+        Assert.Equal(0, PlayerPrefs.GetInt("_SaveSoundEnabled_", 1));
+        Assert.False(music());
+        Run("set UISetup soundToggle on");
+        Assert.Equal(1, PlayerPrefs.GetInt("_SaveSoundEnabled_", 0));
+        Assert.True(music());
+    }
+
+    [Fact]
+    public void J22_ProfileShowsTheAccountAndTheNicknameIsChanged()
+    {
+        Login();
+        Run("open UIUserInfo");
+        string seen = Seen;
+        foreach (string s in new[] { "NickName: 小明妈妈", "PhoneNumber: 13800000001", "SchoolName: 阳光幼儿园", "SchollAddr: 幸福路1号" }) Assert.Contains(s, seen);
+        Run("tap UIUserInfo OnBtn 1", "type UIUserInfo NickName_InputField 小红妈妈", "tap UIUserInfo OnBtn 0");
+        Assert.Contains("NickName: 小红妈妈", Seen);
+        Run("back", "open UIUserInfo");
+        Assert.Contains("NickName: 小红妈妈", Seen);
+    }
+
+    [Fact]
+    public void J23_ClearCacheDeletesTheDownloadsAndMarksButKeepsTheSettings()
+    {
+        Login();
+        string[] gone = { "Medias/a.mp4", "Medias/Videos/b.mp4", "Images/c.png", "Zips/d.zip", "UIDatas/13800000001UINewsList", "app_2.apk", "APP.APK", "PlanEgg/e.dat" };
+        foreach (string f in gone.Concat(new[] { "keep.txt" }))
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, f)));
+            File.WriteAllText(Path.Combine(data, f), "x");
+        }
+        Run("open UISetup", "tap UISetup OnClickBTN Clear_BTN");
+        SeesDialog("清理完成");
+        Assert.DoesNotContain(gone, f => File.Exists(Path.Combine(data, f)));
+        Assert.True(File.Exists(Path.Combine(data, "keep.txt")) && File.Exists(Path.Combine(data, "PlayerPrefs.json")));
+        Assert.True(ARWordModule.IsNeedClear);
+    }
+
+    [Fact]
+    public void J24_AboutUsShowsShareCoinsAndSharingSavesTheQRCodeForTheMissingApps()
+    {
+        Login();
+        Run("open UIAboutUs");
+        Assert.Contains("txtShare: 今日分享获得<color=#FF0000FF>0</color>龙币，累计分享获得<color=#FF0000FF>10</color>龙币。", Seen);
+        Run("tap UIAboutUs OnShareEx 1");
+        Assert.True(new FileInfo(Path.Combine(data, "ImgQR.jpg")).Length > 100);
+        SeesDialog("您未安装微信！");
+        Run("tap UIAboutUs OnShareEx 3");
+        SeesDialog("您未安装微博！");
+    }
+
+    [Fact]
+    public void J25_RestTimeChoiceGoesToThePhoneAndIsShownSelected()
+    {
+        Login();
+        Run("open UISetup", "tap UISetup OnClickBTN Time_BTN");
+        const string item = "PopUIResttime/[MainPanel]/ItemPanel/Item1 (";
+        Assert.Equal("不限制,15分钟,30分钟,45分钟,60分钟", string.Join(",", Enumerable.Range(0, 5).Select(i => At<Text>(item + i + ")/Title").text)));
+        Commands.Tap(item + "2)", null, null);
+        scene.Settle();
+        Assert.Equal("1800000", File.ReadAllText(Path.Combine(data, "parental_control_time")));
+        Assert.Equal(new[] { true, true, false, true, true }, Enumerable.Range(0, 5).Select(i => At<Button>(item + i + ")").interactable));
+    }
+}
