@@ -258,4 +258,141 @@ public class AccountSettingsJobsTests : IDisposable
         Assert.Equal("1800000", File.ReadAllText(Path.Combine(data, "parental_control_time")));
         Assert.Equal(new[] { true, true, false, true, true }, Enumerable.Range(0, 5).Select(i => At<Button>(item + i + ")").interactable));
     }
+
+    // ---- rules the jobs' branches rest on ----
+
+    /// <summary>The register and reset screens' checks on input, in order, and the server's refusals.</summary>
+    [Theory]
+    [InlineData("UIRegister", "OnRegister", "13900000009", "1", "13800000001", "该手机号已注册")]
+    [InlineData("UIResetPassword", "OnForgetPassword", "13800000002", "2", "13900000005", "该手机号未注册")]
+    public void CodeScreensCheckTheirInputAndShowTheServersRefusals(string screen, string open, string phone, string opt, string refused, string refusal)
+    {
+        Start();
+        Run("tap UILogin " + open, "type " + screen + " PhoneNumber_InputField 1390000000", "tap " + screen + " OnGetCode");
+        Assert.Contains(": 请输入11位手机号", Seen);
+        Run("type " + screen + " PhoneNumber_InputField " + refused, "tap " + screen + " OnGetCode");
+        SeesDialog(refusal);
+        Assert.True(At<Button>(screen + "/GetCodeBTN").interactable);
+        Assert.Contains("getCodeTxt: 重新发送", Seen);
+        Run("tap " + screen + " OnNext");
+        SeesDialog("请输入6位验证码");
+        Run("type " + screen + " PhoneNumber_InputField 1390000000", "tap " + screen + " OnNext");
+        SeesDialog("请输入11位手机号");
+        TypeCode(screen, phone, opt);
+        string code = scene.Server.LastVcode(phone, opt);
+        Run("type " + screen + " Code_InputField " + code.Substring(0, 5) + (code[5] == '0' ? '1' : '0'), "tap " + screen + " OnNext");
+        SeesDialog("验证码错误");
+        Assert.True(Commands.Resolve(screen + "/Step1").activeInHierarchy);
+        Run("type " + screen + " Code_InputField " + code, "tap " + screen + " OnNext");
+        Assert.True(Commands.Resolve(screen + "/Step2").activeInHierarchy);
+        foreach (string[] p in new[] { new[] { "12345", "123456", "请输入6-18位新密码" }, new[] { "123456", "1234567890123456789", "请输入6-18位确认密码" }, new[] { "123456", "654321", "两次输入的密码不一致" } })
+        {
+            Run("type " + screen + " Password1_InputField " + p[0], "type " + screen + " Password2_InputField " + p[1], "tap " + screen + " OnSure");
+            SeesDialog(p[2]);
+        }
+        IsTop(screen);
+    }
+
+    [Fact]
+    public void BindPhoneChecksItsInputAndShowsTheServersRefusals()
+    {
+        Login("parent@example.com");
+        Run("type UIBindPhone PhoneNumber_InputField 1390000000", "tap UIBindPhone OnGetCode");
+        Assert.Contains("-- toast: 请输入11位手机号", Seen);
+        Run("tap UIBindPhone OnSure");
+        SeesDialog("请输入11位手机号");
+        Run("type UIBindPhone PhoneNumber_InputField 13800000002", "tap UIBindPhone OnGetCode");
+        SeesDialog("该手机号已被绑定");
+        Assert.True(At<Button>("UIBindPhone/GetCodeBTN").interactable);
+        Run("type UIBindPhone Code_InputField 12345", "tap UIBindPhone OnSure");
+        SeesDialog("请输入6位验证码");
+        TypeCode("UIBindPhone", "13900000006", "3");
+        string code = scene.Server.LastVcode("13900000006", "3");
+        Run("type UIBindPhone Code_InputField " + code.Substring(0, 5) + (code[5] == '0' ? '1' : '0'), "tap UIBindPhone OnSure");
+        SeesDialog("验证码错误");
+        IsTop("UIBindPhone");
+        Assert.Equal("", Pref("PhoneNumber"));
+    }
+
+    /// <summary>An unknown third-party account binds a phone (opt_type 4) and becomes the stored identity; logging out forgets it.</summary>
+    [Fact]
+    public void UnknownThirdPartyAccountBindsAPhoneAndLoggingOutForgetsIt()
+    {
+        Start();
+        ThirdPlatformLoginLibary.SimpleLogin("Sina", "sina_uid_new", v => UserInfo.SendMsg("OnThirdPlatformLoginSucc", v));
+        scene.Settle();
+        IsTop("UIBindPhone");
+        TypeCode("UIBindPhone", "13900000008", "4");
+        Run("tap UIBindPhone OnSure");
+        IsTop("UIMain");
+        Assert.Equal(new[] { "Sina", "sina_uid_new", "13900000008", "" }, new[] { Pref("AccountType"), Pref("AccountValue"), Pref("PhoneNumber"), Pref("PassWord") });
+        Run("open UISetup", "tap UISetup OnClickBTN Quit_BTN");
+        IsTop("UILogin");
+        Assert.Equal("", Pref("AccountValue"));
+        Start();
+        IsTop("UILogin");
+        Assert.False(UserInfo.IsLogin);
+    }
+
+    [Fact]
+    public void ChangingThePasswordFromSettingsUsesTheAccountsPhoneAndGoesHome()
+    {
+        Login("13800000002");
+        Run("open UISetup", "tap UISetup OnClickBTN PassWord_BTN");
+        Assert.False(At<InputField>("UIResetPassword/PhoneNumber_InputField").interactable);
+        Assert.Contains("PhoneNumber_InputField [input]: 13800000002", Seen);
+        Run("tap UIResetPassword OnGetCode");
+        Run("type UIResetPassword Code_InputField " + scene.Server.LastVcode("13800000002", "2"));
+        Run("tap UIResetPassword OnNext", "type UIResetPassword Password1_InputField 1234567", "type UIResetPassword Password2_InputField 1234567", "tap UIResetPassword OnSure");
+        IsTop("UIMain");
+        Assert.Equal("1234567", Pref("PassWord"));
+    }
+
+    [Fact]
+    public void AnAccountOutsideASchoolSeesNoSchoolAndAnEmptyNicknameIsRefused()
+    {
+        Login("13800000002");
+        Run("open UISetup");
+        Assert.DoesNotContain("schoolNameTxt", Seen);
+        Run("open UIUserInfo");
+        Assert.DoesNotContain("School", Seen);
+        Assert.DoesNotContain("SchollAddr", Seen);
+        Run("tap UIUserInfo OnBtn 1", "type UIUserInfo NickName_InputField", "tap UIUserInfo OnBtn 0");
+        SeesDialog("请输入昵称");
+        Run("back", "open UIUserInfo");
+        Assert.Contains("NickName: 豆豆爸爸", Seen);
+    }
+
+    /// <summary>Sharing waits for the QR code; the share apps' answers "from#code" give their texts.</summary>
+    [Fact]
+    public void SharingWaitsForTheQRCodeAndTheShareAnswerGivesItsText()
+    {
+        Login();
+        UIManager.OpenUI("UIAboutUs");
+        for (int i = 0; i < 30 && Top != "UIAboutUs"; i++) scene.Frame();
+        Commands.Tap("UIAboutUs", "OnShareEx", "2");
+        SeesDialog("二维码下载中,暂时不能分享！");
+        Run("tap UIAboutUs OnShareEx 2");
+        SeesDialog("您未安装微信！");
+        foreach (string[] a in new[] { new[] { "1#0", "分享成功！" }, new[] { "3#2", "分享失败！" } })
+        {
+            Host.UnitySendMessage("shareLibary", "ReceiveMessage", a[0]);
+            scene.Settle();
+            SeesDialog(a[1]);
+        }
+    }
+
+    /// <summary>The rest-time pop-up shows the phone's limit; a value that is no option is reset to no limit.</summary>
+    [Theory]
+    [InlineData("2700000", 3, "2700000")]
+    [InlineData("1234", 0, "0")]
+    public void RestTimeShowsThePhonesLimitAndResetsAnUnknownOne(string stored, int selected, string after)
+    {
+        Directory.CreateDirectory(data);
+        File.WriteAllText(Path.Combine(data, "parental_control_time"), stored);
+        Start();
+        Run("popup PopUIResttime");
+        Assert.Equal(Enumerable.Range(0, 5).Select(i => i != selected), Enumerable.Range(0, 5).Select(i => At<Button>("PopUIResttime/[MainPanel]/ItemPanel/Item1 (" + i + ")").interactable));
+        Assert.Equal(after, File.ReadAllText(Path.Combine(data, "parental_control_time")));
+    }
 }
