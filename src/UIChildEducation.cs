@@ -132,8 +132,9 @@ public class UIChildEducation : UIBase
                         }
                     }
                 });
-                // Requests currPN itself; it goes up by one only when the reply has items.
-                task.AddValue("pn", currPN.ToString());
+                // Requests the page after currPN, the last page loaded; currPN goes up by one only
+                // when the reply has items.
+                task.AddValue("pn", (currPN + 1).ToString());
                 task.AddValue("title", inputField.text);
                 HttpMgr.AddTask(task);
             });

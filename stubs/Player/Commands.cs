@@ -1,7 +1,7 @@
 // The start's hands and eyes: runs one command a line (what a person does with the phone) between
 // frames, then prints what a person would see.
 //   tap <object> [method [argument]]  a button's persistent call: the public method of the named screen,
-//                                     pop-up or object path (list rows by index: UINewsList/scrollView/0);
+//                                     pop-up or object path (list rows and pages by index: UINewsList/scrollView/0);
 //                                     without a method, the Button at the path is clicked
 //   type <object> <field> <text>      types into that InputField and ends the edit (onEndEdit fires)
 //   set <object> <field>[<i>] on|off  a Toggle
@@ -183,9 +183,12 @@ namespace Player
             {
                 int row;
                 ScrollViewLoopUse list = go.GetComponent<ScrollViewLoopUse>();
+                PageView pages = go.GetComponent<PageView>();
                 GameObject next = null;
                 if (int.TryParse(seg, out row) && list && list.Items != null)
                     next = list.Items.Where(i => i && i.gameObject.activeInHierarchy && i.RealIndex == row).Select(i => i.gameObject).FirstOrDefault();
+                else if (int.TryParse(seg, out row) && pages)
+                    next = pages.Items.Where(i => i && i.gameObject.activeInHierarchy && i.RealIndex == row).Select(i => i.gameObject).FirstOrDefault();
                 else
                 {
                     Transform t = go.transform.Find(seg);

@@ -66,7 +66,7 @@ namespace Player
             ["UILocalVideoList"] = "TempItem>Button+Text,V",
             // ---- end of the issue 5 rows ----
             // modules (Modules/)
-            ["ARWordModule"] = "-head;+Gestures:ClickOnInteractiveObj;+Gestures:ClickOnInteractiveBase;autoHideBtns=2;txtdiban@dibanObj;opObj/pos=0,0,3",
+            ["ARWordModule"] = "-head;+Gestures:ClickOnInteractiveObj;+Gestures:ClickOnInteractiveBase;autoHideBtns=2;txtdiban@autoHideBtns0;opObj/pos=0,0,3",
             ["TakePhotoModule"] = "-head",
             ["ARWordQRScanModule"] = "-head;showImg@rtImageScanler",
             // pop-ups (PopUIs/)
@@ -91,6 +91,7 @@ namespace Player
             ["STCamDeviceController"] = "+CanvasScaler:CanvasScaler",
             ["ClickOnInteractiveObj"] = "arCam=>ARCamera;bindInterObj=>opObj",
             ["ClickOnInteractiveBase"] = "arCam=>ARCamera",
+            ["InteractiveLuobotu"] = "&AudioSource",
             ["WebImage"] = "&Image",
             ["Countdown"] = "&Text",
             ["AutoFitFontSize"] = "&Text",

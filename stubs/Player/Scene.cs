@@ -112,7 +112,10 @@ namespace Player
             Host.Frame(FrameTime);
             int left = (int)(FrameTime * 1000 - (clock.ElapsedMilliseconds - start));
             if (RealTime && left > 0) Thread.Sleep(left);
-            else if (!RealTime && Host.RequestsInFlight > 0) Thread.Sleep(1);
+            else if (!RealTime && Host.RequestsInFlight > 0)
+                // The app's clock runs ahead of the network: a frame waits (up to 20 ms) for a reply,
+                // so a busy machine doesn't turn a slow local answer into HttpMgr's 20 s timeout.
+                for (int n = Host.RequestsInFlight, i = 0; i < 20 && Host.RequestsInFlight >= n; i++) Thread.Sleep(1);
         }
 
         /// <summary>Runs frames for the given seconds of the app's clock.</summary>
