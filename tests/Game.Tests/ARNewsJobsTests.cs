@@ -35,6 +35,7 @@ public class ARNewsJobsTests : IDisposable
         if (own != null) own.Dispose();
         AndroidDevice.QRCodeText = AndroidDevice.AlbumFolder = string.Empty;
         Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        UINews.leftGoodNewsCount = 0; // a static: it ends with the app's process
         Host.Reset();
         if (Directory.Exists(data)) Directory.Delete(data, true);
     }
