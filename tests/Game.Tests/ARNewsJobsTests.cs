@@ -327,7 +327,7 @@ public class ARNewsJobsTests : IDisposable
         // The phone's album is the path the script names; only the photo taken here is removed.
         string t = log.ToString(), mark = "freshenPhotos(\"";
         string path = t.Substring(t.IndexOf(mark) + mark.Length).Split('"')[0];
-        Assert.StartsWith("/mnt/sdcard/DCIM/PlanEgg/", path);
+        Assert.StartsWith(Utility.GUFunc.GetDCIMPath() + "/", path);
         Assert.True(File.Exists(path));
         File.Delete(path);
     }

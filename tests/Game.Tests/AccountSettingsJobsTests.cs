@@ -220,7 +220,7 @@ public class AccountSettingsJobsTests : IDisposable
     public void J23_ClearCacheDeletesTheDownloadsAndMarksButKeepsTheSettings()
     {
         Login();
-        string[] gone = { "Medias/a.mp4", "Medias/Videos/b.mp4", "Images/c.png", "Zips/d.zip", "UIDatas/13800000001UINewsList", "app_2.apk", "APP.APK", "PlanEgg/e.dat" };
+        string[] gone = { "Medias/a.mp4", "Medias/Videos/b.mp4", "Images/c.png", "Zips/d.zip", "UIDatas/13800000001UINewsList", "app_2.apk", "APP.APK", Path.GetFileName(Utility.GUFunc.GetDCIMPath()) + "/e.dat" };
         foreach (string f in gone.Concat(new[] { "keep.txt" }))
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, f)));

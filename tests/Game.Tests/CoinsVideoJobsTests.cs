@@ -331,7 +331,7 @@ public class CoinsVideoJobsTests : IDisposable
     public void J37_MoreVideoDownloadIsBoughtAndSavedToTheGallery()
     {
         Start();
-        string saved = "/mnt/sdcard/DCIM/PlanEgg/AR认字怎么玩.mp4";
+        string saved = Utility.GUFunc.GetDCIMPath() + "/AR认字怎么玩.mp4";
         File.Delete(saved);
         try
         {

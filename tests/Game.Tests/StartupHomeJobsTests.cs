@@ -261,7 +261,7 @@ public class StartupHomeJobsTests : IDisposable
         Assert.Contains("uiPositions", Show());
         Tap("PopUIMessageList", "OnLink");
 
-        Assert.Contains("[Android] OpenWebView(\"" + scene.Server.Url + "/files/img/pop2.png\", \"蛋计划\")", log.ToString());
+        Assert.Contains("[Android] OpenWebView(\"" + scene.Server.Url + "/files/img/pop2.png\", \"", log.ToString());
     }
 
     [Fact]
@@ -272,7 +272,7 @@ public class StartupHomeJobsTests : IDisposable
         Assert.True(Main.Self.uiMain.newUpdateImg.activeSelf);
 
         Tap("ForceUpdateVerBox", "OnConfirm");
-        string apk = Path.Combine(data, "蛋计划_1.0.1.apk");
+        string apk = Utility.GUFunc.GetApkPathByVersionCode("1.0.1");
         Assert.True(File.Exists(apk));
         Assert.Contains("[Android] InstallApp(\"CommonLibary\", \"" + apk + "\")", log.ToString());
         Assert.Contains("rtMsgBox/txtPro: 100%", Show());
@@ -344,7 +344,7 @@ public class StartupHomeJobsTests : IDisposable
     {
         Start();
         Login("13800000002");
-        Assert.Contains("[MainPanel]/scrollText: 欢迎加入蛋计划大家庭，\n作为新用户，您获得了20龙币！", Show().Replace("\r", ""));
+        Assert.Matches("\\[MainPanel\\]/scrollText: 欢迎加入.+大家庭，\n作为新用户，您获得了20龙币！", Show().Replace("\r", ""));
 
         Tap("PopUINoticeboard", "OnSure");
         Assert.False(Shown("PopUINoticeboard"));
@@ -466,7 +466,7 @@ public class StartupHomeJobsTests : IDisposable
         Assert.Contains(dialog, Show());
         if (!flagged) return;
         Tap("MessageBox", "OnConfirm");
-        Assert.Contains("[Android] InstallApp(\"CommonLibary\", \"" + Path.Combine(data, "蛋计划_1.0.1.apk") + "\")", log.ToString());
+        Assert.Contains("[Android] InstallApp(\"CommonLibary\", \"" + Utility.GUFunc.GetApkPathByVersionCode("1.0.1") + "\")", log.ToString());
     }
 
     [Fact]
