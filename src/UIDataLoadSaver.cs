@@ -279,7 +279,7 @@ public class UIDataMgr : MonoBehaviour
 	/// <summary>
 	/// 切换手机后，重新读取检测数据
 	/// </summary>
-	static string[] checkSaveNames = {"UIChildrenVideoList", "UINewsList","UIARWordsList","UIARWordsClassify",
+	static string[] checkSaveNames = {"UIChildrenVideoList", "UINewsList","UIARWordList","UIMoreVideoList","UIARWordsClassify",
             "UIChildrenVideoClassify", "MainVideoClassify","UIChildEducation"};
 	
 	/// <summary>

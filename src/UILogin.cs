@@ -58,6 +58,8 @@ public class UILogin : UIBase
 			UserInfo.Self.AccountType = "Phone";
 		}
 		UserInfo.Self.AccountValue = PhoneNumber_InputField.text;
+		// The seen/unread marks (UIDataMgr) are kept per user under PhoneNumber.
+		UserInfo.Self.PhoneNumber = PhoneNumber_InputField.text;
 		UserInfo.Self.PassWord = Password_InputField.text;
 
 		UserInfo.Self.Login();

@@ -34,7 +34,7 @@ namespace Player
             ["UIMain"] = "-head;newsCountTxt@newsCountPnl",
             ["UICharge"] = "toggles=2;toggles0!OnChangeValue0*;toggles1!OnChangeValue1*;sprGoldList=4;sprCardList=3;scrollView>UIChargeItem",
             ["UIVideoTest"] = "+testpanel/Select{0..3}:Button/rimg:Image;+testpanel/Select{0..3}/wimg:Image;+testpanel/Select{0..3}/Info:Text;+testpanel/Select{0..3}/Idx:Text",
-            ["UISetup"] = "imgRotater@clearCachePnl",
+            ["UISetup"] = "imgRotater@clearCachePnl;soundToggle!EnableSound",
             ["UICommonRecord"] = "scrollView>UIChargeRecordItem,V",
             ["UIBindPhone"] = "getCodeTxt@GetCodeBTN;countdown@GetCodeBTN",
             ["UIARWordsList"] = "toggles=2;toggles0!OnChangeValue0*;toggles1!OnChangeValue1*;scrollView>UIARWordsListItem,V",
@@ -51,7 +51,7 @@ namespace Player
             ["UIMoreVideoSearchList"] = "inputField!OnEditEnd;inputField~OnEditChangeValue;scrollView>UIMoreVideoSearchListItem,V",
             ["UIPostnews"] = "#UIPostNews;+[BodyPart]/PhotosPanel/Item{0..4}/Image:Image;+[BodyPart]/PhotosPanel/Item{0..4}/Add_BTN:Button;+[BodyPart]/PhotosPanel/Item{0..4}/Del_BTN:Button;Title_InputField@[BodyPart];Info_InputField@[BodyPart]",
             ["UIUserInfo"] = "SchoolName@SchoolNameObj;SchollAddr@SchollAddrObj",
-            ["UIAboutUs"] = "btnWX1@btnPnl;btnWX2@btnPnl;btnSina@btnPnl",
+            ["UIAboutUs"] = "btnWX1@btnPnl;btnWX2@btnPnl;btnSina@btnPnl;ImgQR=>webImgQR",
             ["UIResetPassword"] = "+[BodyPart]/Step1;+[BodyPart]/Step2;PhoneNumber_InputField@[BodyPart]/Step1;Code_InputField@[BodyPart]/Step1;GetCodeBTN@[BodyPart]/Step1;getCodeTxt@[BodyPart]/Step1/GetCodeBTN;countdown@[BodyPart]/Step1/GetCodeBTN;Password1_InputField@[BodyPart]/Step2;Password2_InputField@[BodyPart]/Step2",
             ["UIRegister"] = "+[BodyPart]/Step1;+[BodyPart]/Step2;PhoneNumber_InputField@[BodyPart]/Step1;Code_InputField@[BodyPart]/Step1;GetCodeBTN@[BodyPart]/Step1;getCodeTxt@[BodyPart]/Step1/GetCodeBTN;countdown@[BodyPart]/Step1/GetCodeBTN;Password1_InputField@[BodyPart]/Step2;Password2_InputField@[BodyPart]/Step2",
             ["UINews"] = "leftGoodNewsCountTxt@goodNewsCountPnl;newsCountTxt@newsCountPnl",
@@ -231,6 +231,7 @@ namespace Player
             }
             if (target is ScrollRect) Scroll((ScrollRect)target);
             if (target is InputField) ((InputField)target).placeholder = Path(go, "Placeholder:Text").GetComponent<Text>();
+            if (target is WebImage) go.GetComponent<Image>().sprite = (Sprite)Asset(typeof(Sprite));   // the placeholder art
             foreach (Type t in chain)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {

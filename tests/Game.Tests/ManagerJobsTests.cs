@@ -1,0 +1,323 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using Player;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// The jobs the managers offer the screens (jobs.md J49–J59), through the started scene, its prefabs and
+/// the game server stand-in, then the rules they rest on.
+/// </summary>
+[Collection("Host")]
+public class ManagerJobsTests : IDisposable
+{
+    readonly string data = Path.Combine(Path.GetTempPath(), "manager-test-" + Guid.NewGuid().ToString("N"));
+    readonly TextWriter stdout = Console.Out;
+    readonly StringWriter log = new StringWriter();
+    static readonly HttpClient http = new HttpClient();
+    Scene scene;
+    string files;
+
+    public ManagerJobsTests()
+    {
+        Console.SetOut(log);
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(stdout);
+        if (scene != null) scene.Dispose();
+        Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Host.Reset();
+        Directory.Delete(data, true);
+    }
+
+    /// <summary>Starts the app (again: a restart on the same data folder, with a fresh server).</summary>
+    void Start(RuntimePlatform platform = RuntimePlatform.Android)
+    {
+        if (scene != null) scene.Dispose();
+        scene = Scene.Start(dataPath: data, platform: platform);
+        files = scene.Server.Url + "/files/";
+        Settle();
+        // Toasts queue in a static list: those a test before left are shown out first.
+        for (int i = 0; i < 900 && Toast() != null; i++) Step();
+    }
+
+    /// <summary>
+    /// One frame. The network answers in real time: while a request is in flight, frames run without the
+    /// app's clock moving on, so a busy machine brings no 20 s time-out.
+    /// </summary>
+    void Step()
+    {
+        for (int i = 0; Host.RequestsInFlight > 0 && i < 30000; i++)
+        {
+            Host.Frame(0);
+            System.Threading.Thread.Sleep(1);
+        }
+        scene.Frame();
+    }
+
+    /// <summary>Frames for at least min seconds, then until no request has been in flight for a few frames.</summary>
+    void Settle(float min = 0.5f)
+    {
+        float start = Host.Time;
+        for (int idle = 0; idle < 5 || Host.Time - start < min; idle = Host.RequestsInFlight == 0 ? idle + 1 : 0) Step();
+    }
+
+    void Wait(float seconds)
+    {
+        for (float end = Host.Time + seconds; Host.Time < end;) Step();
+    }
+
+    void Login(string account = "13800000001", string password = "123456")
+    {
+        Commands.Type("UILogin", "PhoneNumber_InputField", account);
+        Commands.Type("UILogin", "Password_InputField", password);
+        Commands.Tap("UILogin", "OnLogin", null);
+        Settle();
+    }
+
+    /// <summary>Settings, 退出登录: back to UILogin with the password forgotten (no auto-login on the next start).</summary>
+    void LogOut()
+    {
+        UIManager.OpenUI("UISetup");
+        Settle();
+        Commands.Tap("UISetup", "OnClickBTN", "Quit_BTN");
+        Settle();
+        Assert.Equal("UILogin", Top);
+    }
+
+    string Shown() { return new Commands(scene, TextWriter.Null).Show(); }
+
+    /// <summary>The toast on screen, or null.</summary>
+    static string Toast()
+    {
+        MessageBox mb = MessageBox.Self;
+        return mb && mb.rtOnlyTxt.gameObject.activeInHierarchy ? mb.txtOnlytext.text : null;
+    }
+
+    /// <summary>Runs frames for up to the given seconds of the app's clock until done.</summary>
+    bool Until(Func<bool> done, float seconds = 10)
+    {
+        for (float end = Host.Time + seconds; Host.Time < end; Step())
+            if (done()) return true;
+        return done();
+    }
+
+    static void Put(string url, byte[] body)
+    {
+        http.PutAsync(url, new ByteArrayContent(body)).Result.Dispose();
+    }
+
+    static string Top { get { return UIManager.GetCurrShowUIName(); } }
+
+    static T Find<T>(string path) { return Commands.Resolve(path).GetComponent<T>(); }
+
+    static void Back() { Host.PressBack(); }
+
+
+    [Fact]
+    public void J49_NoNetworkAnswersAtOnceAndALoginInFlightIsKnownByItsUrl()
+    {
+        Start();
+        Host.InternetReachability = NetworkReachability.NotReachable;
+        Login();
+        Assert.Equal("UILogin", Top);
+        Assert.Contains("-- toast: 当前无网络", Shown());
+
+        Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Commands.Tap("UILogin", "OnLogin", null);
+        Assert.True(HttpMgr.IsInTask("/api/0/auth/app/login"));
+        Settle();
+        Assert.False(HttpMgr.IsInTask("/api/0/auth/app/login"));
+        Assert.Equal("UIMain", Top);
+    }
+
+    [Fact]
+    public void J50_ScreensStackUpBackPopsAPopUpSitsOverAndALoginElsewhereEndsAtHome()
+    {
+        Start();
+        UIManager.OpenUI("UIChildrenVideoClassify");
+        Settle();
+        var classify = Find<UIChildrenVideoClassify>("UIChildrenVideoClassify");
+        Assert.True(classify.IsInvoking("GetHttpVideos"));   // not logged in: retried every second
+        Back();
+        Settle();
+        Assert.Equal("UILogin", Top);
+        Login();
+        Assert.True(UIManager.IsInMainUI);
+        Wait(1.5f);
+        Assert.False(classify.IsInvoking("GetHttpVideos"));
+
+        Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");
+        Settle();
+        Commands.Tap("UIChildrenVideoClassify/scrollView/0", "OnItemClicked", null);
+        Settle();
+        UIManager.OpenUI("UIChildrenVideoList", "2");   // the top screen again: nothing happens
+        Settle();
+        Assert.Contains("小兔子乖乖", Shown());
+        PopUIManager.PopUI("PopUIShare", JsonUtility.FromJson<UIShareMsg>("{\"data\":{\"todayShareCoin\":2,\"shareTotalCoin\":10}}"));
+        Settle();
+        Assert.Equal("UIChildrenVideoList", Top);
+        Assert.Contains("-- pop-up PopUIShare", Shown());
+        Commands.Tap("PopUIShare/[MainPanel]/[Close]", null, null);
+        Settle();
+        Assert.DoesNotContain("PopUIShare", Shown());
+        Back();
+        Settle();
+        Assert.Equal("UIChildrenVideoClassify", Top);
+        Commands.Tap("UIChildrenVideoClassify/scrollView/0", "OnItemClicked", null);
+        Settle();
+
+        // The same account logs in on another phone: the next request answers 401.
+        http.PostAsync(scene.Server.Url + "/api/0/auth/app/login", new FormUrlEncodedContent(new Dictionary<string, string>
+            { ["access_token"] = "", ["login_name"] = "13800000001", ["password"] = "123456" })).Result.Dispose();
+        Commands.Tap("UIChildrenVideoList/scrollView/0", "OnItemClicked", "0");
+        Settle();
+        Assert.Equal("UILogin", Top);
+        Assert.Contains("-- dialog: 您的账号在另一地方被登录 [确定]", Shown());
+        Commands.Tap("MessageBox", "OnConfirm", null);
+        Login();
+        Assert.Equal("UIMain", Top);
+        Assert.True(UIManager.IsInMainUI);
+        Back();
+        Step();
+        Assert.Equal("UIMain", Top);   // the bottom screen is never popped: the quit hint shows
+        Assert.True(Commands.Resolve("AppQuitPanel/pnlQuitTmp").activeSelf);
+    }
+
+    [Fact]
+    public void J51_ADialogWaitsForItsButtonAndToastsShowTwoSecondsEachWithoutRepeats()
+    {
+        Start();
+        Commands.Type("UILogin", "PhoneNumber_InputField", "13800000001");
+        Commands.Tap("UILogin", "OnLogin", null);
+        Step();
+        Assert.Contains("-- dialog: 请输入密码 [确定]", Shown());
+        Commands.Tap("MessageBox", "OnConfirm", null);
+        Assert.DoesNotContain("-- dialog", Shown());
+
+        Commands.Type("UILogin", "Password_InputField", "654321");
+        Commands.Tap("UILogin", "OnLogin", null);
+        Assert.True(LoadingPanel.IsShow());   // the blocking spinner while the login is asked
+        var seen = new List<string>();
+        Action step = () => { Step(); seen.Add(Toast() ?? ""); };
+        while (Toast() == null) Step();
+        Assert.False(LoadingPanel.IsShow());
+        Commands.Tap("UILogin", "OnLogin", null);   // the same refusal while it shows: not queued again
+        while (HttpMgr.IsInTask("/api/0/auth/app/login")) step();
+        AppConfig.IsShowTimeOutTxt = false;
+        MessageBox.ShowOnlyText("请求超时");         // time-outs are dropped when so set
+        AppConfig.IsShowTimeOutTxt = true;
+        Host.InternetReachability = NetworkReachability.NotReachable;
+        Commands.Tap("UILogin", "OnLogin", null);
+        while (seen.Count < 150) step();
+
+        var runs = new List<KeyValuePair<string, int>>();
+        foreach (string t in seen)
+            if (runs.Count > 0 && runs[runs.Count - 1].Key == t) runs[runs.Count - 1] = new KeyValuePair<string, int>(t, runs[runs.Count - 1].Value + 1);
+            else runs.Add(new KeyValuePair<string, int>(t, 1));
+        Assert.Equal(new[] { "账号或密码错误", "当前无网络", "" }, runs.Select(r => r.Key));
+        Assert.InRange(runs[0].Value, 50, 62);   // the first frame it showed is not in seen
+        Assert.InRange(runs[1].Value, 59, 62);
+    }
+
+    [Fact]
+    public void J52_AHomeBadgeSeenStaysClearedForThatUserAcrossARestart()
+    {
+        Start();
+        Login();
+        Assert.True(scene.UIMain.newsVideoPnl.gameObject.activeSelf);
+        Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");
+        Settle();
+        Back();
+        Settle();
+        Assert.False(scene.UIMain.newsVideoPnl.gameObject.activeSelf);
+        Wait(1.5f);
+        Assert.True(File.Exists(Path.Combine(data, "UIDatas", "13800000001MainVideoClassify")));
+        LogOut();
+
+        Start();
+        Login("13800000002");
+        Assert.True(scene.UIMain.newsVideoPnl.gameObject.activeSelf);
+        LogOut();
+        Login();
+        Assert.False(scene.UIMain.newsVideoPnl.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void J53_ARemoteImageKeepsItsPlaceholderAndIsTriedAgainEveryFiveSecondsUntilItLoads()
+    {
+        Start();
+        Login();
+        Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");
+        Settle();
+        WebImage img = Find<UIChildrenVideoClassifyItem>("UIChildrenVideoClassify/scrollView/0").img1;
+        var shown = img.GetComponent<UnityEngine.UI.Image>();
+        Sprite placeholder = img.DefaultSpr;
+        Assert.NotSame(placeholder, shown.sprite);
+
+        string url = files + "upload/c9.png";   // not there yet: 404
+        img.URL = url;
+        Settle();
+        Assert.Same(placeholder, shown.sprite);
+        Wait(5);
+        Assert.Same(placeholder, shown.sprite);
+        Put(url, http.GetByteArrayAsync(files + "c9.png").Result);
+        Assert.True(Until(() => shown.sprite != placeholder, 6));
+        Assert.Equal(new Vector2(24, 24), img.GetNativeSize());
+        Assert.True(File.Exists(Path.Combine(data, "Images", "c9.png")));
+    }
+
+    [Fact]
+    public void UnreadMarksOfEveryListComeBackAfterARestartAndCountOnlyWhileLoggedIn()
+    {
+        string[] screens = { "UIChildrenVideoList", "UINewsList", "UIARWordList", "UIMoreVideoList", "UIARWordsClassify", "UIChildrenVideoClassify", "MainVideoClassify", "UIChildEducation" };
+        Start();
+        Login();
+        foreach (string s in screens) UIDataMgr.SetCheck("7", s + "(Clone)", 3);
+        Wait(1.5f);
+        LogOut();
+        Assert.All(screens, s => Assert.False(UIDataMgr.IsCheck("7", s)));
+
+        Start();
+        Login();
+        Assert.All(screens, s => Assert.Equal(3, UIDataMgr.GetCheck("7", s)));
+        Assert.All(screens, s => Assert.True(UIDataMgr.IsCheck("7", s)));
+    }
+
+    [Fact]
+    public void ImageCacheReloadsFilesUnderOneKilobyteAndMergesRequestsForOneUrl()
+    {
+        Start();
+        byte[] tiny = new Texture2D(2, 2).EncodeToPNG();
+        Assert.True(tiny.Length < 1024);
+        var got = new List<Sprite>();
+        Action<string, Sprite, Exception> keep = (u, s, e) => got.Add(s);
+
+        string small = files + "upload/tiny.png";   // a remote image under 1 KB: a toast, nothing kept
+        Put(small, tiny);
+        ImageCloud.Self.Load(small, keep);
+        Assert.True(Until(() => Toast() == "图片未找到：" + small + " "));
+        Assert.Empty(got);
+        Assert.False(File.Exists(Path.Combine(data, "Images", "tiny.png")));
+
+        string url = files + "img/c1.png?x-oss-process=image/resize,h_480";   // a cached file under 1 KB: loaded again
+        string cached = Path.Combine(data, "Images", ImageCloud.URLToImageName(url));
+        Assert.Equal("c1.pngh_480", Path.GetFileName(cached));
+        File.WriteAllBytes(cached, tiny);
+        ImageCloud.Self.Load(url, keep);
+        ImageCloud.Self.Load(url, keep);
+        Settle();
+        Assert.Equal(2, got.Count);
+        Assert.Same(got[0], got[1]);
+        Assert.Equal(24, got[0].texture.width);
+        Assert.Equal(24, StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(cached)).Width);
+        ImageCloud.Self.Load(url, keep);   // from memory, at once
+        Assert.Same(got[0], got[2]);
+    }
+}
