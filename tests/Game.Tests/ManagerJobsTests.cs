@@ -119,7 +119,6 @@ public class ManagerJobsTests : IDisposable
 
     static void Back() { Host.PressBack(); }
 
-
     [Fact]
     public void J49_NoNetworkAnswersAtOnceAndALoginInFlightIsKnownByItsUrl()
     {
@@ -164,6 +163,7 @@ public class ManagerJobsTests : IDisposable
         Settle();
         Assert.Equal("UIChildrenVideoList", Top);
         Assert.Contains("-- pop-up PopUIShare", Shown());
+        Assert.Contains("今日分享获得<color=#FF0000FF>2</color>龙币", Shown());
         Commands.Tap("PopUIShare/[MainPanel]/[Close]", null, null);
         Settle();
         Assert.DoesNotContain("PopUIShare", Shown());
@@ -203,7 +203,7 @@ public class ManagerJobsTests : IDisposable
 
         Commands.Type("UILogin", "Password_InputField", "654321");
         Commands.Tap("UILogin", "OnLogin", null);
-        Assert.True(LoadingPanel.IsShow());   // the blocking spinner while the login is asked
+        Assert.True(LoadingPanel.IsShow(), Shown());   // the blocking spinner while the login is asked
         var seen = new List<string>();
         Action step = () => { Step(); seen.Add(Toast() ?? ""); };
         while (Toast() == null) Step();
@@ -319,5 +319,223 @@ public class ManagerJobsTests : IDisposable
         Assert.Equal(24, StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(cached)).Width);
         ImageCloud.Self.Load(url, keep);   // from memory, at once
         Assert.Same(got[0], got[2]);
+    }
+
+    [Fact]
+    public void J54_AVideoPlayedOnlineIsDownloadedAndPlaysFromThePhoneTheNextTime()
+    {
+        Start();
+        Login();
+        Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");
+        Settle();
+        Commands.Tap("UIChildrenVideoClassify/scrollView/0", "OnItemClicked", null);
+        Settle();
+        Commands.Tap("UIChildrenVideoList/scrollView/0", "OnItemClicked", "0");
+        Settle();
+        Assert.Contains("PlayLocalMedia(\"LocalMediaPlayerLibary\", \"" + files + "video/1.mp4\")", log.ToString());
+        Back();
+        Wait(2.5f);   // the download queue is looked at every 2 s
+        string local = Path.Combine(AppConfig.VideoSavePath, "1.mp4");
+        Assert.True(File.Exists(local));
+        Commands.Tap("UIChildrenVideoList/scrollView/0", "OnItemClicked", "0");
+        Settle();
+        Assert.Contains("PlayLocalMedia(\"LocalMediaPlayerLibary\", \"" + local + "\")", log.ToString());
+    }
+
+    [Fact]
+    public void J55_AnARWordPackageIsSavedAndUnpackedUnderZips()
+    {
+        Start();
+        Login();
+        Commands.Tap("UIMain", "OnClickBTN", "ARWord_BTN");
+        Settle();
+        Commands.Tap("UIARWordsClassify/scrollView/0", "OnItemClicked", null);
+        Settle();
+        Commands.Tap("UIARWordsList/scrollView/0", "OnItemClicked", "0");
+        Wait(3);
+        Assert.Equal("ARWordModule", Top);
+        Assert.Contains("txtCNEN: 兔子 rabbit", Shown());
+        string zips = Path.Combine(data, "Zips");
+        Assert.True(File.Exists(Path.Combine(zips, "101.zip")));
+        Assert.Equal(new[] { "rabbit.mp3", "word.ab", "word.mp3", "word.txt" },
+            Directory.GetFiles(Path.Combine(zips, "101")).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+    }
+
+    [Fact]
+    public void J56_MusicFollowsTheScreenAndTheSoundSwitchIsKeptAcrossARestart()
+    {
+        Start();
+        Login();
+        var player = Find<LocalAudioPlayer>("LocalAudioPlayer");
+        Func<AudioSource> bg = () => player.GetComponentsInChildren<AudioSource>(true).First(a => a.loop);
+        Func<AudioSource> eft = () => player.GetComponentsInChildren<AudioSource>(true).First(a => !a.loop);
+        Assert.Same(player.ACBGs[0], bg().clip);
+        Assert.True(bg().isPlaying);
+        Assert.Equal(0.5f, bg().volume);
+        Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");
+        Settle();
+        Assert.Same(player.ACEFTs[1], eft().clip);   // the click
+        Assert.Same(player.ACBGs[1], bg().clip);
+        Assert.Equal(0.3f, bg().volume);
+        Back();
+        Settle();
+        Assert.Same(player.ACEFTs[0], eft().clip);   // back
+        Assert.Same(player.ACBGs[0], bg().clip);
+
+        UIManager.OpenUI("UISetup");
+        Settle();
+        Commands.Set("UISetup", "soundToggle", false);
+        Assert.False(bg().isPlaying);
+        Back();
+        Settle();
+        Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");   // no click, no music
+        Settle();
+        Assert.Same(player.ACEFTs[0], eft().clip);
+        Assert.False(bg().isPlaying);
+        LogOut();
+
+        Start();
+        Login();
+        player = Find<LocalAudioPlayer>("LocalAudioPlayer");
+        Assert.DoesNotContain(player.GetComponentsInChildren<AudioSource>(true), a => a.isPlaying);
+        UIManager.OpenUI("UISetup");
+        Settle();
+        Assert.False(Find<UISetup>("UISetup").soundToggle.isOn);
+        Commands.Set("UISetup", "soundToggle", true);
+        Assert.True(bg().isPlaying);
+        Assert.Same(player.ACBGs[0], bg().clip);   // the home music, asked for while the sound was off
+        Assert.Equal(1, PlayerPrefs.GetInt("_SaveSoundEnabled_", 0));
+    }
+
+    [Fact]
+    public void J57_SearchesBecomeChipsThatSearchAgainAndAreKeptAcrossARestart()
+    {
+        Start();
+        Login();
+        Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");
+        Settle();
+        Commands.Tap("UIChildrenVideoClassify", "OnSearch", null);
+        Settle();
+        Func<string[]> chips = () => Find<HistoryPanel>("UICommonSearchList/historyPanel").GetComponentsInChildren<ButtonAspectFitText>().Select(b => b.GetText()).ToArray();
+        Commands.Type("UICommonSearchList", "inputField", "老虎");
+        Settle();
+        Commands.Type("UICommonSearchList", "inputField", "小兔子乖乖小兔子乖乖开门");
+        Settle();
+        Assert.Equal(new[] { "小兔子乖乖小兔子乖乖", "老虎" }, chips());   // ten characters at most
+        Commands.Tap("UICommonSearchList/historyPanel/Item1", null, null);
+        Settle();
+        Assert.Contains("names0: 两只老虎", Shown());
+        Assert.Equal(new[] { "老虎", "小兔子乖乖小兔子乖乖" }, chips());
+        for (int i = 1; i <= 9; i++)
+        {
+            Commands.Type("UICommonSearchList", "inputField", "数鸭子" + i);
+            Settle();
+        }
+        Assert.Equal(10, chips().Length);   // the oldest falls off
+        Assert.Equal("数鸭子9", chips()[0]);
+        Assert.Equal("老虎", chips()[9]);
+        LogOut();
+
+        Start();
+        Login();
+        UIManager.OpenUI("UICommonSearchList", 0);
+        Settle();
+        Assert.Equal("数鸭子9", chips()[0]);
+        Assert.Equal("老虎", chips()[9]);
+    }
+
+    [Fact]
+    public void J58_AShareGoesToThePhoneByTheBridgeAndItsAnswerComesBackToTheScreen()
+    {
+        Start();
+        Login();
+        UIManager.OpenUI("UIAboutUs");
+        Settle();
+        Commands.Tap("UIAboutUs", "OnShareEx", "3");
+        Settle();
+        Assert.True(File.Exists(AppConfig.ImageQRFilePath));   // the QR picture handed to the phone
+        Assert.Contains("-- dialog: 您未安装微博！ [确定]", Shown());
+    }
+
+    [Fact]
+    public void J59_TheToolTesterAndTheUnusedHelpersWorkWhenOpened()
+    {
+        Start();
+        Login();
+        PlayerPrefs.SetString("UIToolTester_Url", "http://127.0.0.1:1");
+        UIManager.OpenUI("UIToolTester");
+        Settle();
+        Assert.Contains("Url [input]: http://127.0.0.1:1", Shown());
+        Commands.Type("UIToolTester", "Url", scene.Server.Url + "/x");
+        Commands.Tap("UIToolTester", "OnBtnClicked", "1");
+        Assert.Equal(scene.Server.Url + "/x", AppConfig.HttpRequestUrl);
+        Assert.Equal("http://127.0.0.1:1", PlayerPrefs.GetString("UIToolTester_Url"));
+
+        File.WriteAllBytes(Path.Combine(AppConfig.VideoSavePath, "2.mp4"), http.GetByteArrayAsync(files + "video/2.mp4").Result);
+        Commands.Tap("UIToolTester", "OnBtnClicked", "0");
+        Settle();
+        Assert.Equal("UILocalVideoList", Top);
+        Assert.Contains("TempItem(Clone): 2.mp4", Shown());
+        Commands.Tap("UILocalVideoList/TempItem(Clone)", null, null);
+        Assert.True(BlackPanel.Self.gameObject.activeSelf);
+        Settle();
+        Assert.False(BlackPanel.Self.gameObject.activeSelf);
+        Assert.Contains("PlayLocalMedia(\"LocalMediaPlayerLibary\", \"" + Path.Combine(AppConfig.VideoSavePath, "2.mp4") + "\")", log.ToString());
+
+        Assert.Equal("14159265358979323846", Utility.GUPI.GetString(20).Substring(0, 20));
+        UILDLSMgr.Save("list1", "{\"pn\":1}");
+        Assert.Equal("{\"pn\":1}", UILDLSMgr.Load("list1"));
+        Assert.True(File.Exists(Path.Combine(data, "UILSDP", "list1")));
+    }
+
+    [Fact]
+    public void MediaDownloadsRunThreeAtATimeEveryTwoSecondsOncePerFileAndKind()
+    {
+        Start(RuntimePlatform.WindowsPlayer);   // its gallery folder is the data folder
+        var done = new Dictionary<string, float>();
+        Func<MediaType, string, MDLTask> task = (kind, name) => new MDLTask(kind, files + "video/" + name, r => done[kind + name] = Host.Time);
+        for (int i = 1; i <= 5; i++) Assert.True(MediaDownloadMgr.AddTask(task(MediaType.Video, "d" + i + ".mp4")));
+        Assert.False(MediaDownloadMgr.AddTask(task(MediaType.Video, "d1.mp4")));   // same file, same kind
+        Assert.False(MediaDownloadMgr.AddTask(task(MediaType.Audio, "d1.mp4")));   // sound and video share one mark
+        MDLTask gallery = task(MediaType.VideoEx, "d1.mp4");
+        gallery.SaveName = "恐龙时代";
+        Assert.True(MediaDownloadMgr.AddTask(gallery));
+        Assert.True(Until(() => done.Count == 6));
+        Wait(2);
+        Assert.Equal(6, done.Count);
+        float firstLast = new[] { "d1", "d2", "d3" }.Max(n => done["Video" + n + ".mp4"]);
+        float secondFirst = new[] { done["Videod4.mp4"], done["Videod5.mp4"], done["VideoExd1.mp4"] }.Min();
+        Assert.True(secondFirst - firstLast > 1.5f, firstLast + " " + secondFirst);
+        Assert.True(File.Exists(Path.Combine(AppConfig.VideoSavePath, "d5.mp4")));
+        Assert.True(File.Exists(Path.Combine(data, "恐龙时代.mp4")));
+        Assert.True(MediaDownloadMgr.AddTask(task(MediaType.Video, "d1.mp4")));   // done: it may come again
+
+        Host.InternetReachability = NetworkReachability.NotReachable;
+        MediaDownloadMgr.AddTask(files + "video/d6.mp4", MediaType.Video);
+        Assert.True(Until(() => Toast() == "当前无网络环境,无法下载", 5));
+        Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Assert.True(MediaDownloadMgr.AddTask(task(MediaType.Video, "d6.mp4")));
+    }
+
+    [Fact]
+    public void ZipDownloadsTakeAUrlOnceUntilClearedAndReuseTheZipOnThePhone()
+    {
+        Start();
+        string url = files + "arw/102.zip", unpacked = Path.Combine(data, "Zips", "102");
+        var answers = new List<string>();
+        ZipMgr.AddTask(new ZipTask(url, (ok, text) => answers.Add(ok + text)));
+        ZipMgr.AddTask(new ZipTask(url, (ok, text) => answers.Add("again")));
+        Wait(3);
+        Assert.Equal(new[] { "TrueSucc" }, answers);
+        Assert.Contains("JM_EL=cat", File.ReadAllText(Path.Combine(unpacked, "word.txt")));
+
+        scene.Server.Stop();
+        Directory.Delete(unpacked, true);
+        ZipMgr.AddTask(new ZipTask(url, (ok, text) => answers.Add("before Clear")));
+        ZipMgr.Clear();
+        ZipMgr.AddTask(new ZipTask(url, (ok, text) => answers.Add("after Clear " + ok)));
+        Wait(3);
+        Assert.Equal(new[] { "TrueSucc", "after Clear True" }, answers);
+        Assert.True(File.Exists(Path.Combine(unpacked, "word.ab")));
     }
 }
