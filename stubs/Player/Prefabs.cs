@@ -232,6 +232,7 @@ namespace Player
             }
             if (target is ScrollRect) Scroll((ScrollRect)target);
             if (target is InputField) ((InputField)target).placeholder = Path(go, "Placeholder:Text").GetComponent<Text>();
+            if (target is WebImage) go.GetComponent<Image>().sprite = (Sprite)Asset(typeof(Sprite));   // the placeholder art
             foreach (Type t in chain)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
