@@ -13,81 +13,27 @@ using Xunit;
 /// on the scene and prefabs it builds and the game server stand-in.
 /// </summary>
 [Collection("Host")]
-public class ARNewsJobsTests : IDisposable
+public class ARNewsJobsTests : SceneTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "arnews-test-" + Guid.NewGuid().ToString("N"));
-    readonly TextWriter stdout = Console.Out;
-    readonly StringWriter log = new StringWriter();
-    readonly StringWriter shown = new StringWriter();
-    Scene scene;
-    GameServer.Server own;
-    Commands cmd;
-
-    public ARNewsJobsTests()
-    {
-        Console.SetOut(log);
-    }
-
-    public void Dispose()
-    {
-        Console.SetOut(stdout);
-        if (scene != null) scene.Dispose();
-        if (own != null) own.Dispose();
-        AndroidDevice.QRCodeText = AndroidDevice.AlbumFolder = string.Empty;
-        Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        UINews.leftGoodNewsCount = 0; // a static: it ends with the app's process
-        Host.Reset();
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-    }
-
     /// <summary>Starts the app (on a server whose seed the edit changes, if any) and logs the user in with the start's taps.</summary>
     void Start(string user = "13800000001", Action<JObject> seed = null, RuntimePlatform platform = RuntimePlatform.Android)
     {
         string url = null;
         if (seed != null)
-        {
-            JObject s = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
-            seed(s);
-            Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "seed.json"), s.ToString());
-            own = new GameServer.Server(Path.Combine(data, "seed.json"));
-            own.Start();
-            url = own.Url;
-        }
-        scene = Scene.Start(url, data, platform);
-        cmd = new Commands(scene, shown);
-        scene.Settle();
+            url = Server(text => { JObject s = JObject.Parse(text); seed(s); return s.ToString(); }).Url;
+        StartScene(url, platform);
         if (user != null)
             Run("type UILogin PhoneNumber_InputField " + user, "type UILogin Password_InputField 123456", "tap UILogin OnLogin");
     }
 
     string Url { get { return own != null ? own.Url : scene.Server.Url; } }
 
-    /// <summary>Runs the start's command lines; one it can't carry out fails the test.</summary>
-    void Run(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            int from = shown.GetStringBuilder().Length;
-            cmd.Run(line);
-            string said = shown.ToString().Substring(from);
-            Assert.False(said.StartsWith("! "), line + "\n" + said);
-        }
-    }
-
-    static string Top { get { return UIManager.GetCurrShowUIName(); } }
-    static T Find<T>(string path) { return Commands.Resolve(path).GetComponent<T>(); }
     static bool Shown(string path) { return Commands.Resolve(path).activeInHierarchy; }
     static string Text(string path) { return Find<Text>(path).text; }
 
     static string Dialog
     {
         get { return MessageBox.Self.rtMsgBoxPnl.gameObject.activeInHierarchy ? MessageBox.Self.txtInfo.text : null; }
-    }
-
-    static string Toast
-    {
-        get { return MessageBox.Self.rtOnlyTxt.gameObject.activeInHierarchy ? MessageBox.Self.txtOnlytext.text : null; }
     }
 
     /// <summary>The word names a row of the word list shows.</summary>
@@ -102,9 +48,7 @@ public class ARNewsJobsTests : IDisposable
     {
         scene.Dispose();
         Host.Reset();
-        scene = Scene.Start(null, data);
-        cmd = new Commands(scene, shown);
-        scene.Settle();
+        StartScene();
     }
 
     /// <summary>The user drags the list past its end (pull up for the next page).</summary>
@@ -201,7 +145,7 @@ public class ARNewsJobsTests : IDisposable
         Run("open UIARWordsList 1");
         var list = Find<UIARWordsList>("UIARWordsList");
         Assert.False(UserInfo.IsLogin);
-        Assert.DoesNotContain("names0", cmd.Show());
+        Assert.DoesNotContain("names0", Show());
         Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         scene.Wait(UserInfo.autoLoginSpace + 1);
         scene.Settle();

@@ -11,22 +11,9 @@ using Xunit;
 /// Jobs J14–J25 (Taobao, parental gate, account screens, settings) run from the start on the game
 /// server stand-in, by a person's taps, and the rules their branches rest on.
 /// </summary>
-public class AccountSettingsJobsTests : IDisposable
+public class AccountSettingsJobsTests : SceneTest
 {
     const string Numerals = "零壹贰叁肆伍陆柒捌玖";
-    readonly string data = Path.Combine(Path.GetTempPath(), "account-jobs-" + Guid.NewGuid().ToString("N"));
-    readonly TextWriter stdout = Console.Out;
-    readonly StringWriter log = new StringWriter();
-    Scene scene;
-    Commands cmd;
-
-    public void Dispose()
-    {
-        if (scene != null) scene.Dispose();
-        Host.Reset();
-        Console.SetOut(stdout);
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-    }
 
     /// <summary>Launches the app (or relaunches it on the same data folder), with these PlayerPrefs saved before.</summary>
     void Start(string prefs = null)
@@ -34,46 +21,26 @@ public class AccountSettingsJobsTests : IDisposable
         if (scene != null) scene.Dispose();
         Directory.CreateDirectory(data);
         if (prefs != null) File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), prefs);
-        Console.SetOut(log);
-        scene = Scene.Start(dataPath: data);
-        cmd = new Commands(scene, TextWriter.Null);
-        scene.Settle();
+        StartScene();
     }
 
-    /// <summary>Runs the start's commands; a command the start can't carry out fails the test.</summary>
-    void Run(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            var output = new StringWriter();
-            new Commands(scene, output).Run(line);
-            string error = output.ToString().Split('\n').FirstOrDefault(l => l.StartsWith("! "));
-            Assert.True(error == null, line + ": " + error + "\n" + Seen + log);
-        }
-    }
-
-    string Seen { get { return cmd.Show(); } }
-
-    void Login(string account = "13800000001", string password = "123456")
+    /// <summary>Launches the app and logs in with the start's commands (each line settles).</summary>
+    new void Login(string account = "13800000001", string password = "123456")
     {
         Start();
         Run("type UILogin PhoneNumber_InputField " + account, "type UILogin Password_InputField " + password, "tap UILogin OnLogin");
     }
 
-    static string Top { get { return UIManager.GetCurrShowUIName(); } }
-
     void IsTop(string screen)
     {
-        Assert.True(Top == screen, Seen + log);
+        Assert.True(Top == screen, Show() + log);
     }
 
     static string Pref(string key) { return PlayerPrefs.GetString("UserInfo_" + key); }
 
-    static T At<T>(string path) where T : Component { return Commands.Resolve(path).GetComponent<T>(); }
-
     void SeesDialog(string text)
     {
-        Assert.Contains("-- dialog: " + text + " [确定]", Seen);
+        Assert.Contains("-- dialog: " + text + " [确定]", Show());
         Run("tap MessageBox OnConfirm");
     }
 
@@ -101,8 +68,8 @@ public class AccountSettingsJobsTests : IDisposable
         Login();
         Run("tap UIMain OnClickBTN Setup_BTN");
         const string items = "PopUIParentalControl/[MainPanel]/ItemPanel/Item1 (";
-        Func<int, int> digit = i => Numerals.IndexOf(At<Text>(items + i + ")/Title").text);
-        Func<int, bool> open = i => At<Button>(items + i + ")").interactable;
+        Func<int, int> digit = i => Numerals.IndexOf(Find<Text>(items + i + ")/Title").text);
+        Func<int, bool> open = i => Find<Button>(items + i + ")").interactable;
         Action<int> tap = d => { Commands.Tap("PopUIParentalControl/[MainPanel]/NumberPanel/Number1 (" + d + ")", null, null); scene.Settle(); };
 
         tap(digit(0));
@@ -114,7 +81,7 @@ public class AccountSettingsJobsTests : IDisposable
         tap(digit(1));
         tap(digit(2));
         IsTop("UISetup");
-        Assert.DoesNotContain("PopUIParentalControl", Seen);
+        Assert.DoesNotContain("PopUIParentalControl", Show());
     }
 
     [Fact]
@@ -126,7 +93,7 @@ public class AccountSettingsJobsTests : IDisposable
         TypeCode("UIRegister", "13900000009", "1");
         Run("tap UIRegister OnNext", "type UIRegister Password1_InputField 654321", "type UIRegister Password2_InputField 654321", "tap UIRegister OnSure");
         IsTop("UILogin");
-        Assert.Contains("PhoneNumber_InputField [input]: 13900000009", Seen);
+        Assert.Contains("PhoneNumber_InputField [input]: 13900000009", Show());
         Assert.False(UserInfo.IsLogin);
         SeesDialog("注册成功");
         Run("type UILogin Password_InputField 654321", "tap UILogin OnLogin");
@@ -159,7 +126,7 @@ public class AccountSettingsJobsTests : IDisposable
         IsTop("UIMain");
         Assert.Equal("13900000006", Pref("PhoneNumber"));
         Run("open UIUserInfo");
-        Assert.Contains("PhoneNumber: 13900000006", Seen);
+        Assert.Contains("PhoneNumber: 13900000006", Show());
     }
 
     [Fact]
@@ -167,7 +134,7 @@ public class AccountSettingsJobsTests : IDisposable
     {
         Start();
         Run("tap UILogin OnForgetPassword");
-        Assert.True(At<InputField>("UIResetPassword/PhoneNumber_InputField").interactable);
+        Assert.True(Find<InputField>("UIResetPassword/PhoneNumber_InputField").interactable);
         TypeCode("UIResetPassword", "13800000002", "2");
         Run("tap UIResetPassword OnNext", "type UIResetPassword Password1_InputField abcdef", "type UIResetPassword Password2_InputField abcdef", "tap UIResetPassword OnSure");
         IsTop("UILogin");
@@ -182,7 +149,7 @@ public class AccountSettingsJobsTests : IDisposable
         Login();
         Run("open UISetup", "tap UISetup OnClickBTN Quit_BTN");
         IsTop("UILogin");
-        Assert.Contains("PhoneNumber_InputField [input]: 13800000001", Seen);
+        Assert.Contains("PhoneNumber_InputField [input]: 13800000001", Show());
         Assert.False(UserInfo.IsLogin);
         Assert.Equal(new[] { "13800000001", "" }, new[] { Pref("AccountValue"), Pref("PassWord") });
     }
@@ -192,7 +159,7 @@ public class AccountSettingsJobsTests : IDisposable
     {
         Login();
         Run("open UISetup");
-        Assert.Contains("schoolNameTxt: 阳光幼儿园", Seen);
+        Assert.Contains("schoolNameTxt: 阳光幼儿园", Show());
         Func<bool> music = () => GameObject.Find("LocalAudioPlayer").GetComponentsInChildren<AudioSource>(true).Any(a => a.loop && a.isPlaying);
         Assert.True(music());
         Run("set UISetup soundToggle off");
@@ -208,12 +175,12 @@ public class AccountSettingsJobsTests : IDisposable
     {
         Login();
         Run("open UIUserInfo");
-        string seen = Seen;
+        string seen = Show();
         foreach (string s in new[] { "NickName: 小明妈妈", "PhoneNumber: 13800000001", "SchoolName: 阳光幼儿园", "SchollAddr: 幸福路1号" }) Assert.Contains(s, seen);
         Run("tap UIUserInfo OnBtn 1", "type UIUserInfo NickName_InputField 小红妈妈", "tap UIUserInfo OnBtn 0");
-        Assert.Contains("NickName: 小红妈妈", Seen);
+        Assert.Contains("NickName: 小红妈妈", Show());
         Run("back", "open UIUserInfo");
-        Assert.Contains("NickName: 小红妈妈", Seen);
+        Assert.Contains("NickName: 小红妈妈", Show());
     }
 
     [Fact]
@@ -238,7 +205,7 @@ public class AccountSettingsJobsTests : IDisposable
     {
         Login();
         Run("open UIAboutUs");
-        Assert.Contains("txtShare: 今日分享获得<color=#FF0000FF>0</color>龙币，累计分享获得<color=#FF0000FF>10</color>龙币。", Seen);
+        Assert.Contains("txtShare: 今日分享获得<color=#FF0000FF>0</color>龙币，累计分享获得<color=#FF0000FF>10</color>龙币。", Show());
         Run("tap UIAboutUs OnShareEx 1");
         Assert.True(new FileInfo(Path.Combine(data, "ImgQR.jpg")).Length > 100);
         SeesDialog("您未安装微信！");
@@ -252,11 +219,11 @@ public class AccountSettingsJobsTests : IDisposable
         Login();
         Run("open UISetup", "tap UISetup OnClickBTN Time_BTN");
         const string item = "PopUIResttime/[MainPanel]/ItemPanel/Item1 (";
-        Assert.Equal("不限制,15分钟,30分钟,45分钟,60分钟", string.Join(",", Enumerable.Range(0, 5).Select(i => At<Text>(item + i + ")/Title").text)));
+        Assert.Equal("不限制,15分钟,30分钟,45分钟,60分钟", string.Join(",", Enumerable.Range(0, 5).Select(i => Find<Text>(item + i + ")/Title").text)));
         Commands.Tap(item + "2)", null, null);
         scene.Settle();
         Assert.Equal("1800000", File.ReadAllText(Path.Combine(data, "parental_control_time")));
-        Assert.Equal(new[] { true, true, false, true, true }, Enumerable.Range(0, 5).Select(i => At<Button>(item + i + ")").interactable));
+        Assert.Equal(new[] { true, true, false, true, true }, Enumerable.Range(0, 5).Select(i => Find<Button>(item + i + ")").interactable));
     }
 
     // ---- rules the jobs' branches rest on ----
@@ -269,11 +236,11 @@ public class AccountSettingsJobsTests : IDisposable
     {
         Start();
         Run("tap UILogin " + open, "type " + screen + " PhoneNumber_InputField 1390000000", "tap " + screen + " OnGetCode");
-        Assert.Contains(": 请输入11位手机号", Seen);
+        Assert.Contains(": 请输入11位手机号", Show());
         Run("type " + screen + " PhoneNumber_InputField " + refused, "tap " + screen + " OnGetCode");
         SeesDialog(refusal);
-        Assert.True(At<Button>(screen + "/GetCodeBTN").interactable);
-        Assert.Contains("getCodeTxt: 重新发送", Seen);
+        Assert.True(Find<Button>(screen + "/GetCodeBTN").interactable);
+        Assert.Contains("getCodeTxt: 重新发送", Show());
         Run("tap " + screen + " OnNext");
         SeesDialog("请输入6位验证码");
         Run("type " + screen + " PhoneNumber_InputField 1390000000", "tap " + screen + " OnNext");
@@ -298,12 +265,12 @@ public class AccountSettingsJobsTests : IDisposable
     {
         Login("parent@example.com");
         Run("type UIBindPhone PhoneNumber_InputField 1390000000", "tap UIBindPhone OnGetCode");
-        Assert.Contains("-- toast: 请输入11位手机号", Seen);
+        Assert.Contains("-- toast: 请输入11位手机号", Show());
         Run("tap UIBindPhone OnSure");
         SeesDialog("请输入11位手机号");
         Run("type UIBindPhone PhoneNumber_InputField 13800000002", "tap UIBindPhone OnGetCode");
         SeesDialog("该手机号已被绑定");
-        Assert.True(At<Button>("UIBindPhone/GetCodeBTN").interactable);
+        Assert.True(Find<Button>("UIBindPhone/GetCodeBTN").interactable);
         Run("type UIBindPhone Code_InputField 12345", "tap UIBindPhone OnSure");
         SeesDialog("请输入6位验证码");
         TypeCode("UIBindPhone", "13900000006", "3");
@@ -339,8 +306,8 @@ public class AccountSettingsJobsTests : IDisposable
     {
         Login("13800000002");
         Run("open UISetup", "tap UISetup OnClickBTN PassWord_BTN");
-        Assert.False(At<InputField>("UIResetPassword/PhoneNumber_InputField").interactable);
-        Assert.Contains("PhoneNumber_InputField [input]: 13800000002", Seen);
+        Assert.False(Find<InputField>("UIResetPassword/PhoneNumber_InputField").interactable);
+        Assert.Contains("PhoneNumber_InputField [input]: 13800000002", Show());
         Run("tap UIResetPassword OnGetCode");
         Run("type UIResetPassword Code_InputField " + scene.Server.LastVcode("13800000002", "2"));
         Run("tap UIResetPassword OnNext", "type UIResetPassword Password1_InputField 1234567", "type UIResetPassword Password2_InputField 1234567", "tap UIResetPassword OnSure");
@@ -353,14 +320,14 @@ public class AccountSettingsJobsTests : IDisposable
     {
         Login("13800000002");
         Run("open UISetup");
-        Assert.DoesNotContain("schoolNameTxt", Seen);
+        Assert.DoesNotContain("schoolNameTxt", Show());
         Run("open UIUserInfo");
-        Assert.DoesNotContain("School", Seen);
-        Assert.DoesNotContain("SchollAddr", Seen);
+        Assert.DoesNotContain("School", Show());
+        Assert.DoesNotContain("SchollAddr", Show());
         Run("tap UIUserInfo OnBtn 1", "type UIUserInfo NickName_InputField", "tap UIUserInfo OnBtn 0");
         SeesDialog("请输入昵称");
         Run("back", "open UIUserInfo");
-        Assert.Contains("NickName: 豆豆爸爸", Seen);
+        Assert.Contains("NickName: 豆豆爸爸", Show());
     }
 
     /// <summary>Sharing waits for the QR code; the share apps' answers "from#code" give their texts.</summary>
@@ -392,7 +359,7 @@ public class AccountSettingsJobsTests : IDisposable
         File.WriteAllText(Path.Combine(data, "parental_control_time"), stored);
         Start();
         Run("popup PopUIResttime");
-        Assert.Equal(Enumerable.Range(0, 5).Select(i => i != selected), Enumerable.Range(0, 5).Select(i => At<Button>("PopUIResttime/[MainPanel]/ItemPanel/Item1 (" + i + ")").interactable));
+        Assert.Equal(Enumerable.Range(0, 5).Select(i => i != selected), Enumerable.Range(0, 5).Select(i => Find<Button>("PopUIResttime/[MainPanel]/ItemPanel/Item1 (" + i + ")").interactable));
         Assert.Equal(after, File.ReadAllText(Path.Combine(data, "parental_control_time")));
     }
 }

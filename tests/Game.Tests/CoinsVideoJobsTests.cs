@@ -12,50 +12,16 @@ using Xunit;
 /// from the started scene on the game server stand-in, then the rules they rest on.
 /// </summary>
 [Collection("Host")]
-public class CoinsVideoJobsTests : IDisposable
+public class CoinsVideoJobsTests : SceneTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "coins-test-" + Guid.NewGuid().ToString("N"));
-    readonly StringWriter log = new StringWriter();
-    readonly TextWriter stdout = Console.Out;
-    GameServer.Server server;
-    Scene scene;
-
     /// <summary>Starts the app on a server stand-in whose seed is edited by the (old, new) pairs, and logs in.</summary>
     void Start(string account = "13800000001", RuntimePlatform platform = RuntimePlatform.Android, params string[] seedEdits)
     {
-        Console.SetOut(log);
-        string seed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"));
-        for (int i = 0; i + 1 < seedEdits.Length; i += 2)
-        {
-            Assert.Contains(seedEdits[i], seed);
-            seed = seed.Replace(seedEdits[i], seedEdits[i + 1]);
-        }
-        File.WriteAllText(data + ".json", seed);
-        server = new GameServer.Server(data + ".json");
-        server.Start();
-        scene = Scene.Start(server.Url, data, platform);
-        scene.Settle();
-        Commands.Type("UILogin", "PhoneNumber_InputField", account);
-        Commands.Type("UILogin", "Password_InputField", "123456");
-        Tap("UILogin", "OnLogin");
+        StartScene(Server(seedEdits).Url, platform);
+        Login(account);
         Assert.Equal("UIMain", Top);
     }
 
-    public void Dispose()
-    {
-        if (scene != null) scene.Dispose();
-        if (server != null) server.Dispose();
-        Host.Reset();
-        Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Console.SetOut(stdout);
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(data + ".json");
-    }
-
-    static string Top { get { return UIManager.GetCurrShowUIName(); } }
-    static T Find<T>(string path) { return Commands.Resolve(path).GetComponent<T>(); }
-    void Open(string screen, params object[] args) { UIManager.OpenUI(screen, args); scene.Settle(); }
-    void Tap(string path, string method = null, string arg = null) { Commands.Tap(path, method, arg); scene.Settle(); }
     /// <summary>A pull past the list's end; a list takes one pull per 1.5 s.</summary>
     void Pull(string screen) { Commands.Pull(screen + "/scrollView", true); scene.Settle(1.6f); }
     /// <summary>The [Back] button, once the loading panel of a play (hidden 1 s after its answer) is gone.</summary>
@@ -63,10 +29,9 @@ public class CoinsVideoJobsTests : IDisposable
 
     /// <summary>The dialog a person sees ("text [button] [button]"), or null.</summary>
     string Dialog { get { return Line("-- dialog: "); } }
-    string Toast { get { return Line("-- toast: "); } }
     string Line(string head)
     {
-        string l = new Commands(scene, TextWriter.Null).Show().Split('\n').FirstOrDefault(x => x.StartsWith(head));
+        string l = Show().Split('\n').FirstOrDefault(x => x.StartsWith(head));
         return l == null ? null : l.Substring(head.Length).Trim();
     }
 
@@ -138,7 +103,7 @@ public class CoinsVideoJobsTests : IDisposable
         Assert.Equal(new[] { true, true, false }, pay.payBtn.Select(b => b.gameObject.activeSelf));
         Assert.Equal(new Vector2(0, -50), Find<FastChargePnl>("UIPay/FastChargePnl").GetComponent<RectTransform>().anchoredPosition);
         Tap("UIPay", "OnClickBTN", "0");
-        Assert.NotNull(server.LastOrderId);
+        Assert.NotNull(own.LastOrderId);
         Assert.Null(Dialog);
         Tap("UIPay", "OnBack");
         Assert.Equal("50", UserInfo.Gold);
@@ -150,7 +115,7 @@ public class CoinsVideoJobsTests : IDisposable
         Tap("MessageBox", "OnConfirm");
         Tap("UIPay", "OnBack");
         Assert.Equal("50", UserInfo.Gold);
-        Assert.True(server.MarkPaid(server.LastOrderId));
+        Assert.True(own.MarkPaid(own.LastOrderId));
         Tap("UICharge", "OnBack");
         Tap("FastChargePnl", "OnCharge");
         Assert.Equal("110", UserInfo.Gold);
@@ -170,8 +135,8 @@ public class CoinsVideoJobsTests : IDisposable
         Tap("FastChargePnl", "OnCharge");
         Assert.Equal(3, Rows<UIChargeItem>("UICharge").Length);
         Tap("UICharge/scrollView/0", "OnItemClicked");
-        Assert.NotNull(server.LastOrderId);
-        Assert.Contains("支付订单：" + server.LastOrderId, log.ToString());
+        Assert.NotNull(own.LastOrderId);
+        Assert.Contains("支付订单：" + own.LastOrderId, log.ToString());
         Assert.Contains("at AppStore._BuyItem", log.ToString());
         Assert.Equal("50", UserInfo.Gold);
     }
@@ -180,7 +145,7 @@ public class CoinsVideoJobsTests : IDisposable
     public void J30_RecordsShowIncomeSpendingAndPlays()
     {
         Start("13800000002");
-        server.Clock = () => new DateTime(2025, 5, 1, 9, 0, 0);
+        own.Clock = () => new DateTime(2025, 5, 1, 9, 0, 0);
         Open("UIChildrenVideoList", "1");
         Assert.False(Find<UIChildrenVideoList>("UIChildrenVideoList").toggles[1].gameObject.activeSelf); // a non-school account gets no tabs
         Tap("UIChildrenVideoList/scrollView/0", "OnItemClicked", "1");

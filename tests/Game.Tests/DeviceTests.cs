@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -9,56 +8,17 @@ using Xunit;
 
 /// <summary>The jobs that reach the phone, through the scripts' own bridges to the Android device stand-in.</summary>
 [Collection("Host")]
-public class DeviceTests : IDisposable
+public class DeviceTests : SceneTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "device-test-" + Guid.NewGuid().ToString("N"));
-    readonly TextWriter stdout = Console.Out;
-    readonly StringWriter log = new StringWriter();
-    readonly Scene scene;
-
     public DeviceTests()
     {
-        Console.SetOut(log);
-        scene = Scene.Start(dataPath: data);
-        scene.Settle();
-    }
-
-    public void Dispose()
-    {
-        AndroidDevice.QRCodeText = string.Empty;
-        AndroidDevice.AlbumFolder = string.Empty;
-        scene.Dispose();
-        Host.Reset();
-        Console.SetOut(stdout);
-        Directory.Delete(data, true);
-    }
-
-    /// <summary>Taps (Commands.Tap) and runs frames until the requests settle; returns what a person sees.</summary>
-    string Tap(string path, string method, string arg = null)
-    {
-        Commands.Tap(path, method, arg);
-        scene.Settle();
-        return new Commands(scene, TextWriter.Null).Show();
-    }
-
-    string Open(string screen, params object[] args)
-    {
-        UIManager.OpenUI(screen, args);
-        scene.Settle();
-        return new Commands(scene, TextWriter.Null).Show();
-    }
-
-    void Login()
-    {
-        Commands.Type("UILogin", "PhoneNumber_InputField", "13800000001");
-        Commands.Type("UILogin", "Password_InputField", "123456");
-        Assert.StartsWith("== UIMain", Tap("UILogin", "OnLogin"));
+        StartScene();
     }
 
     [Fact]
     public void AVideoPlaysAndItsQuizOpensAfterIt()
     {
-        Login();
+        Assert.StartsWith("== UIMain", Login());
         Open("UIChildrenVideoList", "1");
         string seen = Tap("UIChildrenVideoList/scrollView/0", "OnItemClicked", "0");
         Assert.Contains("[Android] PlayLocalMedia(\"LocalMediaPlayerLibary\", \"" + scene.Server.Url + "/files/video/1.mp4\")", log.ToString());
@@ -77,17 +37,10 @@ public class DeviceTests : IDisposable
     /// <summary>To UIPay for the 60-coin product and a tap on Alipay; returns what a person sees.</summary>
     string PayWithAlipay()
     {
-        Login();
+        Assert.StartsWith("== UIMain", Login());
         Open("UICharge");
         Assert.StartsWith("== UIPay", Tap("UICharge/scrollView/0", "OnItemClicked"));
         return Tap("UIPay", "OnClickBTN", "0");
-    }
-
-    string Back()
-    {
-        Host.PressBack();
-        scene.Settle();
-        return new Commands(scene, TextWriter.Null).Show();
     }
 
     [Fact]
@@ -119,7 +72,7 @@ public class DeviceTests : IDisposable
     public void TheQRScanOfAnARCardsIdOpensItsWord()
     {
         AndroidDevice.QRCodeText = "102";
-        Login();
+        Assert.StartsWith("== UIMain", Login());
         Assert.Contains("-- dialog: 2龙币，确认购买？", Tap("UIMain", "OnClickBTN", "ScanQR_BTN"));
         Tap("MessageBox", "OnConfirm");
         scene.Settle(4);
@@ -138,7 +91,7 @@ public class DeviceTests : IDisposable
         using (FileStream f = File.Create(photo))
             new StbImageWriteSharp.ImageWriter().WritePng(noise, 40, 30, StbImageWriteSharp.ColorComponents.RedGreenBlue, f);
         AndroidDevice.AlbumFolder = album;
-        Login();
+        Assert.StartsWith("== UIMain", Login());
         Open("UIPostnews");
         Tap("UIPostnews", "OnClickAddImg", "0");
         Tap("UIPostnews", "selectformBtnClick", "1");
@@ -149,7 +102,7 @@ public class DeviceTests : IDisposable
         Tap("MessageBox", "OnConfirm");
 
         Assert.Contains("== UINewsFullInfo", Tap("UINewsList/scrollView/0", "OnItemClicked"));
-        Assert.Contains("txtTile: 运动会", new Commands(scene, TextWriter.Null).Show());
+        Assert.Contains("txtTile: 运动会", Show());
         var page = (UIImageViewerItem)Commands.Resolve("UINewsFullInfo").GetComponent<UINewsFullInfo>().pageView.Items[0];
         Assert.Equal(new Vector2(40, 30), page.img.GetNativeSize());
         using (var http = new HttpClient())

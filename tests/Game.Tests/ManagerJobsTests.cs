@@ -13,38 +13,19 @@ using Xunit;
 /// the game server stand-in, then the rules they rest on.
 /// </summary>
 [Collection("Host")]
-public class ManagerJobsTests : IDisposable
+public class ManagerJobsTests : SceneTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "manager-test-" + Guid.NewGuid().ToString("N"));
-    readonly TextWriter stdout = Console.Out;
-    readonly StringWriter log = new StringWriter();
     static readonly HttpClient http = new HttpClient();
-    Scene scene;
     string files;
-
-    public ManagerJobsTests()
-    {
-        Console.SetOut(log);
-    }
-
-    public void Dispose()
-    {
-        Console.SetOut(stdout);
-        if (scene != null) scene.Dispose();
-        Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Host.Reset();
-        Directory.Delete(data, true);
-    }
 
     /// <summary>Starts the app (again: a restart on the same data folder, with a fresh server).</summary>
     void Start(RuntimePlatform platform = RuntimePlatform.Android)
     {
         if (scene != null) scene.Dispose();
-        scene = Scene.Start(dataPath: data, platform: platform);
+        StartScene(platform: platform);
         files = scene.Server.Url + "/files/";
-        Settle();
         // Toasts queue in a static list: those a test before left are shown out first.
-        for (int i = 0; i < 900 && Toast() != null; i++) Step();
+        for (int i = 0; i < 900 && Toast != null; i++) Step();
     }
 
     /// <summary>
@@ -61,24 +42,16 @@ public class ManagerJobsTests : IDisposable
         scene.Frame();
     }
 
-    /// <summary>Frames for at least min seconds, then until no request has been in flight for a few frames.</summary>
-    void Settle(float min = 0.5f)
+    /// <summary>Frames for at least half a second, then until no request has been in flight for a few frames.</summary>
+    protected override void Settle()
     {
         float start = Host.Time;
-        for (int idle = 0; idle < 5 || Host.Time - start < min; idle = Host.RequestsInFlight == 0 ? idle + 1 : 0) Step();
+        for (int idle = 0; idle < 5 || Host.Time - start < 0.5f; idle = Host.RequestsInFlight == 0 ? idle + 1 : 0) Step();
     }
 
     void Wait(float seconds)
     {
         for (float end = Host.Time + seconds; Host.Time < end;) Step();
-    }
-
-    void Login(string account = "13800000001", string password = "123456")
-    {
-        Commands.Type("UILogin", "PhoneNumber_InputField", account);
-        Commands.Type("UILogin", "Password_InputField", password);
-        Commands.Tap("UILogin", "OnLogin", null);
-        Settle();
     }
 
     /// <summary>Settings, 退出登录: back to UILogin with the password forgotten (no auto-login on the next start).</summary>
@@ -89,15 +62,6 @@ public class ManagerJobsTests : IDisposable
         Commands.Tap("UISetup", "OnClickBTN", "Quit_BTN");
         Settle();
         Assert.Equal("UILogin", Top);
-    }
-
-    string Shown() { return new Commands(scene, TextWriter.Null).Show(); }
-
-    /// <summary>The toast on screen, or null.</summary>
-    static string Toast()
-    {
-        MessageBox mb = MessageBox.Self;
-        return mb && mb.rtOnlyTxt.gameObject.activeInHierarchy ? mb.txtOnlytext.text : null;
     }
 
     /// <summary>Runs frames for up to the given seconds of the app's clock until done.</summary>
@@ -113,12 +77,6 @@ public class ManagerJobsTests : IDisposable
         http.PutAsync(url, new ByteArrayContent(body)).Result.Dispose();
     }
 
-    static string Top { get { return UIManager.GetCurrShowUIName(); } }
-
-    static T Find<T>(string path) { return Commands.Resolve(path).GetComponent<T>(); }
-
-    static void Back() { Host.PressBack(); }
-
     [Fact]
     public void J49_NoNetworkAnswersAtOnceAndALoginInFlightIsKnownByItsUrl()
     {
@@ -126,7 +84,7 @@ public class ManagerJobsTests : IDisposable
         Host.InternetReachability = NetworkReachability.NotReachable;
         Login();
         Assert.Equal("UILogin", Top);
-        Assert.Contains("-- toast: 当前无网络", Shown());
+        Assert.Contains("-- toast: 当前无网络", Show());
 
         Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Commands.Tap("UILogin", "OnLogin", null);
@@ -145,7 +103,6 @@ public class ManagerJobsTests : IDisposable
         var classify = Find<UIChildrenVideoClassify>("UIChildrenVideoClassify");
         Assert.True(classify.IsInvoking("GetHttpVideos"));   // not logged in: retried every second
         Back();
-        Settle();
         Assert.Equal("UILogin", Top);
         Login();
         Assert.True(UIManager.IsInMainUI);
@@ -158,17 +115,16 @@ public class ManagerJobsTests : IDisposable
         Settle();
         UIManager.OpenUI("UIChildrenVideoList", "2");   // the top screen again: nothing happens
         Settle();
-        Assert.Contains("小兔子乖乖", Shown());
+        Assert.Contains("小兔子乖乖", Show());
         PopUIManager.PopUI("PopUIShare", JsonUtility.FromJson<UIShareMsg>("{\"data\":{\"todayShareCoin\":2,\"shareTotalCoin\":10}}"));
         Settle();
         Assert.Equal("UIChildrenVideoList", Top);
-        Assert.Contains("-- pop-up PopUIShare", Shown());
-        Assert.Contains("今日分享获得<color=#FF0000FF>2</color>龙币", Shown());
+        Assert.Contains("-- pop-up PopUIShare", Show());
+        Assert.Contains("今日分享获得<color=#FF0000FF>2</color>龙币", Show());
         Commands.Tap("PopUIShare/[MainPanel]/[Close]", null, null);
         Settle();
-        Assert.DoesNotContain("PopUIShare", Shown());
+        Assert.DoesNotContain("PopUIShare", Show());
         Back();
-        Settle();
         Assert.Equal("UIChildrenVideoClassify", Top);
         Commands.Tap("UIChildrenVideoClassify/scrollView/0", "OnItemClicked", null);
         Settle();
@@ -179,12 +135,12 @@ public class ManagerJobsTests : IDisposable
         Commands.Tap("UIChildrenVideoList/scrollView/0", "OnItemClicked", "0");
         Settle();
         Assert.Equal("UILogin", Top);
-        Assert.Contains("-- dialog: 您的账号在另一地方被登录 [确定]", Shown());
+        Assert.Contains("-- dialog: 您的账号在另一地方被登录 [确定]", Show());
         Commands.Tap("MessageBox", "OnConfirm", null);
         Login();
         Assert.Equal("UIMain", Top);
         Assert.True(UIManager.IsInMainUI);
-        Back();
+        Host.PressBack();
         Step();
         Assert.Equal("UIMain", Top);   // the bottom screen is never popped: the quit hint shows
         Assert.True(Commands.Resolve("AppQuitPanel/pnlQuitTmp").activeSelf);
@@ -197,16 +153,16 @@ public class ManagerJobsTests : IDisposable
         Commands.Type("UILogin", "PhoneNumber_InputField", "13800000001");
         Commands.Tap("UILogin", "OnLogin", null);
         Step();
-        Assert.Contains("-- dialog: 请输入密码 [确定]", Shown());
+        Assert.Contains("-- dialog: 请输入密码 [确定]", Show());
         Commands.Tap("MessageBox", "OnConfirm", null);
-        Assert.DoesNotContain("-- dialog", Shown());
+        Assert.DoesNotContain("-- dialog", Show());
 
         Commands.Type("UILogin", "Password_InputField", "654321");
         Commands.Tap("UILogin", "OnLogin", null);
-        Assert.True(LoadingPanel.IsShow(), Shown());   // the blocking spinner while the login is asked
+        Assert.True(LoadingPanel.IsShow(), Show());   // the blocking spinner while the login is asked
         var seen = new List<string>();
-        Action step = () => { Step(); seen.Add(Toast() ?? ""); };
-        while (Toast() == null) Step();
+        Action step = () => { Step(); seen.Add(Toast ?? ""); };
+        while (Toast == null) Step();
         Assert.False(LoadingPanel.IsShow());
         Commands.Tap("UILogin", "OnLogin", null);   // the same refusal while it shows: not queued again
         while (HttpMgr.IsInTask("/api/0/auth/app/login")) step();
@@ -235,7 +191,6 @@ public class ManagerJobsTests : IDisposable
         Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");
         Settle();
         Back();
-        Settle();
         Assert.False(scene.UIMain.newsVideoPnl.gameObject.activeSelf);
         Wait(1.5f);
         Assert.True(File.Exists(Path.Combine(data, "UIDatas", "13800000001MainVideoClassify")));
@@ -302,7 +257,7 @@ public class ManagerJobsTests : IDisposable
         string small = files + "upload/tiny.png";   // a remote image under 1 KB: a toast, nothing kept
         Put(small, tiny);
         ImageCloud.Self.Load(small, keep);
-        Assert.True(Until(() => Toast() == "图片未找到：" + small + " "));
+        Assert.True(Until(() => Toast == "图片未找到：" + small + " "));
         Assert.Empty(got);
         Assert.False(File.Exists(Path.Combine(data, "Images", "tiny.png")));
 
@@ -333,7 +288,7 @@ public class ManagerJobsTests : IDisposable
         Commands.Tap("UIChildrenVideoList/scrollView/0", "OnItemClicked", "0");
         Settle();
         Assert.Contains("PlayLocalMedia(\"LocalMediaPlayerLibary\", \"" + files + "video/1.mp4\")", log.ToString());
-        Back();
+        Host.PressBack();
         Wait(2.5f);   // the download queue is looked at every 2 s
         string local = Path.Combine(AppConfig.VideoSavePath, "1.mp4");
         Assert.True(File.Exists(local));
@@ -354,7 +309,7 @@ public class ManagerJobsTests : IDisposable
         Commands.Tap("UIARWordsList/scrollView/0", "OnItemClicked", "0");
         Wait(3);
         Assert.Equal("ARWordModule", Top);
-        Assert.Contains("txtCNEN: 兔子 rabbit", Shown());
+        Assert.Contains("txtCNEN: 兔子 rabbit", Show());
         string zips = Path.Combine(data, "Zips");
         Assert.True(File.Exists(Path.Combine(zips, "101.zip")));
         Assert.Equal(new[] { "rabbit.mp3", "word.ab", "word.mp3", "word.txt" },
@@ -378,7 +333,6 @@ public class ManagerJobsTests : IDisposable
         Assert.Same(player.ACBGs[1], bg().clip);
         Assert.Equal(0.3f, bg().volume);
         Back();
-        Settle();
         Assert.Same(player.ACEFTs[0], eft().clip);   // back
         Assert.Same(player.ACBGs[0], bg().clip);
 
@@ -387,7 +341,6 @@ public class ManagerJobsTests : IDisposable
         Commands.Set("UISetup", "soundToggle", false);
         Assert.False(bg().isPlaying);
         Back();
-        Settle();
         Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");   // no click, no music
         Settle();
         Assert.Same(player.ACEFTs[0], eft().clip);
@@ -424,7 +377,7 @@ public class ManagerJobsTests : IDisposable
         Assert.Equal(new[] { "小兔子乖乖小兔子乖乖", "老虎" }, chips());   // ten characters at most
         Commands.Tap("UICommonSearchList/historyPanel/Item1", null, null);
         Settle();
-        Assert.Contains("names0: 两只老虎", Shown());
+        Assert.Contains("names0: 两只老虎", Show());
         Assert.Equal(new[] { "老虎", "小兔子乖乖小兔子乖乖" }, chips());
         for (int i = 1; i <= 9; i++)
         {
@@ -454,7 +407,7 @@ public class ManagerJobsTests : IDisposable
         Commands.Tap("UIAboutUs", "OnShareEx", "3");
         Settle();
         Assert.True(File.Exists(AppConfig.ImageQRFilePath));   // the QR picture handed to the phone
-        Assert.Contains("-- dialog: 您未安装微博！ [确定]", Shown());
+        Assert.Contains("-- dialog: 您未安装微博！ [确定]", Show());
     }
 
     [Fact]
@@ -465,7 +418,7 @@ public class ManagerJobsTests : IDisposable
         PlayerPrefs.SetString("UIToolTester_Url", "http://127.0.0.1:1");
         UIManager.OpenUI("UIToolTester");
         Settle();
-        Assert.Contains("Url [input]: http://127.0.0.1:1", Shown());
+        Assert.Contains("Url [input]: http://127.0.0.1:1", Show());
         Commands.Type("UIToolTester", "Url", scene.Server.Url + "/x");
         Commands.Tap("UIToolTester", "OnBtnClicked", "1");
         Assert.Equal(scene.Server.Url + "/x", AppConfig.HttpRequestUrl);
@@ -475,7 +428,7 @@ public class ManagerJobsTests : IDisposable
         Commands.Tap("UIToolTester", "OnBtnClicked", "0");
         Settle();
         Assert.Equal("UILocalVideoList", Top);
-        Assert.Contains("TempItem(Clone): 2.mp4", Shown());
+        Assert.Contains("TempItem(Clone): 2.mp4", Show());
         Commands.Tap("UILocalVideoList/TempItem(Clone)", null, null);
         Assert.True(BlackPanel.Self.gameObject.activeSelf);
         Settle();
@@ -512,7 +465,7 @@ public class ManagerJobsTests : IDisposable
 
         Host.InternetReachability = NetworkReachability.NotReachable;
         MediaDownloadMgr.AddTask(files + "video/d6.mp4", MediaType.Video);
-        Assert.True(Until(() => Toast() == "当前无网络环境,无法下载", 5));
+        Assert.True(Until(() => Toast == "当前无网络环境,无法下载", 5));
         Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Assert.True(MediaDownloadMgr.AddTask(task(MediaType.Video, "d6.mp4")));
     }

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Player;
@@ -8,27 +7,15 @@ using Xunit;
 
 /// <summary>The image, AR, photo and audio jobs, through the scripts in the started scene on what the game server stand-in serves.</summary>
 [Collection("Host")]
-public class MediaTests : IDisposable
+public class MediaTests : SceneTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "media-test-" + Guid.NewGuid().ToString("N"));
-    Scene scene;
     string files;
 
     void Start(RuntimePlatform platform = RuntimePlatform.Android)
     {
-        scene = Scene.Start(dataPath: data, platform: platform);
+        StartScene(platform: platform);
         files = scene.Server.Url + "/files/";
-        scene.Settle();
     }
-
-    public void Dispose()
-    {
-        if (scene != null) scene.Dispose();
-        Host.Reset();
-        Directory.Delete(data, true);
-    }
-
-    static T Find<T>(string screen) { return Commands.Resolve(screen).GetComponent<T>(); }
 
     static StbImageSharp.ImageResult Decode(string path)
     {
@@ -39,10 +26,7 @@ public class MediaTests : IDisposable
     public void WebImageShowsADownloadedPngAtItsSizeAndImageCloudKeepsItOnDisk()
     {
         Start();
-        Commands.Type("UILogin", "PhoneNumber_InputField", "13800000001");
-        Commands.Type("UILogin", "Password_InputField", "123456");
-        Commands.Tap("UILogin", "OnLogin", null);
-        scene.Settle();
+        Login();
         UIManager.OpenUI("UIChildrenVideoClassify", null);
         scene.Settle();
         WebImage image = Commands.Resolve("UIChildrenVideoClassify").GetComponentsInChildren<WebImage>(false).First(w => w.URL.Length > 4);

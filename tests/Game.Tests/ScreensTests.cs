@@ -1,49 +1,16 @@
-using System;
-using System.IO;
 using System.Linq;
 using Player;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The screens of issue 5 (UILogin, UICommonSearchList, UIImageViewer) as the start builds them, on the game server stand-in.</summary>
 [Collection("Host")]
-public class ScreensTests : IDisposable
+public class ScreensTests : SceneTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "screens-test-" + Guid.NewGuid().ToString("N"));
-    readonly TextWriter stdout = Console.Out;
-    readonly StringWriter log = new StringWriter();
-    readonly Scene scene;
-
     public ScreensTests()
     {
-        Console.SetOut(log);
-        scene = Scene.Start(dataPath: data);
-        scene.Settle();
-    }
-
-    public void Dispose()
-    {
-        scene.Dispose();
-        Host.Reset();
-        Console.SetOut(stdout);
-        Directory.Delete(data, true);
-    }
-
-    /// <summary>Taps (Commands.Tap) and runs frames until the requests settle; returns what a person sees.</summary>
-    string Tap(string path, string method, string arg = null)
-    {
-        Commands.Tap(path, method, arg);
-        scene.Settle();
-        return new Commands(scene, TextWriter.Null).Show();
-    }
-
-    string Login(string phone, string password)
-    {
-        Commands.Type("UILogin", "PhoneNumber_InputField", phone);
-        Commands.Type("UILogin", "Password_InputField", password);
-        return Tap("UILogin", "OnLogin");
+        StartScene();
     }
 
     [Fact]
@@ -66,12 +33,11 @@ public class ScreensTests : IDisposable
     public void SearchFindsAVideoByAWordOfItsNameAndPlaysItAfterTheCoinCheck()
     {
         Login("13800000001", "123456");
-        UIManager.OpenUI("UIChildrenVideoClassify");
-        scene.Settle();
+        Open("UIChildrenVideoClassify");
         Tap("UIChildrenVideoClassify", "OnSearch");
         Commands.Type("UICommonSearchList", "inputField", "老虎");
         scene.Settle();
-        string seen = new Commands(scene, TextWriter.Null).Show();
+        string seen = Show();
         Assert.Contains("oneItem0/names0: 两只老虎", seen);
         Assert.DoesNotContain("names1", seen);
 
@@ -85,8 +51,7 @@ public class ScreensTests : IDisposable
     public void ANewsArticlesImageOpensUIImageViewerAtTheTappedIndex()
     {
         Login("13800000001", "123456");
-        UIManager.OpenUI("UINewsList");
-        scene.Settle();
+        Open("UINewsList");
         Assert.Contains("== UINewsFullInfo", Tap("UINewsList/scrollView/0", "OnItemClicked"));
         Tap("UINewsFullInfo/scrollRect/Viewport/Content/pageView/1", "OnItemClicked");
 

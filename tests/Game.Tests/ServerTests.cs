@@ -1,29 +1,15 @@
-using System;
 using System.IO;
 using System.Linq;
-using Player;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>The game server stand-in's rules the jobs rest on, through the app's own HttpTask/HttpMgr in the started scene.</summary>
 [Collection("Host")]
-public class ServerTests : IDisposable
+public class ServerTests : SceneTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
-    readonly Scene scene;
-
     public ServerTests()
     {
-        scene = Scene.Start(dataPath: data);
-        scene.Settle();
-    }
-
-    public void Dispose()
-    {
-        scene.Dispose();
-        Host.Reset();
-        Directory.Delete(data, true);
+        StartScene();
     }
 
     /// <summary>Sends a form post as the scripts do and runs frames until its answer: null text for a failure.</summary>
@@ -46,7 +32,7 @@ public class ServerTests : IDisposable
         return JsonUtility.FromJson<T>(text);
     }
 
-    string Login(string name, string password = "123456")
+    string Token(string name, string password = "123456")
     {
         return Send<LoginMsg>("/api/0/auth/app/login", "", "login_name", name, "password", password).data.access_token;
     }
@@ -55,18 +41,15 @@ public class ServerTests : IDisposable
     public void ANewerLoginMakesTheOlderTokenAnswer401AndTheAppShowsLoginElsewhereOverUILogin()
     {
         Assert.Equal("账号或密码错误", Send<LoginMsg>("/api/0/auth/app/login", "", "login_name", "13800000001", "password", "654321").msg);
-        Commands.Type("UILogin", "PhoneNumber_InputField", "13800000001");
-        Commands.Type("UILogin", "Password_InputField", "123456");
-        Commands.Tap("UILogin", "OnLogin", null);
-        scene.Settle();
+        Login();
         Assert.Equal("UIMain", UIManager.GetCurrShowUIName());
-        string older = UserInfo.Self.Accesstoken, newer = Login("13800000001");
+        string older = UserInfo.Self.Accesstoken, newer = Token("13800000001");
         Assert.NotEqual(older, newer);
 
         Assert.Null(Send("/api/1/app/home", older));
         scene.Settle();
         Assert.Equal("UILogin", UIManager.GetCurrShowUIName());
-        Assert.Contains("-- dialog: 您的账号在另一地方被登录", new Commands(scene, TextWriter.Null).Show());
+        Assert.Contains("-- dialog: 您的账号在另一地方被登录", Show());
         Assert.Equal(0, Send<UIMainMsg>("/api/1/app/home", newer).status);
         Assert.Null(Send("/api/1/app/home", ""));
         Assert.Equal(0, Send<HttpMsgNormal>("/api/0/auth/logout", newer).status);
@@ -89,26 +72,26 @@ public class ServerTests : IDisposable
         string[] register = { "opt_type", "1", "phone_no", phone, "new_pws", "654321", "repeat_pws", "654321", "source_type", "1", "identity_code" };
         Assert.NotEqual(0, Send<HttpResetPSMsg>("/api/0/auth/app/register", "", register.Concat(new[] { "x" + ident }).ToArray()).status);
         Assert.Equal(0, Send<HttpResetPSMsg>("/api/0/auth/app/register", "", register.Concat(new[] { ident }).ToArray()).status);
-        Assert.False(string.IsNullOrEmpty(Login(phone, "654321")));
+        Assert.False(string.IsNullOrEmpty(Token(phone, "654321")));
     }
 
     [Fact]
     public void APaidVideoChargesItsCoinsOnceAndIsRefusedWithoutThem()
     {
-        string token = Login("13800000001");
+        string token = Token("13800000001");
         for (int i = 0; i < 2; i++)
             Assert.EndsWith("/files/video/2.mp4", Send<VideoPlayRequestMsg>("/api/0/video/app/get", token, "id", "2").data.video_uri);
         VideoListMsg list = Send<VideoListMsg>("/api/0/video/app/list", token, "cid", "1", "pn", "1");
         Assert.Equal("45", list.data.pay_balance);
         Assert.Equal("1", list.data.list.Single(v => v.id == "2").is_play);
 
-        Assert.Equal("龙币不足，请充值", Send<VideoPlayRequestMsg>("/api/0/video/app/get", Login("13800000002"), "id", "2").msg);
+        Assert.Equal("龙币不足，请充值", Send<VideoPlayRequestMsg>("/api/0/video/app/get", Token("13800000002"), "id", "2").msg);
     }
 
     [Fact]
     public void ListsPageByPn()
     {
-        string token = Login("13800000001");
+        string token = Token("13800000001");
         var pages = Enumerable.Range(1, 3).Select(pn => string.Join(",",
             Send<VideoListMsg>("/api/0/video/app/list", token, "cid", "1", "q", "", "pn", pn.ToString(), "cat_type", "1").data.list.Select(v => v.video_name))).ToArray();
         Assert.Equal(new[] { "小兔子乖乖,两只老虎,数鸭子", "拔萝卜", "" }, pages);
@@ -117,7 +100,7 @@ public class ServerTests : IDisposable
     [Fact]
     public void AnARWordPackageDownloadsAndZipMgrUnzipsIt()
     {
-        string token = Login("13800000001");
+        string token = Token("13800000001");
         string url = Send<ARWordsPlayRequestMsg>("/api/0/arw/app/get", token, "ar_id", "101").data.arword_url;
         bool? unzipped = null;
         ZipMgr.AddTask(new ZipTask(url, (succ, text) => unzipped = succ));

@@ -13,30 +13,8 @@ using Xunit;
 
 /// <summary>Jobs J1-J13 (start-up, push, version, home, bonus, sign-in) from the start, on the game server stand-in.</summary>
 [Collection("Host")]
-public class StartupHomeJobsTests : IDisposable
+public class StartupHomeJobsTests : SceneTest
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "startup-test-" + Guid.NewGuid().ToString("N"));
-    readonly TextWriter stdout = Console.Out;
-    readonly StringWriter log = new StringWriter();
-    GameServer.Server own;
-    Scene scene;
-
-    public StartupHomeJobsTests()
-    {
-        Console.SetOut(log);
-    }
-
-    public void Dispose()
-    {
-        if (scene != null) scene.Dispose();
-        if (own != null) own.Dispose();
-        Host.Reset();
-        AndroidDevice.FreeStorage = -1;
-        Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Console.SetOut(stdout);
-        Directory.Delete(data, true);
-    }
-
     /// <summary>Starts the app on the data folder, as a new process would (the scripts' statics fresh), on its own server or the given one.</summary>
     void Start(GameServer.Server server = null)
     {
@@ -46,8 +24,7 @@ public class StartupHomeJobsTests : IDisposable
         UserInfo.GetuiCID = string.Empty;
         UIMain.IsReLoadCheckSavesed = false;
         UIMain.uiMainMsg = null;
-        scene = Scene.Start(server == null ? null : server.Url, data);
-        scene.Settle();
+        StartScene(server == null ? null : server.Url);
     }
 
     /// <summary>
@@ -67,27 +44,6 @@ public class StartupHomeJobsTests : IDisposable
         return launch;
     }
 
-    /// <summary>A server on the seed with some settings changed ("force_ver": false -> true...).</summary>
-    GameServer.Server Server(params string[] fromTo)
-    {
-        string seed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json"));
-        for (int i = 0; i < fromTo.Length; i += 2) seed = seed.Replace(fromTo[i], fromTo[i + 1]);
-        string file = Path.Combine(data, "seed.json");
-        Directory.CreateDirectory(data);
-        File.WriteAllText(file, seed);
-        own = new GameServer.Server(file);
-        own.Start();
-        return own;
-    }
-
-    void Login(string account)
-    {
-        Commands.Type("UILogin", "PhoneNumber_InputField", account);
-        Commands.Type("UILogin", "Password_InputField", "123456");
-        Commands.Tap("UILogin", "OnLogin", null);
-        scene.Settle();
-    }
-
     /// <summary>The same account logs in on another phone: the server drops this app's token.</summary>
     void LoginElsewhere(string account)
     {
@@ -96,27 +52,11 @@ public class StartupHomeJobsTests : IDisposable
                 { ["access_token"] = "", ["login_name"] = account, ["password"] = "123456" })).Result.EnsureSuccessStatusCode();
     }
 
-    void Back()
-    {
-        Host.PressBack();
-        scene.Settle();
-    }
-
-    void Tap(string path, string method = null, string arg = null)
-    {
-        Commands.Tap(path, method, arg);
-        scene.Settle();
-    }
-
     void Native(string obj, string method, string text)
     {
         Host.UnitySendMessage(obj, method, text);
         scene.Settle();
     }
-
-    string Show() { return new Commands(scene, TextWriter.Null).Show(); }
-
-    static string Top { get { return UIManager.GetCurrShowUIName(); } }
 
     static FastChargePnl Coins { get { return Commands.Resolve("FastChargePnl").GetComponent<FastChargePnl>(); } }
 
