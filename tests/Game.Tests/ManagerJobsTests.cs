@@ -28,31 +28,9 @@ public class ManagerJobsTests : SceneTest
         for (int i = 0; i < 900 && Toast != null; i++) Step();
     }
 
-    /// <summary>
-    /// One frame. The network answers in real time: while a request is in flight, frames run without the
-    /// app's clock moving on, so a busy machine brings no 20 s time-out.
-    /// </summary>
-    void Step()
-    {
-        for (int i = 0; Host.RequestsInFlight > 0 && i < 30000; i++)
-        {
-            Host.Frame(0);
-            System.Threading.Thread.Sleep(1);
-        }
-        scene.Frame();
-    }
+    void Step() { scene.Frame(); }
 
-    /// <summary>Frames for at least half a second, then until no request has been in flight for a few frames.</summary>
-    protected override void Settle()
-    {
-        float start = Host.Time;
-        for (int idle = 0; idle < 5 || Host.Time - start < 0.5f; idle = Host.RequestsInFlight == 0 ? idle + 1 : 0) Step();
-    }
-
-    void Wait(float seconds)
-    {
-        for (float end = Host.Time + seconds; Host.Time < end;) Step();
-    }
+    void Wait(float seconds) { scene.Wait(seconds); }
 
     /// <summary>Settings, 退出登录: back to UILogin with the password forgotten (no auto-login on the next start).</summary>
     void LogOut()

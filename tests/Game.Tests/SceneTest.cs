@@ -45,7 +45,7 @@ public abstract class SceneTest : IDisposable
     }
 
     /// <summary>Runs frames until the requests settle.</summary>
-    protected virtual void Settle() { scene.Settle(); }
+    protected void Settle() { scene.Settle(); }
 
     /// <summary>What a person sees: the top screen, its texts, pop-ups, the dialog and the toast.</summary>
     protected string Show() { return new Commands(scene, TextWriter.Null).Show(); }
