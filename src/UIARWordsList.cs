@@ -365,12 +365,12 @@ public class UIARWordsList : UIBase
 		if(idx == 0)
 		{
 			//搜索
-			UIManager.OpenUI("UICommonSearchList", new System.Object[]{ CommonSearchType.Video,"/api/0/video/list",cid });
+			UIManager.OpenUI("UICommonSearchList", new System.Object[]{ CommonSearchType.ARWord,"/api/0/arw/list",cid });
 		}
 		else if(idx == 1)
 		{
 			//推荐
-			UIManager.OpenUI("UIRecommendList", new System.Object[]{ CommonSearchType.Video,"/api/0/video/bp/rec_select",cid });
+			UIManager.OpenUI("UIRecommendList", new System.Object[]{ CommonSearchType.ARWord,"/api/0/arw/bp/rec_select",cid });
 		}
 	}
 	

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the files it serves, made in code (blank PNG, silent WAV and MP3, a video blob,
+// Stand-in for the game's server: the files it serves, made in code (PNG drawn from its name, silent WAV and MP3, a video blob,
 // AR word packages and the update APK as zips).
 using System;
 using System.IO;
@@ -11,13 +11,18 @@ namespace GameServer
     {
         static uint[] crcTable;
 
-        /// <summary>A blank white 24x24 RGB PNG; the pixels are stored uncompressed so the file is over 1 KB.</summary>
-        public static byte[] Png()
+        /// <summary>A 24x24 RGB PNG whose pixels are drawn from its name: images differ, and they don't shrink under 1 KB when saved again.</summary>
+        public static byte[] Png(string name)
         {
             const int w = 24;
+            uint x = 2166136261;
+            foreach (char ch in name) x = (x ^ ch) * 16777619;
             var raw = new byte[w * (1 + w * 3)];
             for (int i = 0; i < raw.Length; i++)
-                raw[i] = (byte)(i % (1 + w * 3) == 0 ? 0 : 255);
+            {
+                x ^= x << 13; x ^= x >> 17; x ^= x << 5;
+                raw[i] = (byte)(i % (1 + w * 3) == 0 ? 0 : x);
+            }
             var z = new MemoryStream();
             using (var zs = new ZLibStream(z, CompressionLevel.NoCompression, true))
                 zs.Write(raw, 0, raw.Length);

@@ -31,7 +31,6 @@ namespace GameServer
         readonly Dictionary<string, string> codes = new Dictionary<string, string>(), sent = new Dictionary<string, string>(), idents = new Dictionary<string, string>();
         readonly Dictionary<string, Order> orders = new Dictionary<string, Order>();
         readonly Dictionary<string, byte[]> uploads = new Dictionary<string, byte[]>();
-        byte[] png;
         int seq;
         HttpListener listener;
 
@@ -183,7 +182,11 @@ namespace GameServer
             if (w != null) { Send(c, 200, "application/zip", Media.WordZip(w)); return; }
             switch (ext)
             {
-                case ".png": case ".jpg": case ".jpeg": Send(c, 200, "image/png", png = png ?? Media.Png()); return;
+                case ".png": case ".jpg": case ".jpeg":
+                    bool seeded;
+                    lock (gate) seeded = Images().Contains(name);
+                    if (seeded) { Send(c, 200, "image/png", Media.Png(name)); return; }
+                    break;
                 case ".mp4": Send(c, 200, "video/mp4", Media.Video()); return;
                 case ".wav": Send(c, 200, "audio/wav", Media.Wav()); return;
                 case ".mp3": Send(c, 200, "audio/mpeg", Media.Mp3()); return;
@@ -191,6 +194,14 @@ namespace GameServer
                 case ".html": Send(c, 200, "text/html; charset=utf-8", Encoding.UTF8.GetBytes("<html><body><h1>" + name + "</h1></body></html>")); return;
             }
             Send(c, 404, "text/plain", new byte[0]);
+        }
+
+        /// <summary>The image files that the seed's replies point at.</summary>
+        IEnumerable<string> Images()
+        {
+            return db.videos.Select(x => "v" + x.id).Concat(db.words.Select(x => "w" + x.id)).Concat(db.video_cats.Concat(db.ar_cats).Select(x => "c" + x.id))
+                .Concat(db.articles.Select(x => "a" + x.id)).Append("qr").Select(x => "img/" + x + ".png")
+                .Concat(db.messages.SelectMany(m => Ids(m.images))).Concat(db.popups.Select(x => x.link));
         }
 
         // ---- helpers ----

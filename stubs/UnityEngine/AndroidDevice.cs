@@ -16,7 +16,7 @@ namespace UnityEngine.StandIn
 {
     public static class AndroidDevice
     {
-        /// <summary>Text of the card held up to the camera when the QR scanner opens; empty: the user backs out. Set by the start.</summary>
+        /// <summary>Text of the card held up to the camera the next time the QR scanner opens (once); empty: the user backs out. Set by the start.</summary>
         public static string QRCodeText { get; set; } = string.Empty;
 
         /// <summary>Folder whose pictures (jpg/png) the album picker shows. Set by the start; empty: an empty album.</summary>
@@ -108,6 +108,7 @@ namespace UnityEngine.StandIn
                 case "openQRCodeScanner":
                     Log(method, args);
                     Host.UnitySendMessage("UIQRCodeScanner", "ReceiveMessage", QRCodeText ?? string.Empty);
+                    QRCodeText = string.Empty;   // held up once: the next scan is backed out of
                     return null;
                 case "TakePhotoThumbnails":
                     Host.UnitySendMessage(Arg(args, 0), "ReceiveMessage", TakePhotoThumbnails(Arg(args, 1)));

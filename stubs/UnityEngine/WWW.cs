@@ -1,5 +1,5 @@
-// Stand-in for Unity's engine: WWW downloads and WWWForm (see Object.cs). http(s) runs on HttpClient in the background;
-// file:// is read at once in the constructor (scripts busy-wait on isDone for local files).
+// Stand-in for Unity's engine: WWW downloads and WWWForm (see Object.cs). http(s) runs on HttpClient in the background, sent
+// in the order the scripts make them; file:// is read at once in the constructor (scripts busy-wait on isDone for local files).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,7 +43,7 @@ namespace UnityEngine
                 return;
             }
             Host.CountRequest(1);
-            Task.Run(() => Fetch(postData, headers));
+            _ = Fetch(postData, headers);   // sent from here, in the order the scripts make them
         }
 
         void ReadFile()

@@ -130,6 +130,10 @@ public class ARNewsJobsTests : SceneTest
         Assert.Null(Dialog);
         Assert.Equal("ARWordModule", Top);
         Assert.Equal("48", UserInfo.Gold);
+        Run("back", "tap UIARWordsList OnClickBTN 0", "type UICommonSearchList inputField 小");
+        Assert.Matches("names0: 小猫\\s+.+names1: 小狗\\s+.+names2: 小鸟", Show());
+        Run("back", "tap UIARWordsList OnClickBTN 1");
+        Assert.Matches("txtName: 小狗\\s+.+\\s+.+txtName: 小鸟", Show());
     }
 
     /// <summary>
@@ -167,7 +171,6 @@ public class ARNewsJobsTests : SceneTest
         scene.Settle(3);
         Assert.Equal("ARWordModule", Top);
         Assert.Equal("小猫 cat", Text("ARWordModule/txtCNEN"));
-        AndroidDevice.QRCodeText = string.Empty;
         Run("back");
         Assert.Equal("UIMain", Top);
         Assert.Equal("48", Text("FastChargePnl/txtGold"));
@@ -189,9 +192,9 @@ public class ARNewsJobsTests : SceneTest
         Assert.Equal(card == "999" ? 2 : 1, Count("openQRCodeScanner("));
     }
 
-    /// <summary>The coin gate: a cancelled purchase scans again; too few coins offers the charge screen.</summary>
+    /// <summary>The coin gate: a cancelled purchase scans again (the card is gone: back home); too few coins offers the charge screen.</summary>
     [Theory]
-    [InlineData("OnCancel", "2龙币，确认购买？", "UIQRCodeScanner")]
+    [InlineData("OnCancel", "2龙币，确认购买？", "UIMain")]
     [InlineData("OnConfirm", "您没有足够的龙币", "UICharge")]
     public void J41_TheCoinGateScansAgainOrOffersACharge(string tap, string ask, string top)
     {

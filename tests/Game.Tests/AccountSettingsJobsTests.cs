@@ -90,7 +90,11 @@ public class AccountSettingsJobsTests : SceneTest
         Start();
         Run("tap UILogin OnRegister");
         IsTop("UIRegister");
-        TypeCode("UIRegister", "13900000009", "1");
+        Run("type UIRegister PhoneNumber_InputField 13900000009");
+        Commands.Tap("UIRegister", "OnGetCode", null);
+        Assert.Contains("GetCodeBTN/getCodeTxt: 60s", Show());   // the countdown on the button's label
+        Settle();
+        Run("type UIRegister Code_InputField " + scene.Server.LastVcode("13900000009", "1"));
         Run("tap UIRegister OnNext", "type UIRegister Password1_InputField 654321", "type UIRegister Password2_InputField 654321", "tap UIRegister OnSure");
         IsTop("UILogin");
         Assert.Contains("PhoneNumber_InputField [input]: 13900000009", Show());

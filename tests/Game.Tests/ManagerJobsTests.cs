@@ -193,6 +193,7 @@ public class ManagerJobsTests : SceneTest
         var shown = img.GetComponent<UnityEngine.UI.Image>();
         Sprite placeholder = img.DefaultSpr;
         Assert.NotSame(placeholder, shown.sprite);
+        string saved = Path.Combine(data, "Images", ImageCloud.URLToImageName(img.URL));
 
         string url = files + "upload/c9.png";   // not there yet: 404
         img.URL = url;
@@ -200,10 +201,21 @@ public class ManagerJobsTests : SceneTest
         Assert.Same(placeholder, shown.sprite);
         Wait(5);
         Assert.Same(placeholder, shown.sprite);
-        Put(url, http.GetByteArrayAsync(files + "c9.png").Result);
+        Put(url, http.GetByteArrayAsync(files + "img/c1.png").Result);
         Assert.True(Until(() => shown.sprite != placeholder, 6));
         Assert.Equal(new Vector2(24, 24), img.GetNativeSize());
         Assert.True(File.Exists(Path.Combine(data, "Images", "c9.png")));
+
+        // The next launch shows the saved copy (over 1 KB), with no download: the file is not written again.
+        Assert.True(new FileInfo(saved).Length > 1024);
+        DateTime written = File.GetLastWriteTimeUtc(saved);
+        Start();
+        Login();
+        Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");
+        Settle();
+        img = Find<UIChildrenVideoClassifyItem>("UIChildrenVideoClassify/scrollView/0").img1;
+        Assert.NotSame(img.DefaultSpr, img.GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.Equal(written, File.GetLastWriteTimeUtc(saved));
     }
 
     [Fact]

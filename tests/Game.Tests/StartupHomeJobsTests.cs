@@ -285,6 +285,7 @@ public class StartupHomeJobsTests : SceneTest
         Start();
         Login("13800000002");
         Assert.Matches("\\[MainPanel\\]/scrollText: 欢迎加入.+大家庭，\n作为新用户，您获得了20龙币！", Show().Replace("\r", ""));
+        Assert.Equal("20", Gold);
 
         Tap("PopUINoticeboard", "OnSure");
         Assert.False(Shown("PopUINoticeboard"));
