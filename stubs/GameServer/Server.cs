@@ -1,6 +1,7 @@
 // Stand-in for the game's server. It answers every /api/... call the app makes (form posts with access_token first,
 // JSON bodies for thridLogin/thridBindPhone) in the JSON shapes the app's message classes read, keeps its state in
 // memory (seeded from seed.json) and serves the files its replies point at, on http://127.0.0.1:<port>/ only.
+// It also stands in for WeChat's sign-in service (/sns/oauth2/access_token), which the engine stand-in's WWW sends here.
 // Billing never pays by itself: orders stay unpaid until a test calls MarkPaid.
 using System;
 using System.Collections.Generic;
@@ -433,6 +434,16 @@ namespace GameServer
                     foreach (var x in db.users) x.third.Remove(acc);
                     u.third.Add(acc);
                     return Ok(new { access_token = NewToken(u) });
+                }
+                case "/sns/oauth2/access_token":
+                {
+                    // WeChat's sign-in service: a code from the phone's WeChat is "wx" and the signed-in openid in hex.
+                    string wxCode = G("code"), openid = null;
+                    try { if (wxCode.StartsWith("wx")) openid = Encoding.UTF8.GetString(Convert.FromHexString(wxCode.Substring(2))); }
+                    catch (FormatException) { }
+                    if (string.IsNullOrEmpty(openid)) return new { errcode = 40029, errmsg = "invalid code" };
+                    return new { access_token = Guid.NewGuid().ToString("N"), expires_in = 7200, refresh_token = Guid.NewGuid().ToString("N"),
+                        openid, scope = "snsapi_userinfo", unionid = "u" + openid };
                 }
                 case "/api/0/version/app":
                     return Ok(new { apk_url = F("app_" + set.version_code + ".apk"), appstore = set.appstore, version = set.version, version_code = set.version_code, forceVer = set.force_ver });

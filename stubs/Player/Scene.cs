@@ -23,7 +23,7 @@ namespace Player
 
         /// <summary>
         /// Starts the app as the player does: the server address (or a game server stand-in on
-        /// 127.0.0.1 at a free port) goes into AppConfig.HttpRequestUrl, the host gets its data folder
+        /// 127.0.0.1 at a free port) goes into AppConfig.HttpRequestUrl and serves WeChat's sign-in requests, the host gets its data folder
         /// and platform, the prefabs are registered and the scene is built. Run frames after it.
         /// </summary>
         public static Scene Start(string serverUrl = null, string dataPath = null, RuntimePlatform platform = RuntimePlatform.Android, bool realTime = false)
@@ -36,6 +36,7 @@ namespace Player
                 serverUrl = scene.Server.Url;
             }
             AppConfig.HttpRequestUrl = serverUrl.TrimEnd('/');
+            Host.WeChatApiUrl = serverUrl;
             if (!string.IsNullOrEmpty(dataPath)) Host.PersistentDataPath = dataPath;
             Host.Platform = platform;
             Host.Reset();

@@ -1,7 +1,7 @@
 // Stand-in for the Android phone's side of the app (the Java activity behind
 // UnityPlayer.currentActivity and its plugins). It is not the real device: it answers each native
-// call as a plain phone with no third-party apps installed would (no WeChat, QQ, Weibo or Taobao),
-// and its answers go back to the scripts the way the native side's do, through
+// call as a plain phone with the third-party apps that PhoneApps lists (by default none of WeChat, QQ,
+// Weibo or Taobao), and its answers go back to the scripts the way the native side's do, through
 // UnitySendMessage(gameObjectName, method, text), delivered by the frame loop in a later frame.
 using System;
 using System.Collections.Generic;
@@ -67,7 +67,7 @@ namespace UnityEngine.StandIn
                     Log(method, args);
                     return null;
                 case "isTaoBaoAppInstalled":
-                    return false;
+                    return PhoneApps.Has("TaoBao");
                 case "UnityCallQuit":
                     Log(method, args);
                     Application.Quit();
@@ -88,22 +88,25 @@ namespace UnityEngine.StandIn
                 case "Login_WX":
                 case "Login_QQ":
                 case "Login_Sina":
-                    Host.UnitySendMessage(Arg(args, 0), "ReMsgAppNotInstalled", method.Substring("Login_".Length));
+                    string answer = PhoneApps.LoginAnswer(method.Substring("Login_".Length));
+                    if (answer == null) Host.UnitySendMessage(Arg(args, 0), "ReMsgAppNotInstalled", method.Substring("Login_".Length));
+                    else Host.UnitySendMessage(Arg(args, 0), "ReceiveMessage", answer);
                     return null;
                 case "Share_Image":
                 case "Share_webpageUrl":
-                    Host.UnitySendMessage(Arg(args, 0), "ReceiveMessage", "1#-1");
+                    // "<from>#<code>": 1 WeChat, 3 Weibo; 0 shared, -1 the app is not installed.
+                    Host.UnitySendMessage(Arg(args, 0), "ReceiveMessage", PhoneApps.Has("WX") ? "1#0" : "1#-1");
                     return null;
                 case "Share_Sina_webpageUrl":
-                    Host.UnitySendMessage(Arg(args, 0), "ReceiveMessage", "3#-1");
+                    Host.UnitySendMessage(Arg(args, 0), "ReceiveMessage", PhoneApps.Has("Sina") ? "3#0" : "3#-1");
                     return null;
                 case "Pay_Ali":
                     // Alipay's result codes: "9000" paid, "6001" the user left the payment.
                     Host.UnitySendMessage(Arg(args, 0), "ReceiveMessage", TakePayNext() ? "9000" : "6001");
                     return null;
                 case "Pay_Weixin":
-                    // WeChat Pay's result codes: "0" paid, "-2" the user left the payment.
-                    Host.UnitySendMessage(Arg(args, 0), "ReceiveMessage", TakePayNext() ? "0" : "-2");
+                    // WeChat Pay's result codes: "0" paid, "-2" the user left the payment; without WeChat, "isnotWXAppInstalled".
+                    Host.UnitySendMessage(Arg(args, 0), "ReceiveMessage", !PhoneApps.Has("WX") ? "isnotWXAppInstalled" : TakePayNext() ? "0" : "-2");
                     return null;
                 case "openQRCodeScanner":
                     Log(method, args);

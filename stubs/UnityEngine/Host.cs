@@ -113,6 +113,9 @@ namespace UnityEngine.StandIn
 
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
 
+        /// <summary>Where WWW sends requests for WeChat's sign-in service (https://api.weixin.qq.com): its stand-in's base URL. Set by the start.</summary>
+        public static string WeChatApiUrl { get; set; } = string.Empty;
+
         public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static int ScreenWidth = 1920, ScreenHeight = 1080;

@@ -63,7 +63,9 @@ namespace UnityEngine
             string error = null;
             try
             {
-                using (var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url))
+                const string weChat = "https://api.weixin.qq.com/";
+                string target = url.StartsWith(weChat) ? Host.WeChatApiUrl.TrimEnd('/') + "/" + url.Substring(weChat.Length) : url;
+                using (var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, target))
                 {
                     if (postData != null) request.Content = new ByteArrayContent(postData);
                     if (headers != null)

@@ -105,19 +105,23 @@ public class AccountSettingsJobsTests : SceneTest
     }
 
     [Fact]
-    public void J17_ThirdPartyLoginSaysTheAppIsMissingAndASavedAccountLogsIn()
+    public void J17_ThirdPartyLoginNeedsTheAppThenLogsInOrBindsAPhoneFirst()
     {
         Start();
-        foreach (var p in new[] { new[] { "WX", "微信" }, new[] { "QQ", "QQ" }, new[] { "Sina", "微博" } })
-        {
-            Run("tap UILogin OnThirdPlatformLogin " + p[0]);
-            SeesDialog("您未安装" + p[1] + "客户端！");
-        }
-        // The account a phone with WeChat would hand back: UILogin's callback ends the login.
-        ThirdPlatformLoginLibary.SimpleLogin("WX", "wx_openid_demo", v => UserInfo.SendMsg("OnThirdPlatformLoginSucc", v));
-        scene.Settle();
+        Run("tap UILogin OnThirdPlatformLogin WX");
+        SeesDialog("您未安装微信客户端！");
+        PhoneApps.Installed = "WX=wx_openid_demo,QQ=qq_openid_new";
+        Run("tap UILogin OnThirdPlatformLogin WX");   // WeChat's code goes through its sign-in service's stand-in
         IsTop("UIMain");
         Assert.Equal(new[] { "WX", "wx_openid_demo", "13800000003", "" }, new[] { Pref("AccountType"), Pref("AccountValue"), Pref("PhoneNumber"), Pref("PassWord") });
+        Run("open UISetup", "tap UISetup OnClickBTN Quit_BTN", "tap UILogin OnThirdPlatformLogin QQ");
+        IsTop("UIBindPhone");
+        TypeCode("UIBindPhone", "13900000077", "4");
+        Run("tap UIBindPhone OnSure");
+        IsTop("UIMain");
+        Run("open UISetup", "tap UISetup OnClickBTN Quit_BTN", "tap UILogin OnThirdPlatformLogin QQ");   // the binding is kept
+        IsTop("UIMain");
+        Assert.Equal("13900000077", Pref("PhoneNumber"));
     }
 
     [Fact]

@@ -109,6 +109,10 @@ public class CoinsVideoJobsTests : SceneTest
         Assert.Equal("50", UserInfo.Gold);
 
         Tap("UICharge/scrollView/0", "OnItemClicked");
+        Tap("UIPay", "OnClickBTN", "1");
+        Assert.Equal("您未安装微信 [确定]", Dialog);
+        Tap("MessageBox", "OnConfirm");
+        PhoneApps.Installed = "WX";
         AndroidDevice.PayNextPayment();
         Tap("UIPay", "OnClickBTN", "1");
         Assert.Equal("充值成功，5分钟之内到账！ [确定]", Dialog);

@@ -28,7 +28,7 @@ public abstract class SceneTest : IDisposable
     {
         if (scene != null) scene.Dispose();
         if (own != null) own.Dispose();
-        AndroidDevice.QRCodeText = AndroidDevice.AlbumFolder = string.Empty;
+        AndroidDevice.QRCodeText = AndroidDevice.AlbumFolder = PhoneApps.Installed = string.Empty;
         AndroidDevice.FreeStorage = -1;
         Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         UINews.leftGoodNewsCount = 0; // a static: it ends with the app's process
