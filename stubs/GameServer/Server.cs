@@ -2,7 +2,7 @@
 // JSON bodies for thridLogin/thridBindPhone) in the JSON shapes the app's message classes read, keeps its state in
 // memory (seeded from seed.json) and serves the files its replies point at, on http://127.0.0.1:<port>/ only.
 // It also stands in for WeChat's sign-in service (/sns/oauth2/access_token), which the engine stand-in's WWW sends here.
-// Billing never pays by itself: orders stay unpaid until a test calls MarkPaid.
+// Billing never pays by itself: orders stay unpaid until a test calls MarkPaid (or AcceptReceipt for an Apple purchase).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,6 +32,7 @@ namespace GameServer
         readonly Dictionary<string, string> codes = new Dictionary<string, string>(), sent = new Dictionary<string, string>(), idents = new Dictionary<string, string>();
         readonly Dictionary<string, Order> orders = new Dictionary<string, Order>();
         readonly Dictionary<string, byte[]> uploads = new Dictionary<string, byte[]>();
+        readonly HashSet<string> receipts = new HashSet<string>();
         int seq;
         HttpListener listener;
 
@@ -102,6 +103,12 @@ namespace GameServer
                 if (o.coins > 0) Income(o.user, "充值" + o.product.name, o.coins);
                 return true;
             }
+        }
+
+        /// <summary>Apple's side: the receipt of a purchase its user completed (only a test's own call); one verify that brings it pays its order.</summary>
+        public void AcceptReceipt(string receipt)
+        {
+            lock (gate) receipts.Add(receipt);
         }
 
         void Loop()
@@ -668,7 +675,8 @@ namespace GameServer
                     if (pr == null || pr.price != G("p_price")) return Err("商品或价格有误");
                     return Ok(new { order_no = NewOrder(u, pr).id });
                 case "/api/0/pay/apple/verify":
-                    return Err("收据验证失败");
+                    if (!receipts.Remove(G("receipt")) || !orders.TryGetValue(G("order_no"), out var ao) || ao.user != u || !MarkPaid(ao.id)) return Err("收据验证失败");
+                    return Ok("");
                 case "/api/0/pay/recharge_list":
                     return Ok(new { pay_balance = u.coins.ToString(), list = Page(u.charges, pn) });
                 case "/api/0/pay/consum_list":

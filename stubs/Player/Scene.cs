@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -20,6 +21,12 @@ namespace Player
         /// <summary>Frames keep to about 30 a second of real time; off, they run as fast as they can.</summary>
         public bool RealTime { get; set; }
         public UIMain UIMain { get; private set; }
+
+        static Scene()
+        {
+            // The iPhone's native side ("__Internal" in AppStore) is the stand-in's library.
+            NativeLibrary.SetDllImportResolver(typeof(AppStore).Assembly, (name, assembly, path) => name == "__Internal" ? IPhoneDevice.Load() : IntPtr.Zero);
+        }
 
         /// <summary>
         /// Starts the app as the player does: the server address (or a game server stand-in on

@@ -179,7 +179,7 @@ namespace UnityEngine.StandIn
         }
 
         /// <summary>"&lt;code&gt;,&lt;free bytes&gt;" of the data folder's disk, the form StoragespaceLibary parses.</summary>
-        private static string GetStoragespace()
+        internal static string GetStoragespace()
         {
             if (FreeStorage >= 0)
             {

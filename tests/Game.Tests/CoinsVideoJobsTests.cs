@@ -128,21 +128,22 @@ public class CoinsVideoJobsTests : SceneTest
         Assert.Equal(new[] { "6.00 60龙币" }, Records());
     }
 
-    /// <summary>
-    /// iOS can't run here: AppStore's native side is not on this machine. What runs before it does:
-    /// the Apple product list and the order from init_applepay, then the store's own BuyItem.
-    /// </summary>
+    /// <summary>An Apple purchase on the iPhone stand-in ends unpaid; paid only by the test's own call, then verified and reloaded.</summary>
     [Fact]
-    public void J29_IosPurchaseOrdersOnTheServerThenCallsTheNativeStore()
+    public void J29_IosPurchaseIsUnpaidUnlessTheStorePaysThenTheReceiptIsVerified()
     {
         Start(platform: RuntimePlatform.IPhonePlayer);
         Tap("FastChargePnl", "OnCharge");
-        Assert.Equal(3, Rows<UIChargeItem>("UICharge").Length);
         Tap("UICharge/scrollView/0", "OnItemClicked");
-        Assert.NotNull(own.LastOrderId);
         Assert.Contains("支付订单：" + own.LastOrderId, log.ToString());
-        Assert.Contains("at AppStore._BuyItem", log.ToString());
+        Assert.Equal("购买失败！ [确定]", Dialog);
+        Tap("MessageBox", "OnConfirm");
         Assert.Equal("50", UserInfo.Gold);
+
+        own.AcceptReceipt(IPhoneDevice.PayNextPurchase());
+        Tap("UICharge/scrollView/0", "OnItemClicked");
+        Assert.Equal("购买成功 [确定]", Dialog);
+        Assert.Equal("110", UserInfo.Gold);
     }
 
     [Fact]
