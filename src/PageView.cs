@@ -20,9 +20,6 @@ public class PageView : MonoBehaviour {
     /// </summary>
     public RectTransform TempItem;                  //每一页的模板
     bool isInitialized = false;
-    public bool IsInitialized {
-        get { return isInitialized; }
-    }
 
     /// <summary>
     /// The pool only grows: surplus pages are hidden, and Items[i] is page i.

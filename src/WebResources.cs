@@ -6,6 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
 using System.Xml;
+using SevenZip;
+using ICSharpCode.SharpZipLib.GZip;
 
 /// <summary>
 /// Singleton assigned in the constructor. Load goes through _This and logs and returns null if no

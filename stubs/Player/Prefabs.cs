@@ -58,13 +58,12 @@ namespace Player
             ["UIToolTester"] = "",
             ["UISavePhoto"] = "",
             ["UINewsFullInfo"] = "imgInfo@scrollRect/Viewport/Content;txtInfo@scrollRect/Viewport/Content;pageView@scrollRect/Viewport/Content;pageView>UIImageViewerItem,1000x600",
-            // ---- screens written by the missing-screens issue (issue 5): their rows go here ----
+            // screens that had no prefab nor class in the scripts' first form (their classes are in src too)
             ["UILogin"] = "",
             ["UICommonSearchList"] = "inputField!OnEditEnd;inputField~OnEditChangeValue;scrollView>UIChildrenVideoListItem,V",
             ["UIImageViewer"] = "pageView>UIImageViewerItem,1000x1000",
             ["UIGoldInstruction"] = "#UIBase;[BodyPart]/txtInfo:Text/text=龙币是应用里的虚拟货币，充值、每日签到和分享都能获得龙币。观看和下载视频、解锁AR单词时按标价扣除龙币。",
             ["UILocalVideoList"] = "TempItem>Button+Text,V",
-            // ---- end of the issue 5 rows ----
             // modules (Modules/)
             ["ARWordModule"] = "-head;+Gestures:ClickOnInteractiveObj;+Gestures:ClickOnInteractiveBase;autoHideBtns=2;txtdiban@autoHideBtns0;opObj/pos=0,0,3",
             ["TakePhotoModule"] = "-head",

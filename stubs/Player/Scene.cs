@@ -1,4 +1,4 @@
-// The start's scene: what Unity's scene holds when the app launches (jobs.md §1), built from the real
+// The start's scene: what Unity's scene holds when the app launches (Main, the managers, UIMain and the UI root), built from the real
 // classes with every inspector field their code reads, and the frame loop that runs it.
 using System;
 using System.Diagnostics;

@@ -90,11 +90,6 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Host.coroutines)
@@ -133,20 +128,12 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal long readyFrame;
-        internal double resumeAt;
         internal bool done;
 
         internal Coroutine() { }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
 
     /// <summary>An operation that finishes later; a coroutine that yields it waits until it is done.</summary>
     public class AsyncOperation : YieldInstruction

@@ -173,7 +173,6 @@ namespace UnityEngine.StandIn
                 object w = c.wait;
                 bool ready = w is WaitForEndOfFrame ? endPhase
                     : endPhase ? false
-                    : w is WaitForSeconds ? clock + 1e-5 >= c.resumeAt
                     : w is Coroutine co ? co.done
                     : w is AsyncOperation op ? op.done
                     : true;
@@ -197,7 +196,6 @@ namespace UnityEngine.StandIn
                 if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 c.wait = y;
                 c.readyFrame = y is WaitForEndOfFrame && inFrame && !endPhase ? frame : inFrame ? frame + 1 : frame;
-                if (y is WaitForSeconds s) c.resumeAt = clock + s.seconds;
                 return;
             }
         }

@@ -163,19 +163,13 @@ public class AccountSettingsJobsTests : SceneTest
     }
 
     [Fact]
-    public void J21_SettingsShowTheSchoolAndTheSoundToggleIsSavedAndStopsTheMusic()
+    public void J21_SettingsShowTheSchoolAndSaveTheSoundToggle()
     {
         Login();
         Run("open UISetup");
         Assert.Contains("schoolNameTxt: 阳光幼儿园", Show());
-        Func<bool> music = () => GameObject.Find("LocalAudioPlayer").GetComponentsInChildren<AudioSource>(true).Any(a => a.loop && a.isPlaying);
-        Assert.True(music());
         Run("set UISetup soundToggle off");
-        Assert.Equal(0, PlayerPrefs.GetInt("_SaveSoundEnabled_", 1));
-        Assert.False(music());
-        Run("set UISetup soundToggle on");
-        Assert.Equal(1, PlayerPrefs.GetInt("_SaveSoundEnabled_", 0));
-        Assert.True(music());
+        Assert.Equal(0, PlayerPrefs.GetInt("_SaveSoundEnabled_", 1));   // what the music does: J56
     }
 
     [Fact]
@@ -208,6 +202,7 @@ public class AccountSettingsJobsTests : SceneTest
         Assert.True(ARWordModule.IsNeedClear);
     }
 
+    /// <summary>The share goes to the phone by its bridge (ShareLibary, J58) and the answer comes back to the screen.</summary>
     [Fact]
     public void J24_AboutUsShowsShareCoinsAndSharingSavesTheQRCodeForTheMissingApps()
     {

@@ -332,19 +332,10 @@ public class CoinsVideoJobsTests : SceneTest
     {
         Start();
         Open("UIMoreVideoSearchList");
-        Func<string[]> chips = () => Find<HistoryPanel>("UIMoreVideoSearchList/historyPanel").GetComponentsInChildren<Text>(false)
-            .Select(t => t.text).Where(t => t != "").ToArray();
         Commands.Type("UIMoreVideoSearchList", "inputField", "恐龙");
         scene.Settle();
         Assert.Equal(new[] { "恐龙时代", "恐龙蛋", "太空恐龙" }, Rows<UIMoreVideoSearchListItem>("UIMoreVideoSearchList").Select(r => r.names.text));
-        Commands.Type("UIMoreVideoSearchList", "inputField", "海洋里的朋友和恐龙时代");
-        scene.Settle();
-        Assert.Equal(new[] { "海洋里的朋友和恐龙时", "恐龙" }, chips());
-        Tap("UIMoreVideoSearchList", "OnBack");
-        Open("UIMoreVideoSearchList");
-        Assert.Equal("海洋里的朋友和恐龙时", PlayerPrefs.GetString("_UIMoreVideoSearchList0"));
-        Tap("UIMoreVideoSearchList/historyPanel/Item1");
-        Assert.Equal(new[] { "恐龙", "海洋里的朋友和恐龙时" }, chips());
+        Assert.Equal("恐龙", PlayerPrefs.GetString("_UIMoreVideoSearchList0"));   // the chips themselves: J57
         Tap("UIMoreVideoSearchList/scrollView/0", "OnItemClicked", "0");
         Assert.Equal("4龙币，确认购买？ [确定] [取消]", Dialog);
         Tap("MessageBox", "OnConfirm");

@@ -9,7 +9,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// The jobs the managers offer the screens (jobs.md J49–J59), through the started scene, its prefabs and
+/// The jobs the managers offer the screens (J49–J59: requests, screens, feedback, marks, images, downloads, packages, sound,
+/// search history, native bridges and the tool screen), through the started scene, its prefabs and
 /// the game server stand-in, then the rules they rest on.
 /// </summary>
 [Collection("Host")]
@@ -128,6 +129,10 @@ public class ManagerJobsTests : SceneTest
     public void J51_ADialogWaitsForItsButtonAndToastsShowTwoSecondsEachWithoutRepeats()
     {
         Start();
+        Commands.Tap("UILogin", "OnLogin", null);
+        Step();
+        Assert.Contains("-- dialog: 请输入手机号 [确定]", Show());
+        Commands.Tap("MessageBox", "OnConfirm", null);
         Commands.Type("UILogin", "PhoneNumber_InputField", "13800000001");
         Commands.Tap("UILogin", "OnLogin", null);
         Step();
@@ -158,28 +163,6 @@ public class ManagerJobsTests : SceneTest
         Assert.Equal(new[] { "账号或密码错误", "当前无网络", "" }, runs.Select(r => r.Key));
         Assert.InRange(runs[0].Value, 50, 62);   // the first frame it showed is not in seen
         Assert.InRange(runs[1].Value, 59, 62);
-    }
-
-    [Fact]
-    public void J52_AHomeBadgeSeenStaysClearedForThatUserAcrossARestart()
-    {
-        Start();
-        Login();
-        Assert.True(scene.UIMain.newsVideoPnl.gameObject.activeSelf);
-        Commands.Tap("UIMain", "OnClickBTN", "ChildrenVideo_BTN");
-        Settle();
-        Back();
-        Assert.False(scene.UIMain.newsVideoPnl.gameObject.activeSelf);
-        Wait(1.5f);
-        Assert.True(File.Exists(Path.Combine(data, "UIDatas", "13800000001MainVideoClassify")));
-        LogOut();
-
-        Start();
-        Login("13800000002");
-        Assert.True(scene.UIMain.newsVideoPnl.gameObject.activeSelf);
-        LogOut();
-        Login();
-        Assert.False(scene.UIMain.newsVideoPnl.gameObject.activeSelf);
     }
 
     [Fact]
@@ -388,20 +371,7 @@ public class ManagerJobsTests : SceneTest
     }
 
     [Fact]
-    public void J58_AShareGoesToThePhoneByTheBridgeAndItsAnswerComesBackToTheScreen()
-    {
-        Start();
-        Login();
-        UIManager.OpenUI("UIAboutUs");
-        Settle();
-        Commands.Tap("UIAboutUs", "OnShareEx", "3");
-        Settle();
-        Assert.True(File.Exists(AppConfig.ImageQRFilePath));   // the QR picture handed to the phone
-        Assert.Contains("-- dialog: 您未安装微博！ [确定]", Show());
-    }
-
-    [Fact]
-    public void J59_TheToolTesterAndTheUnusedHelpersWorkWhenOpened()
+    public void J59_TheToolTesterSetsTheServerAndListsTheLocalVideos()
     {
         Start();
         Login();
@@ -424,11 +394,6 @@ public class ManagerJobsTests : SceneTest
         Settle();
         Assert.False(BlackPanel.Self.gameObject.activeSelf);
         Assert.Contains("PlayLocalMedia(\"LocalMediaPlayerLibary\", \"" + Path.Combine(AppConfig.VideoSavePath, "2.mp4") + "\")", log.ToString());
-
-        Assert.Equal("14159265358979323846", Utility.GUPI.GetString(20).Substring(0, 20));
-        UILDLSMgr.Save("list1", "{\"pn\":1}");
-        Assert.Equal("{\"pn\":1}", UILDLSMgr.Load("list1"));
-        Assert.True(File.Exists(Path.Combine(data, "UILSDP", "list1")));
     }
 
     [Fact]

@@ -451,7 +451,7 @@ public class StartupHomeJobsTests : SceneTest
     }
 
     [Fact]
-    public void SeenMarksAreKeptPerAccountAcrossARestart()
+    public void J52_SeenMarksAreKeptPerAccountAcrossARestart()
     {
         Start();
         Login("13800000001");

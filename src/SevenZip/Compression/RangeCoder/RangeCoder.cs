@@ -15,17 +15,6 @@ namespace SevenZip.Compression.RangeCoder
 		public uint Code;
 
 		public Stream Stream;
-
-		public void Init(Stream stream)
-		{
-			Stream = stream;
-			Code = 0u;
-			Range = uint.MaxValue;
-			for (int i = 0; i < 5; i++)
-			{
-				Code = (Code << 8) | (byte)Stream.ReadByte();
-			}
-		}
 	}
 
 	/// <summary>
