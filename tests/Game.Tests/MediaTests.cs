@@ -18,7 +18,7 @@ public class MediaTests : SceneTest
     public void ARWordModuleShowsTheWordOfItsPackageAndATapOnTheModelPlaysWordMp3()
     {
         Start();
-        UIManager.OpenUI("ARWordModule", new object[] { files + "arw/101.zip", files + "w101.png" });
+        UIManager.OpenUI("ARWordModule", new object[] { files + "arw/101.zip", files + "img/w101.png" });
         scene.Settle(4);
         var module = Find<ARWordModule>("ARWordModule");
         InteractiveModel model = module.opObj.GetComponentInChildren<InteractiveModel>();
