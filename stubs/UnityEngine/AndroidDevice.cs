@@ -78,7 +78,7 @@ namespace UnityEngine.StandIn
                     SetParentalControlTime(Arg(args, 0));
                     return null;
                 case "GetStoragespace":
-                    return GetStoragespace();
+                    return "0," + FreeBytes();   // "<code>,<free bytes>", the form StoragespaceLibary parses
                 case "PlayLocalMedia":
                 case "PlayAliVcMedia":
                     // The video plays to its end, then the player answers "1".
@@ -110,8 +110,7 @@ namespace UnityEngine.StandIn
                     return null;
                 case "openQRCodeScanner":
                     Log(method, args);
-                    Host.UnitySendMessage("UIQRCodeScanner", "ReceiveMessage", QRCodeText ?? string.Empty);
-                    QRCodeText = string.Empty;   // held up once: the next scan is backed out of
+                    ScanQRCode();
                     return null;
                 case "TakePhotoThumbnails":
                     Host.UnitySendMessage(Arg(args, 0), "ReceiveMessage", TakePhotoThumbnails(Arg(args, 1)));
@@ -178,12 +177,19 @@ namespace UnityEngine.StandIn
             }
         }
 
-        /// <summary>"&lt;code&gt;,&lt;free bytes&gt;" of the data folder's disk, the form StoragespaceLibary parses.</summary>
-        internal static string GetStoragespace()
+        /// <summary>The QR scanner answers the card held up (QRCodeText) once: the next scan is backed out of.</summary>
+        internal static void ScanQRCode()
+        {
+            Host.UnitySendMessage("UIQRCodeScanner", "ReceiveMessage", QRCodeText ?? string.Empty);
+            QRCodeText = string.Empty;
+        }
+
+        /// <summary>Free bytes of the phone's storage: FreeStorage when set, else what the data folder's disk has.</summary>
+        internal static long FreeBytes()
         {
             if (FreeStorage >= 0)
             {
-                return "0," + FreeStorage;
+                return FreeStorage;
             }
             string root = Path.GetPathRoot(Path.GetFullPath(Application.persistentDataPath));
             long free = 0L;
@@ -195,7 +201,7 @@ namespace UnityEngine.StandIn
             {
                 Debug.LogError("GetStoragespace: " + ex.Message);
             }
-            return "0," + free;
+            return free;
         }
 
         /// <summary>The album picker: up to n pictures of AlbumFolder, by name, each its own thumbnail.</summary>

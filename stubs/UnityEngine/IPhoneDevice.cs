@@ -71,7 +71,7 @@ namespace UnityEngine.StandIn
                 case "_EnablePhoto":
                     return 1;
                 case "_GetStoragespace":
-                    return long.Parse(AndroidDevice.GetStoragespace().Split(',')[1]);
+                    return AndroidDevice.FreeBytes();
                 case "_ThirdPlatformLogin":
                     string answer = PhoneApps.LoginAnswer(a[0]);
                     if (answer == null) Host.UnitySendMessage("ThirdPlatformLoginLibary", "ReMsgAppNotInstalled", a[0]);
@@ -86,8 +86,7 @@ namespace UnityEngine.StandIn
                     return PhoneApps.Has("WX") ? 1 : 0;
                 case "_openQRCodeScanner":
                     Log(method, a);
-                    Host.UnitySendMessage("UIQRCodeScanner", "ReceiveMessage", AndroidDevice.QRCodeText ?? string.Empty);
-                    AndroidDevice.QRCodeText = string.Empty;   // held up once, as on the Android phone
+                    AndroidDevice.ScanQRCode();
                     return 0;
                 default:   // _openWebView, _WxShare, _WbShare
                     Log(method, a);
