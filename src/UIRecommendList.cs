@@ -161,16 +161,12 @@ public class UIRecommendList : UIBase
         {
             scrollView.Refresh(0);
         }
-        // Clearing a non-empty field is left to trigger the reload through the field's end-edit
-        // handler; a field that is already empty reloads here.
+        // Setting the text from code fires no end-edit, so the reload is asked here in either case.
         if (!string.IsNullOrEmpty(inputField.text))
         {
             inputField.text = string.Empty;
         }
-        else
-        {
-            GetHttpMsgs();
-        }
+        GetHttpMsgs();
     }
 
     string getSelectedIds()

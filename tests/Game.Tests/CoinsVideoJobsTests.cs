@@ -278,6 +278,11 @@ public class CoinsVideoJobsTests : SceneTest
         Tap("UIRecommendList", "OnClickSubmitBTN");
         Assert.Equal("今天推荐数量已用完 [确定]", Dialog);
         Assert.Equal(new[] { "拔萝卜" }, names());
+        Tap("MessageBox", "OnConfirm");
+        Commands.Type("UIRecommendList", "inputField", "萝");
+        Tap("UIRecommendList", "OnBack");
+        Tap("UIChildrenVideoList", "OnClickBTN", "1");   // reopened with text left in the field
+        Assert.Equal(new[] { "拔萝卜" }, names());
     }
 
     [Fact]
