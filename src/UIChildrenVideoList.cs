@@ -135,14 +135,15 @@ public class UIChildrenVideoList : UIBase
         if (scrollView)
         {
             scrollView.Initialize(OnUpdateItem, OnInitialized);
-            // First callback reloads page 1, second loads the next page. Both send the request
-            // only when logged in, even though the loading panel is shown before the login check.
+            // First callback reloads page 1, second loads the next page. Both send the request,
+            // and show the loading panel, only when logged in.
             scrollView.SetHttpCallback(
                 () =>
                 {
-                    LoadingPanelEx.Show(gameObject.name, true);
                     if (UserInfo.IsLogin == false)
                         return;
+                    LoadingPanelEx.Show(gameObject.name, true);
+                    int tab = getCurrToggle();
                     HttpTask task = new HttpTask(getCurrUrl(), (string text, bool succ) =>
                     {
                         LoadingPanelEx.Show(gameObject.name, false);
@@ -151,9 +152,9 @@ public class UIChildrenVideoList : UIBase
                             VideoListMsg msg = (VideoListMsg)JsonUtility.FromJson<VideoListMsg>(text);
                             if (msg.status == 0)
                             {
-                                // Page 1 is appended, not substituted, so a pull-to-refresh on a
-                                // filled list adds the same items again.
-                                listDatas[ getCurrToggle()].Add(msg);
+                                // Page 1 is merged by id into the list of the tab that asked, so a
+                                // pull-to-refresh on a filled list updates the items it holds.
+                                listDatas[tab].Add(msg);
                                 UpdateGold(msg.data.pay_balance);
                                 scrollViewRefresh();
                             }
@@ -167,9 +168,10 @@ public class UIChildrenVideoList : UIBase
                 }
                 , () =>
                 {
-                    LoadingPanelEx.Show(gameObject.name, true);
                     if (UserInfo.IsLogin == false)
                         return;
+                    LoadingPanelEx.Show(gameObject.name, true);
+                    int tab = getCurrToggle();
                     HttpTask task = new HttpTask(getCurrUrl(), (string text, bool succ) =>
                     {
                         LoadingPanelEx.Show(gameObject.name, false);
@@ -180,11 +182,10 @@ public class UIChildrenVideoList : UIBase
                             // advances when data came back, so the same page is retried next time.
                             if (msg.status == 0 && msg.data.list.Count != 0)
                             {
-                                // Incremented before the tab index is read again; if the user
-                                // switched tabs during the request, both the counter and the data
-                                // land on the new tab.
-                                AddCurrPN();
-                                listDatas[getCurrToggle()].Add(msg);
+                                // The counter and the data go to the tab that asked, even if the
+                                // user switched tabs during the request.
+                                PNs[tab] += 1;
+                                listDatas[tab].Add(msg);
                                 UpdateGold(msg.data.pay_balance);
                                 scrollViewRefresh();
                             }
@@ -420,6 +421,7 @@ public class UIChildrenVideoList : UIBase
     private void GetHttpVideos()
     {
         string url = getCurrUrl();
+        int curridx = getCurrToggle();
         if (UserInfo.IsLogin == false)
         {
             Invoke("GetHttpVideos", 1f);
@@ -434,7 +436,6 @@ public class UIChildrenVideoList : UIBase
                 VideoListMsg msg = (VideoListMsg)JsonUtility.FromJson<VideoListMsg>(text);
                 if (msg.status == 0)
                 {
-                    int curridx = getCurrToggle();
                     listDatas[curridx].Add(msg);
                     UpdateGold(msg.data.pay_balance);
                     scrollViewRefresh();

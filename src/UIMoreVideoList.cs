@@ -75,9 +75,9 @@ public class UIMoreVideoList : UIBase
             scrollView.SetHttpCallback(
                 delegate ()
                 {
-                    LoadingPanelEx.Show(gameObject.name, true);
                     if (!UserInfo.IsLogin)
                         return;
+                    LoadingPanelEx.Show(gameObject.name, true);
 
                     var task = new HttpTask(getCurrUrl(), delegate (string text, bool succ)
                     {
@@ -105,9 +105,9 @@ public class UIMoreVideoList : UIBase
                 ,
                 delegate ()
                 {
-                    LoadingPanelEx.Show(gameObject.name, true);
                     if (!UserInfo.IsLogin)
                         return;
+                    LoadingPanelEx.Show(gameObject.name, true);
 
                     var task = new HttpTask(getCurrUrl(), delegate (string text, bool succ)
                     {
