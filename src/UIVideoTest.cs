@@ -168,8 +168,10 @@ public class UIVideoTest : UIBase {
 		WWW www = new WWW(path);
 		yield return www;
 		if (www.error == null && www.audioClip != null) {
-			// Add throws if the same feedback file loads twice before the first finishes.
-			resourceAudios.Add(keyname, www.audioClip);
+			// The same feedback file may load twice before the first finishes; the first is kept.
+			if(!resourceAudios.ContainsKey(keyname)) {
+				resourceAudios.Add(keyname, www.audioClip);
+			}
 		}
 	}
 
