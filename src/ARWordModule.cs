@@ -338,7 +338,7 @@ public class ARWordModule : UIBase
             RealLookAt();
 
             // Only the cached path hides the overlay here; the other paths hide it in the bundle
-            // callback, so a failed download or a zip without word.ab leaves it up.
+            // callback, or in the download callback when the download fails or has no word.ab.
             LoadingPanelEx.Show(gameObject.name, false);
         }
         else
@@ -370,6 +370,7 @@ public class ARWordModule : UIBase
                         }
                         else
                         {
+                            LoadingPanelEx.Show(gameObject.name, false);
                             if (IsActived)
                             {
                                 MessageBox.ShowOnlyText("zip包里不存在 word.ab");
@@ -378,6 +379,7 @@ public class ARWordModule : UIBase
                     }
                     else
                     {
+                        LoadingPanelEx.Show(gameObject.name, false);
                         Debug.Log(txt);
                     }
                 });
@@ -505,6 +507,6 @@ public class ARWordModule : UIBase
     public void OnImgGuide()
     {
         IsARWordImgGuided = true;
-        ImgGuide.SetActive(IsARWordImgGuided);
+        ImgGuide.SetActive(false);
     }
 }

@@ -238,6 +238,17 @@ public class ARNewsJobsTests : SceneTest
         Assert.All(m.autoHideBtns, b => Assert.True(b.activeSelf));
         Run("back", "open ARWordModule " + Word("101"));
         Assert.False(m.ImgGuide.activeInHierarchy);
+        // Offline, a word not yet downloaded: the overlay goes when the download fails.
+        Host.InternetReachability = NetworkReachability.NotReachable;
+        Run("back", "open ARWordModule " + Word("102"));
+        scene.Settle(3);
+        Assert.False(LoadingPanelEx.Self.loadImg.gameObject.activeSelf);
+        Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        // Logged out, the guide shows on each open and a tap still closes it.
+        Run("back", "open UISetup", "tap UISetup OnClickBTN Quit_BTN", "open ARWordModule " + Word("101"));
+        Assert.True(m.ImgGuide.activeInHierarchy);
+        Run("tap ARWordModule OnImgGuide");
+        Assert.False(m.ImgGuide.activeInHierarchy);
     }
 
     /// <summary>A cache clear in the settings destroys the cached model; the next open builds the word again.</summary>
