@@ -109,14 +109,13 @@ public class UIARWordsList : UIBase
 		{
 			scrollView.Initialize(OnUpdateItem,OnInitialized);
 			// The first callback reloads page 1 and appends it; the second fetches the next page
-			// with the stored page number.
+			// with the stored page number. Both show the loading panel only when logged in.
 			scrollView.SetHttpCallback(()=>
 			                           {
-				LoadingPanelEx.Show(gameObject.name,true);
-				// When not logged in, this returns before any request, and the hide call only runs
-				// in a response, so the loading panel stays shown.
 				if(!UserInfo.IsLogin)
 					return;
+				LoadingPanelEx.Show(gameObject.name,true);
+				int tab = getCurrToggle();
 				
 				HttpTask H = new HttpTask(getCurrUrl(), delegate(string text, bool succ) {
 					if(succ)
@@ -124,10 +123,9 @@ public class UIARWordsList : UIBase
 						ARWordsListMsg msg = JsonUtility.FromJson<ARWordsListMsg>(text);
 						if(msg.status == 0)
 						{
-							// The tab is read when the response arrives, so if the tab changes
-							// while the request is in flight, the page is stored under the new
-							// tab.
-							listDatas[getCurrToggle()].Add(msg);
+							// The page goes to the tab that asked, even if the user switched tabs
+							// while the request was in flight.
+							listDatas[tab].Add(msg);
 							UpdateGold(msg.data.pay_balance);
 							scrollViewRefresh();
 						}
@@ -143,9 +141,10 @@ public class UIARWordsList : UIBase
 			},
 				()=>
 			                           {
-				LoadingPanelEx.Show(gameObject.name,true);
 				if(!UserInfo.IsLogin)
 					return;
+				LoadingPanelEx.Show(gameObject.name,true);
+				int tab = getCurrToggle();
 				
 				HttpTask H = new HttpTask(getCurrUrl(), delegate(string text, bool succ) {
 					
@@ -156,8 +155,8 @@ public class UIARWordsList : UIBase
 						// next scroll asks for the same page again.
 						if(msg.status == 0 && msg.data.list.Count!=0)
 						{
-							AddCurrPN();
-							listDatas[getCurrToggle()].Add(msg);
+							PNs[tab]++;
+							listDatas[tab].Add(msg);
 							UpdateGold(msg.data.pay_balance);
 							scrollViewRefresh();
 						}
@@ -378,7 +377,7 @@ public class UIARWordsList : UIBase
 	private void GetHttpMsgs()
 	{
 		string WordsListUrl = getCurrUrl();
-		
+		int status = getCurrToggle();
 		
 		if(!UserInfo.IsLogin)
 		{
@@ -394,7 +393,6 @@ public class UIARWordsList : UIBase
 				ARWordsListMsg msg = JsonUtility.FromJson<ARWordsListMsg>(text);
 				if(msg.status == 0)
 				{
-					int status = getCurrToggle();
 					listDatas[status].Add(msg);
 					UpdateGold(msg.data.pay_balance);
 					scrollViewRefresh();
