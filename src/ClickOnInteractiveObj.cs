@@ -31,7 +31,7 @@ public class ClickOnInteractiveObj : MonoBehaviour
     /// </summary>
     void UpdateMSR()
     {
-        if (EventSystem.current && EventSystem.current.IsPointerOverGameObject())
+        if (EventSystem.current && EventSystem.current.IsPointerOverGameObject(Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1))
             return;
 
         if (Input.touchCount > 0) {

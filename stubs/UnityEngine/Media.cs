@@ -364,7 +364,9 @@ namespace UnityEngine
     {
         internal TouchPhase m_Phase;
         internal Vector2 m_Position;
+        internal int m_FingerId;
 
+        public int fingerId { get { return m_FingerId; } }
         public TouchPhase phase { get { return m_Phase; } }
         public Vector2 position { get { return m_Position; } }
     }

@@ -39,6 +39,8 @@ namespace UnityEngine.EventSystems
 
         public bool IsPointerOverGameObject() { return false; }
 
+        public bool IsPointerOverGameObject(int pointerId) { return false; }
+
         public void SetSelectedGameObject(GameObject selected) { m_CurrentSelected = selected; }
 
         void OnEnable() { current = this; }
