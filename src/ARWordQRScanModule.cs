@@ -87,6 +87,7 @@ public class ARWordQRScanModule : UIBase
             if (webCamTexture != null)
             {
                 webCamTexture.Stop();
+                Destroy(webCamTexture);
             }
 
             // Waits frame by frame until the scan box size can be computed from the canvas scaler.
@@ -117,6 +118,7 @@ public class ARWordQRScanModule : UIBase
         if (webCamTexture != null)
         {
             webCamTexture.Stop();
+            Destroy(webCamTexture);
             webCamTexture = null;
         }
     }

@@ -167,6 +167,7 @@ public class InteractiveBase : MonoBehaviour
         {
             currAC = www.audioClip;
         }
+        www.Dispose();
     }
 
     protected bool IsActived

@@ -39,8 +39,8 @@ public class STCamDeviceController : MonoBehaviour
         // Reference resolution equals the screen, so UI units map one to one onto pixels.
         CanScaler.referenceResolution = new Vector2(Screen.width, Screen.height);
         // Orthographic size is half the view height in world units; at 100 pixels per unit, a
-        // 1080-wide screen gives 5.4.
-        camMain.orthographicSize = Screen.width / 100f / 2f;
+        // 1920-high screen gives 9.6.
+        camMain.orthographicSize = Screen.height / 100f / 2f;
         //设置显示图片大小
         showImg.rectTransform.anchorMin = new Vector2(.5f, .5f);
         showImg.rectTransform.anchorMax = new Vector2(.5f, .5f);
@@ -59,6 +59,7 @@ public class STCamDeviceController : MonoBehaviour
             if (camTexture != null)
             {
                 camTexture.Stop();
+                Destroy(camTexture);
             }
             WebCamDevice[] cams = WebCamTexture.devices;
             // When the selected index exceeds the available devices, nothing starts and the feed
@@ -82,6 +83,7 @@ public class STCamDeviceController : MonoBehaviour
         if (camTexture != null)
         {
             camTexture.Stop();
+            Destroy(camTexture);
             camTexture = null;
         }
     }

@@ -78,9 +78,8 @@ public class UISavePhoto : UIBase
 		if (t2dPhoto != null) 
 		{
 			byte[] bytes = t2dPhoto.EncodeToJPG();
-			// File name is the local timestamp to the second, so two saves within the same second
-			// produce the same path.
-			string savePath = string.Format("{0}/{1}.jpg", Utility.GUFunc.GetDCIMPath() ,System.DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss-ms" ) );
+			// File name is the local timestamp to the millisecond.
+			string savePath = string.Format("{0}/{1}.jpg", Utility.GUFunc.GetDCIMPath() ,System.DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss-fff" ) );
 			Debug.Log( savePath );
 			File.WriteAllBytes( savePath, bytes );
 			
