@@ -31,6 +31,7 @@ namespace UnityEngine
         Texture2D textureCache;
         AudioClip audioCache;
         AssetBundle bundleCache;
+        readonly long frame = Host.frame;
 
         public WWW(string url) : this(url, null, null) { }
 
@@ -113,7 +114,8 @@ namespace UnityEngine
 
         public bool isDone { get { return done; } }
 
-        public override bool keepWaiting { get { return !done; } }
+        /// <summary>As in Unity, a yielded WWW resumes its coroutine on a later frame than the one that made it.</summary>
+        public override bool keepWaiting { get { return !done || Host.frame == frame; } }
 
         /// <summary>Null on success, otherwise the reason (the status line for a non-2xx answer).</summary>
         public string error { get { return done ? err : null; } }
