@@ -41,13 +41,11 @@ public class UINewsList : UIBase
             scrollView.SetHttpCallback(/*setAdd*/
             delegate
             {
-                // The loading panel is shown before the login check, so when not logged in it
-                // stays up and is not hidden here.
-                LoadingPanelEx.Show(gameObject.name, true);
                 if (!UserInfo.IsLogin)
                 {
                     return;
                 }
+                LoadingPanelEx.Show(gameObject.name, true);
                 // The tab is captured when the request is made, so a reply that arrives after the
                 // user switches tabs still goes into the right list.
                 int currToggleIdx = getCurrToggle();
@@ -58,32 +56,35 @@ public class UINewsList : UIBase
                         NewsListMsg msg = JsonUtility.FromJson<NewsListMsg>(text);
                         if (msg.status == 0)
                         {
+                            // Page 1 replaces the tab's list, and its page counter starts again.
                             if (currToggleIdx == 0)
                             {
+                                newsListMsgSchool.Clear();
                                 newsListMsgSchool.Add(msg);
+                                currPNs[0] = 2;
                             }
                             else if (currToggleIdx == 1)
                             {
+                                newsListMsgAll.Clear();
                                 newsListMsgAll.Add(msg);
+                                currPNs[1] = 2;
                             }
                             UpdateByType();
                         }
                     }
                     LoadingPanelEx.Show(gameObject.name, false);
                 });
-                // This callback always asks for page 1 and appends it, and the page counters are
-                // not reset.
                 task.AddValue("pn", "1");
                 HttpMgr.AddTask(task);
             }
             , /*setAddMin*/
             delegate
             {
-                LoadingPanelEx.Show(gameObject.name, true);
                 if (!UserInfo.IsLogin)
                 {
                     return;
                 }
+                LoadingPanelEx.Show(gameObject.name, true);
                 int currToggleIdx = getCurrToggle();
                 HttpTask task = new HttpTask(getCurrUrl(), delegate (string text, bool succ)
                 {
@@ -94,7 +95,7 @@ public class UINewsList : UIBase
                         // for again on the next scroll.
                         if (msg.status == 0 && msg.data.Count != 0)
                         {
-                            AddCurrPN();
+                            AddCurrPN(currToggleIdx);
                             if (currToggleIdx == 0)
                             {
                                 newsListMsgSchool.Add(msg);
@@ -256,9 +257,8 @@ public class UINewsList : UIBase
         return "1";
     }
 
-    private void AddCurrPN()
+    private void AddCurrPN(int currToggle)
     {
-        int currToggle = getCurrToggle();
         if (currToggle>=0)
         {
             currPNs[currToggle] += 1;
@@ -358,13 +358,18 @@ public class UINewsList : UIBase
                 NewsListMsg msg = JsonUtility.FromJson<NewsListMsg>(text);
                 if (msg.status == 0)
                 {
+                    // Page 1 replaces the tab's list, and its page counter starts again.
                     if(currToggleIdx ==0)
                     {
+                        newsListMsgSchool.Clear();
                         newsListMsgSchool.Add(msg);
+                        currPNs[0] = 2;
                     }
                     else if(currToggleIdx == 1)
                     {
+                        newsListMsgAll.Clear();
                         newsListMsgAll.Add(msg);
+                        currPNs[1] = 2;
                     }
                     UpdateByType();
                 }

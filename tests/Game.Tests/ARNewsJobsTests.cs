@@ -302,6 +302,23 @@ public class ARNewsJobsTests : SceneTest
         Assert.True(list.toggles[1].isOn);
         Assert.Equal("家长会", NewsRow(1).txtTile.text);
         Assert.False(NewsRow(1).readobj.activeSelf);
+        // A message posted meanwhile heads the list once page 1 is reloaded: pulled from the top, or the tab chosen again.
+        Publish("运动会");
+        Run("pull UINewsList/scrollView start");
+        Assert.Equal("运动会", NewsRow(0).txtTile.text);
+        Publish("合唱比赛");
+        Run("set UINewsList toggles[0] on", "set UINewsList toggles[1] on");
+        Assert.Equal("合唱比赛", NewsRow(0).txtTile.text);
+    }
+
+    /// <summary>A school message is posted (as from another phone of the school) while the list is open.</summary>
+    void Publish(string title)
+    {
+        HttpTask task = new HttpTask("/api/0/school_message/publish_message", (text, succ) => { });
+        task.AddValue("title", title);
+        task.AddValue("content", title);
+        HttpMgr.AddTask(task);
+        Settle();
     }
 
     /// <summary>What each kind of row opens: all tab (a non-school account) and school tab (two school rows added to the seed).</summary>
