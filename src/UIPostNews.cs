@@ -184,13 +184,13 @@ public class UIPostNews : UIBase
             return;
         }
         isPostting = true;
-        // One STS credential request per image; each reply starts an upload and counts it. The
-        // post goes out when every reply has arrived, with URLs in reply order, not selection
-        // order.
+        // One STS credential request per image; each reply starts an upload. The post goes out
+        // when every upload has answered with its URL, with URLs in reply order, not selection
+        // order; the loading panel stays up until then, or until one fails.
         if (image_paths.Count > 0)
         {
             LoadingPanel.Show(gameObject.name);
-            currUploadCount = 0;
+            currUploadCount = image_paths.Count;
             List<string> fileUrls = new List<string>();
             for (int i = 0; i < image_paths.Count;++i)
             {
@@ -204,23 +204,30 @@ public class UIPostNews : UIBase
                         if (msg.status == 0)
                         {
                             fileUrls.Add(msg.data.uri);
-                            // The upload callback is empty, so publishing does not wait for the
-                            // file transfer to finish.
+                            // The upload answers its URL, or an empty string when it failed.
                             uploadImgs2AliyunossLibary.Upload(msg.data.uri, path, msg.data.access_key_id, msg.data.access_key_secret, msg.data.security_token, "media-bucket", (arg) =>
                             {
+                                if (string.IsNullOrEmpty(arg))
+                                {
+                                    isPostting = false;
+                                    LoadingPanel.Show(gameObject.name, false);
+                                    MessageBox.ShowOnlyText("图片上传失败");
+                                    return;
+                                }
+                                currUploadCount -= 1;
+                                if (currUploadCount <= 0)
+                                {
+                                    LoadingPanel.Show(gameObject.name, false);
+                                    Post2Server(fileUrls.ToArray());
+                                }
                             });
-                            currUploadCount += 1;
-                            if (currUploadCount >= image_paths.Count)
-                            {
-                                LoadingPanelEx.Show(gameObject.name, false);
-                                Post2Server(fileUrls.ToArray());
-                            }
                         }
                         else
                         {
-                            // A non-zero status stops the post but leaves currUploadCount short,
-                            // so Post2Server is never reached for this attempt.
+                            // A non-zero status stops the post: this image is never uploaded, so
+                            // currUploadCount stays above zero and Post2Server is not reached.
                             isPostting = false;
+                            MessageBox.ShowOnlyText(msg.msg);
                         }
                     }
                     else
@@ -228,7 +235,10 @@ public class UIPostNews : UIBase
                         isPostting = false;
                         MessageBox.ShowOnlyText(text);
                     }
-                    LoadingPanel.Show(gameObject.name, false);
+                    if (!isPostting)
+                    {
+                        LoadingPanel.Show(gameObject.name, false);
+                    }
                 });
                 ht.AddValue("file_ext", file_ext);
                 HttpMgr.AddTask(ht);

@@ -242,6 +242,7 @@ namespace UnityEngine.StandIn
                 return;
             }
             Interlocked.Increment(ref uploadsInFlight);
+            Host.CountRequest(1);   // a request in flight until its answer is sent, so the frames settle after it
             Task.Run(async () =>
             {
                 string answer = string.Empty;
@@ -278,6 +279,7 @@ namespace UnityEngine.StandIn
                     Interlocked.Decrement(ref uploadsInFlight);
                 }
                 Host.UnitySendMessage(goName, "ReceiveMessage", answer);
+                Host.CountRequest(-1);
             });
         }
     }

@@ -448,7 +448,7 @@ public class ARNewsJobsTests : SceneTest
     }
 
     [Fact]
-    public void J47_APostNeedsATitleAndContentAndTakesFivePhotosAtMost()
+    public void J47_APostNeedsATitleContentAndUploadedPhotosAndTakesFiveAtMost()
     {
         Start();
         Album(6);
@@ -462,6 +462,11 @@ public class ARNewsJobsTests : SceneTest
         Assert.Equal("最多上传5张图片", Dialog);
         Run("tap MessageBox OnConfirm", "tap UIPostnews OnClickDelImg 4");
         Assert.Equal(new[] { false, true, false }, Slot(4));
+        // A photo removed from the phone after it was picked fails its upload: nothing is published.
+        File.Delete(Path.Combine(AndroidDevice.AlbumFolder, "p0.png"));
+        Run("type UIPostnews Info_InputField 下周三开运动会", "tap UIPostnews OnClickPost");
+        Assert.Equal("图片上传失败", Toast);
+        Assert.Equal("UIPostnews", Top);
     }
 
     /// <summary>The post is refused logged out, and by the server for an account with no school.</summary>
