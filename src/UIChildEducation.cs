@@ -90,8 +90,8 @@ public class UIChildEducation : UIBase
                 scrollViewRefresh();
             });
 
-            // First callback reloads page 1 and appends it to saveData without clearing, so items
-            // already held can appear twice.
+            // First callback reloads page 1, which replaces saveData and starts the page count
+            // again.
             scrollView.SetHttpCallback(() =>
             {
                 //请求更新 Item
@@ -104,6 +104,8 @@ public class UIChildEducation : UIBase
                         ChildEducationMsg msg = JsonUtility.FromJson<ChildEducationMsg>(text);
                         if (msg.status == 0)
                         {
+                            currPN = 1;
+                            saveData.Clear();
                             saveData.Add(msg);
                             scrollViewRefresh();
                         }
@@ -167,12 +169,13 @@ public class UIChildEducation : UIBase
 
     protected override void _Close_()
     {
+        CancelInvoke("GetHttpMsgs");
     }
 
     //请求数据
     void GetHttpMsgs()
     {
-        // Retries every second until login; each open can start another retry loop.
+        // Retries every second until login; closing stops it, and each open starts it again.
         if (UserInfo.IsLogin == false)
         {
             Invoke("GetHttpMsgs", 1f);
