@@ -199,9 +199,10 @@ public class UINews : UIBase
                 if (msg.status == 0)
                 {
                     MessageBox.ShowOnlyText("已获取推荐");
-                    // One is taken off per item confirmed. For example, a remaining count of 3
-                    // with 2 items confirmed leaves 1 until the next refresh from the server.
-                    leftGoodNewsCount -= goodNewsRecommendMsg.data.data_list.Count;
+                    // One is taken off per item confirmed (rec_type 0 or 1, as sent). For example,
+                    // a remaining count of 3 with 2 items confirmed leaves 1 until the next refresh
+                    // from the server.
+                    leftGoodNewsCount -= goodNewsRecommendMsg.data.data_list.FindAll(item => item.rec_type == 0 || item.rec_type == 1).Count;
                     UpdateGoodNewsCount();
                 }
             }

@@ -101,12 +101,18 @@ public class UINewsFullInfo : UIBase
         LoadingPanelEx.Show(gameObject.name, true);
         HttpTask task = new HttpTask("/api/0/school_message/get", delegate (string text, bool succ)
         {
+            // Hidden first, so a retry below shows it again while it is pending.
+            LoadingPanelEx.Show(gameObject.name, false);
             if (succ)
             {
                 cacheData = JsonUtility.FromJson<NewsFullInfoMsg>(text);
                 if (cacheData.status == 0)
                 {
                     UpdateView();
+                }
+                else
+                {
+                    MessageBox.ShowOnlyText(cacheData.msg);
                 }
             }
             else
@@ -122,7 +128,6 @@ public class UINewsFullInfo : UIBase
                     MessageBox.ShowOnlyText(text);        
                 }
             }
-            LoadingPanelEx.Show(gameObject.name, false);
         });
         task.AddValue("id", id);
         HttpMgr.AddTask(task);
