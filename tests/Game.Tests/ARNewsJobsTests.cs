@@ -313,6 +313,23 @@ public class ARNewsJobsTests : SceneTest
         Assert.True(list.toggles[1].isOn);
         Assert.Equal("家长会", NewsRow(1).txtTile.text);
         Assert.False(NewsRow(1).readobj.activeSelf);
+        // A message posted meanwhile heads the list once page 1 is reloaded: pulled from the top, or the tab chosen again.
+        Publish("运动会");
+        Run("pull UINewsList/scrollView start");
+        Assert.Equal("运动会", NewsRow(0).txtTile.text);
+        Publish("合唱比赛");
+        Run("set UINewsList toggles[0] on", "set UINewsList toggles[1] on");
+        Assert.Equal("合唱比赛", NewsRow(0).txtTile.text);
+    }
+
+    /// <summary>A school message is posted (as from another phone of the school) while the list is open.</summary>
+    void Publish(string title)
+    {
+        HttpTask task = new HttpTask("/api/0/school_message/publish_message", (text, succ) => { });
+        task.AddValue("title", title);
+        task.AddValue("content", title);
+        HttpMgr.AddTask(task);
+        Settle();
     }
 
     /// <summary>What each kind of row opens: all tab (a non-school account) and school tab (two school rows added to the seed).</summary>
@@ -442,7 +459,7 @@ public class ARNewsJobsTests : SceneTest
     }
 
     [Fact]
-    public void J47_APostNeedsATitleAndContentAndTakesFivePhotosAtMost()
+    public void J47_APostNeedsATitleContentAndUploadedPhotosAndTakesFiveAtMost()
     {
         Start();
         Album(6);
@@ -456,6 +473,11 @@ public class ARNewsJobsTests : SceneTest
         Assert.Equal("最多上传5张图片", Dialog);
         Run("tap MessageBox OnConfirm", "tap UIPostnews OnClickDelImg 4");
         Assert.Equal(new[] { false, true, false }, Slot(4));
+        // A photo removed from the phone after it was picked fails its upload: nothing is published.
+        File.Delete(Path.Combine(AndroidDevice.AlbumFolder, "p0.png"));
+        Run("type UIPostnews Info_InputField 下周三开运动会", "tap UIPostnews OnClickPost");
+        Assert.Equal("图片上传失败", Toast);
+        Assert.Equal("UIPostnews", Top);
     }
 
     /// <summary>The post is refused logged out, and by the server for an account with no school.</summary>
