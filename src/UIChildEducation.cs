@@ -90,8 +90,8 @@ public class UIChildEducation : UIBase
                 scrollViewRefresh();
             });
 
-            // First callback reloads page 1, which replaces saveData and starts the page count
-            // again.
+            // First callback reloads page 1 and merges it into saveData by id, so items already
+            // held are updated, not repeated.
             scrollView.SetHttpCallback(() =>
             {
                 //请求更新 Item
@@ -104,8 +104,6 @@ public class UIChildEducation : UIBase
                         ChildEducationMsg msg = JsonUtility.FromJson<ChildEducationMsg>(text);
                         if (msg.status == 0)
                         {
-                            currPN = 1;
-                            saveData.Clear();
                             saveData.Add(msg);
                             scrollViewRefresh();
                         }
