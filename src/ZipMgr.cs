@@ -13,8 +13,8 @@ public class ZipMgr : MonoBehaviour {
     static ZipMgr _This;
 
     /// <summary>
-    /// URLs ever queued. A URL is accepted once until Clear empties this set; Clear leaves the
-    /// queues as they are.
+    /// URLs ever queued. A URL is accepted once until Clear empties this set or its download
+    /// fails; Clear leaves the queues as they are.
     /// </summary>
     HashSet<string> hasTasks = new HashSet<string> ();
     List<ZipTask> doingTasks = new List<ZipTask> ();
@@ -79,13 +79,27 @@ public class ZipMgr : MonoBehaviour {
                 System.Buffer.BlockCopy (dl1.bytes, 0, pix, 0, dl1.bytes.Length);
 
                 string pngPath = Path.Combine (AppConfig.ZipFilePath, Utility.GUFunc.URLToFileName (task.URL));
-                using (System.IO.FileStream fs = System.IO.File.Open (pngPath, System.IO.FileMode.Create)) {
-                    fs.Write (dl1.bytes, 0, dl1.bytes.Length);
-                    fs.Close ();
-                    StartCoroutine (UnzipWithPath (task)); 
+                try {
+                    using (System.IO.FileStream fs = System.IO.File.Open (pngPath, System.IO.FileMode.Create)) {
+                        fs.Write (dl1.bytes, 0, dl1.bytes.Length);
+                        fs.Close ();
+                        StartCoroutine (UnzipWithPath (task)); 
+                    }
+                } catch (Exception e) {
+                    // The zip could not be saved (a full or read-only disk): reported like a failed download.
+                    hasTasks.Remove (task.URL);
+                    if (task.OnResult != null)
+                        task.OnResult (false, e.Message);
                 }
+            } else {
+                // A failed download is reported and its URL may be queued again.
+                hasTasks.Remove (task.URL);
+                if (task.OnResult != null)
+                    task.OnResult (false, dl1.error);
             }
+            dl1.Dispose ();
         } else {
+            hasTasks.Remove (task.URL);
             if (task.OnResult != null)
                 task.OnResult (false, "当前无网络");
         }
@@ -106,11 +120,23 @@ public class ZipMgr : MonoBehaviour {
             Directory.CreateDirectory (filePath);
         }
         // doneCount is shared by all tasks. With indicatorStep 1, each entry gets its own frame.
-        while ((zip = zipInStream.GetNextEntry ()) != null) {
-            UnzipFile (zip, zipInStream, filePath);
-            doneCount++;
-            if (doneCount % indicatorStep == 0)
-                yield return new WaitForEndOfFrame ();
+        bool unzipped = false;
+        try {
+            while ((zip = zipInStream.GetNextEntry ()) != null) {
+                UnzipFile (zip, zipInStream, filePath);
+                doneCount++;
+                if (doneCount % indicatorStep == 0)
+                    yield return new WaitForEndOfFrame ();
+            }
+            unzipped = true;
+        } finally {
+            // A corrupt zip or an entry that can't be written ends the unzip: the zip is closed
+            // and the caller is told it failed.
+            if (!unzipped) {
+                zipInStream.Close ();
+                if (task.OnResult != null)
+                    task.OnResult (false, "解压失败");
+            }
         }
 
 
@@ -125,12 +151,12 @@ public class ZipMgr : MonoBehaviour {
     }
 
     static void UnzipFile (ZipEntry zip, ZipInputStream zipInStream, string dirPath) {
+        FileStream fileStream = null;
         try {
             // Directory entries and empty names are skipped; only files are written.
             if (!string.IsNullOrEmpty (zip.Name) && !IsDirectory (zip.Name)) {
                 string fileName = Utility.GUFunc.URLToFileName (zip.Name);
                 string filePathName = string.Format ("{0}/{1}", dirPath, fileName);
-                FileStream fileStream = null;
                 if (File.Exists (filePathName))
                     File.Delete (filePathName);
                 fileStream = File.Create (filePathName);
@@ -150,7 +176,10 @@ public class ZipMgr : MonoBehaviour {
                 fileStream.Close ();
             }
         } catch (Exception e) {
+            if (fileStream != null)
+                fileStream.Close ();
             Debug.Log (e.ToString ());
+            throw;
         }
     }
 

@@ -287,6 +287,25 @@ public class ManagerJobsTests : SceneTest
         Assert.True(File.Exists(Path.Combine(zips, "101.zip")));
         Assert.Equal(new[] { "rabbit.mp3", "word.ab", "word.mp3", "word.txt" },
             Directory.GetFiles(Path.Combine(zips, "101")).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+
+        // A package not on the server yet fails and is fetched when the word opens again; a damaged one is reported.
+        byte[] zip = http.GetByteArrayAsync(files + "arw/101.zip").Result;
+        string later = files + "upload/102.zip", bad = files + "upload/103.zip";
+        Back();
+        Open("ARWordModule", later, files + "img/w101.png");
+        Wait(3);
+        Assert.Contains("404 Not Found", log.ToString());
+        Put(later, zip);
+        Back();
+        Open("ARWordModule", later, files + "img/w101.png");
+        Wait(3);
+        Assert.Contains("txtCNEN: 兔子 rabbit", Show());
+        zip[zip.Length / 2] ^= 0xFF;
+        Put(bad, zip);
+        Back();
+        Open("ARWordModule", bad, files + "img/w101.png");
+        Wait(3);
+        Assert.Contains("解压失败", log.ToString());
     }
 
     [Fact]
