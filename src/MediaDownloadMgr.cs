@@ -195,26 +195,36 @@ public class MediaDownloadMgr : MonoBehaviour
             {
                 savePath = string.Format("{0}/{1}.mp4", task.GetSavePath(), task.SaveName);
             }
-            using (FileStream fs = File.Open(savePath, FileMode.Create))
+            // A file that can't be opened or written is reported as the failure text.
+            string result = "succ";
+            try
             {
-                fs.Write(mdl.bytes, 0, mdl.bytes.Length);
-                fs.Close();
-
-                if (task.Type == MediaType.VideoEx)
+                using (FileStream fs = File.Open(savePath, FileMode.Create))
                 {
-                    //通知系统显示..
-                    UpdateSys(savePath);
+                    fs.Write(mdl.bytes, 0, mdl.bytes.Length);
+                    fs.Close();
+
+                    if (task.Type == MediaType.VideoEx)
+                    {
+                        //通知系统显示..
+                        UpdateSys(savePath);
+                    }
                 }
+            }
+            catch (System.Exception e)
+            {
+                result = e.Message;
             }
 
             if (task.OnResult != null)
-                task.OnResult("succ");
+                task.OnResult(result);
         }
         else
         {
             if (task.OnResult != null)
                 task.OnResult(mdl.error.ToString());
         }
+        mdl.Dispose();
         // Runs on both success and failure, so a failed URL can be retried.
         RemoveDLTask(task.URL, task.Type);
         doingTasks.Remove(task);

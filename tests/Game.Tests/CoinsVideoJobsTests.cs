@@ -325,6 +325,17 @@ public class CoinsVideoJobsTests : SceneTest
         {
             File.Delete(saved);
         }
+
+        // A name with a slash can't be saved as a file there: the download ends and can be asked for again.
+        scene.Dispose();
+        own.Dispose();
+        Start(seedEdits: new[] { "\"AR认字怎么玩\"", "\"AR认字/怎么玩\"" });
+        Open("UIMoreVideoList", "0");
+        Tap("UIMoreVideoList/scrollView/0", "OnItemClicked", "1");
+        Commands.Tap("MessageBox", "OnConfirm", null);
+        scene.Wait(2.5f);
+        Tap("UIMoreVideoList/scrollView/0", "OnItemClicked", "1");
+        Assert.Equal("开始下载视频《AR认字/怎么玩》", Toast);
     }
 
     [Fact]
