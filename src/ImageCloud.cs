@@ -172,6 +172,10 @@ public class ImageCloud : MonoBehaviour
                         if (www.size < 1024)
                         {
                             MessageBox.ShowOnlyText("图片未找到：" + url + " " + www.error);
+
+                            // Like an error: callbacks get a null sprite and the next Load tries again.
+                            ((LoadTex)loadTex[url]).onResult(url, null, null);
+                            loadTex.Remove(url);
                         }
                         else
                         {

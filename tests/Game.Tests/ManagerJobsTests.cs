@@ -184,6 +184,8 @@ public class ManagerJobsTests : SceneTest
         Assert.Same(placeholder, shown.sprite);
         Wait(5);
         Assert.Same(placeholder, shown.sprite);
+        Put(url, new Texture2D(2, 2).EncodeToPNG());   // then under 1 KB: a toast, and tried again
+        Assert.True(Until(() => Toast == "图片未找到：" + url + " ", 6));
         Put(url, http.GetByteArrayAsync(files + "img/c1.png").Result);
         Assert.True(Until(() => shown.sprite != placeholder, 6));
         Assert.Equal(new Vector2(24, 24), img.GetNativeSize());
@@ -227,11 +229,12 @@ public class ManagerJobsTests : SceneTest
         var got = new List<Sprite>();
         Action<string, Sprite, Exception> keep = (u, s, e) => got.Add(s);
 
-        string small = files + "upload/tiny.png";   // a remote image under 1 KB: a toast, nothing kept
+        string small = files + "upload/tiny.png";   // a remote image under 1 KB: a toast and no sprite, nothing kept
         Put(small, tiny);
         ImageCloud.Self.Load(small, keep);
         Assert.True(Until(() => Toast == "图片未找到：" + small + " "));
-        Assert.Empty(got);
+        Assert.Null(Assert.Single(got));
+        got.Clear();
         Assert.False(File.Exists(Path.Combine(data, "Images", "tiny.png")));
 
         string url = files + "img/c1.png?x-oss-process=image/resize,h_480";   // a cached file under 1 KB: loaded again
