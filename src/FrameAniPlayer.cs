@@ -107,6 +107,8 @@ public class FrameAniPlayer : MonoBehaviour {
             }
             else
             {
+                // No animation for this style: the item is popped without one.
+                PopUIMessageList.PopUI(mDataItem);
                 gameObject.SetActive(false);
             }
         }
@@ -122,7 +124,7 @@ public class FrameAniPlayer : MonoBehaviour {
             if (!string.IsNullOrEmpty(_dataItem.popupStyle))
             {
                 // popupStyle is 1-based: "1" and an empty value both select frameAniDatas[0]. An
-                // out-of-range index hides the player on the next Update, and non-numeric text
+                // out-of-range index pops the item at once on the next Update, and non-numeric text
                 // throws.
                 playTypId = System.Convert.ToInt32(_dataItem.popupStyle);
 

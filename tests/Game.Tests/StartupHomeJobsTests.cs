@@ -202,6 +202,12 @@ public class StartupHomeJobsTests : SceneTest
         Tap("PopUIMessageList", "OnLink");
 
         Assert.Contains("[Android] OpenWebView(\"" + scene.Server.Url + "/files/img/pop2.png\", \"", log.ToString());
+
+        // A style with no animation in the scene (it has three) pops without one, and the next still comes.
+        Tap("PopUIMessageList", "Close");
+        Native("Main", "ReceiveMessage", Getui("data", "{\"title\":\"新通知\",\"popupFlag\":\"1\",\"popupStyle\":\"4\",\"cid\":\"9\"}"));
+        Native("Main", "ReceiveMessage", Getui("data", "{\"title\":\"园所通知\",\"popupFlag\":\"1\",\"popupStyle\":\"1\",\"cid\":\"10\"}"));
+        Assert.Equal(new[] { "新通知", "园所通知" }, new[] { NextPopUp(), NextPopUp() });
     }
 
     [Fact]
