@@ -240,13 +240,13 @@ public class HttpMgr : MonoBehaviour
         string url = task.URL;
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
-            // The fixed first parameter lets each later pair start with "&". Keys and values are
-            // appended without escaping.
+            // The fixed first parameter lets each later pair start with "&". Values are
+            // URL-escaped; keys are appended as given.
             StringBuilder sb = new StringBuilder("?xxx=0");
 
             foreach (var i in task.Values)
             {
-                sb.Append(string.Format("&{0}={1}", i.Key, i.Value));
+                sb.Append(string.Format("&{0}={1}", i.Key, Uri.EscapeDataString(i.Value)));
             }
 
             WWW www = new WWW(url + sb);

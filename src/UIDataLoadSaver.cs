@@ -182,15 +182,21 @@ public class UIDataMgr : MonoBehaviour
         yield return null;
 
         string filePath = AppConfig.UIDataPath + "/" + data.saveName;
-        using (FileStream fs = File.Open(filePath, FileMode.Create))
+        // A write that throws still releases the name, so the record's next change is saved.
+        try
         {
-            StreamWriter sw = new StreamWriter(fs);
-            sw.Write(data.saveStr);
-            sw.Close();
-            fs.Close();
+            using (FileStream fs = File.Open(filePath, FileMode.Create))
+            {
+                StreamWriter sw = new StreamWriter(fs);
+                sw.Write(data.saveStr);
+                sw.Close();
+                fs.Close();
+            }
         }
-
-        IsSaving.Remove(data.saveName);
+        finally
+        {
+            IsSaving.Remove(data.saveName);
+        }
     }
 
     public static string Load(string filePath)
@@ -215,6 +221,7 @@ public class UIDataMgr : MonoBehaviour
     /// </summary>
     public static bool IsCheck(string id, string _name)
     {
+        _name = _name.Replace("(Clone)", string.Empty);
         if (UserInfo.IsLogin)
         {
             string _saveName = UserInfo.Self.PhoneNumber + _name;
@@ -234,8 +241,8 @@ public class UIDataMgr : MonoBehaviour
     }
     public static void SetCheck(string id, string _name, int v  = 1)
     {
-        // Strips Unity's clone suffix so instantiated screens share one key, unlike IsCheck and
-        // GetCheck, which use the name unchanged.
+        // Strips Unity's clone suffix so instantiated screens share one key, as IsCheck, GetCheck
+        // and GetCheckSave do.
         _name = _name.Replace("(Clone)", string.Empty);
 		if (UserInfo.IsLogin)
         {
@@ -258,6 +265,7 @@ public class UIDataMgr : MonoBehaviour
     }
     public static int GetCheck(string id, string _name)
     {
+        _name = _name.Replace("(Clone)", string.Empty);
         if (UserInfo.IsLogin)
         {
             string _saveName = UserInfo.Self.PhoneNumber + _name;
@@ -343,6 +351,7 @@ public class UIDataMgr : MonoBehaviour
     /// </summary>
     public static UIDataCheckSave GetCheckSave(string _name)
     {
+        _name = _name.Replace("(Clone)", string.Empty);
         UIDataCheckSave checkSave = null;
         if (UserInfo.IsLogin)
         {
