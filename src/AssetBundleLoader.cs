@@ -51,6 +51,7 @@ public class AssetBundleLoader : MonoBehaviour {
 					task.OnResult( "解析错误:" + task.URL , null );
 				}
 			}
+			www.Dispose();
 		} else {
 			if( task.OnResult != null ){
 				task.OnResult( "找不到URL：" + task.URL , null );

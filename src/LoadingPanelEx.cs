@@ -39,11 +39,14 @@ public class LoadingPanelEx : MonoBehaviour
             string ui_name = UIManager.GetCurrShowUIName();
             if (string.IsNullOrEmpty(ui_name) == false)
             {
-                // With several owners, the last one enumerated decides visibility; set order is
-                // not defined.
+                // With several owners, it shows if any of them is the current screen.
                 foreach(string _showname in hasSet)
                 {
                     loadImg.gameObject.SetActive(_showname == ui_name);
+                    if (_showname == ui_name)
+                    {
+                        break;
+                    }
                 }
             }
         }

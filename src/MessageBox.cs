@@ -113,7 +113,7 @@ public class MessageBox : MonoBehaviour {
 			return;
 		}
 		if( Self ){
-			Self._ShowConfirm( _info , _title , ps , _OnConfirm , "确定" );
+			Self._ShowConfirm( _info , _title , ps , _OnConfirm , _confirm );
 		}
 	}
 

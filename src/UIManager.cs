@@ -18,8 +18,8 @@ public class UIManager : MonoBehaviour
     //单例
     public static UIManager Self = null;
     /// <summary>
-    /// Shared by every open call; set just before openUI and read later, including after an async
-    /// load.
+    /// Shared by every open call; set just before openUI and read by it. A screen still loading
+    /// keeps its own and sets them back before it opens.
     /// </summary>
     private static object[] openParams = null;
 
@@ -140,6 +140,8 @@ public class UIManager : MonoBehaviour
     }
     IEnumerator LoadUI(string _name)
     {
+        // This open's own params: another open call during the load replaces the shared ones.
+        object[] _openParams = openParams;
         LoadingPanel.Show(this.gameObject.name, true);
         // Waits one frame so the loading panel can draw before the load.
         yield return null;
@@ -184,6 +186,7 @@ public class UIManager : MonoBehaviour
                         }
                     }
                     dicCacheUIs.Add(_name, ui);
+                    openParams = _openParams;
                     RealOpenUI(ui);
                 }
             }
