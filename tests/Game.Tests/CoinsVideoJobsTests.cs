@@ -300,7 +300,7 @@ public class CoinsVideoJobsTests : SceneTest
     [Fact]
     public void J37_MoreVideoDownloadIsBoughtAndSavedToTheGallery()
     {
-        Start();
+        Start(seedEdits: new[] { "\"扫一扫卡片\"", "\"扫一扫/卡片\"" });
         string saved = Utility.GUFunc.GetDCIMPath() + "/AR认字怎么玩.mp4";
         File.Delete(saved);
         try
@@ -320,22 +320,17 @@ public class CoinsVideoJobsTests : SceneTest
             Assert.Contains("freshenPhotos(\"" + saved + "\")", log.ToString());
             Assert.Equal(47, UserInfo.Balance);
             Assert.False(row.golds2.activeSelf);
+
+            // A name with a slash can't be saved as a file there: the download ends and can be asked for again.
+            Tap("UIMoreVideoList/scrollView/1", "OnItemClicked", "1");
+            scene.Wait(6);
+            Tap("UIMoreVideoList/scrollView/1", "OnItemClicked", "1");
+            Assert.Equal("开始下载视频《扫一扫/卡片》", Toast);
         }
         finally
         {
             File.Delete(saved);
         }
-
-        // A name with a slash can't be saved as a file there: the download ends and can be asked for again.
-        scene.Dispose();
-        own.Dispose();
-        Start(seedEdits: new[] { "\"AR认字怎么玩\"", "\"AR认字/怎么玩\"" });
-        Open("UIMoreVideoList", "0");
-        Tap("UIMoreVideoList/scrollView/0", "OnItemClicked", "1");
-        Commands.Tap("MessageBox", "OnConfirm", null);
-        scene.Wait(2.5f);
-        Tap("UIMoreVideoList/scrollView/0", "OnItemClicked", "1");
-        Assert.Equal("开始下载视频《AR认字/怎么玩》", Toast);
     }
 
     [Fact]
