@@ -305,7 +305,7 @@ public class CoinsVideoJobsTests : SceneTest
     [Fact]
     public void J37_MoreVideoDownloadIsBoughtAndSavedToTheGallery()
     {
-        Start();
+        Start(seedEdits: new[] { "\"扫一扫卡片\"", "\"扫一扫/卡片\"" });
         string saved = Utility.GUFunc.GetDCIMPath() + "/AR认字怎么玩.mp4";
         File.Delete(saved);
         try
@@ -325,6 +325,12 @@ public class CoinsVideoJobsTests : SceneTest
             Assert.Contains("freshenPhotos(\"" + saved + "\")", log.ToString());
             Assert.Equal(47, UserInfo.Balance);
             Assert.False(row.golds2.activeSelf);
+
+            // A name with a slash can't be saved as a file there: the download ends and can be asked for again.
+            Tap("UIMoreVideoList/scrollView/1", "OnItemClicked", "1");
+            scene.Wait(6);
+            Tap("UIMoreVideoList/scrollView/1", "OnItemClicked", "1");
+            Assert.Equal("开始下载视频《扫一扫/卡片》", Toast);
         }
         finally
         {
