@@ -125,8 +125,11 @@ public class UIMain : UIBase
 
             case "ChildEducation_BTN":
                 // Stores the server's childMessages value as seen; the badge shows while the
-                // stored value differs from it.
-                UIDataMgr.SetCheck("xxx", "UIChildEducation", uiMainMsg.data.childMessages);
+                // stored value differs from it. Nothing is stored before the home data has arrived.
+                if (uiMainMsg != null)
+                {
+                    UIDataMgr.SetCheck("xxx", "UIChildEducation", uiMainMsg.data.childMessages);
+                }
                 UIManager.OpenUI("UIChildEducation");
                 break;
 
@@ -328,11 +331,12 @@ public class UIMain : UIBase
     }
 
     /// <summary>
-    /// These static getters and setters need uiMainMsg to be set; with null they throw.
+    /// Before the home data has arrived (uiMainMsg null) the getters return false and the setters do
+    /// nothing.
     /// </summary>
     public static bool GetARWordClassifyNewByCid(string cid)
     {
-        if (uiMainMsg.data.arwords != null)
+        if (uiMainMsg != null && uiMainMsg.data.arwords != null)
         {
             foreach (var item in uiMainMsg.data.arwords)
             {
@@ -349,7 +353,7 @@ public class UIMain : UIBase
 
     public static void SetARWordClassifyNewByCid(string cid)
     {
-        if (uiMainMsg.data.arwords != null)
+        if (uiMainMsg != null && uiMainMsg.data.arwords != null)
         {
             foreach (var item in uiMainMsg.data.arwords)
             {
@@ -365,7 +369,7 @@ public class UIMain : UIBase
 
     public static bool GetVideoClassifyNewByCid(string cid)
     {
-        if (uiMainMsg.data.videos != null)
+        if (uiMainMsg != null && uiMainMsg.data.videos != null)
         {
             foreach (var item in uiMainMsg.data.videos)
             {
@@ -381,7 +385,7 @@ public class UIMain : UIBase
 
     public static void SetVideoClassifyNewByCid(string cid)
     {
-        if (uiMainMsg.data.videos != null)
+        if (uiMainMsg != null && uiMainMsg.data.videos != null)
         {
             foreach (var item in uiMainMsg.data.videos)
             {
@@ -396,7 +400,7 @@ public class UIMain : UIBase
 
     public static bool GetMainVideoClassifyNewByType(string type)
     {
-        if (uiMainMsg.data.video_supports != null)
+        if (uiMainMsg != null && uiMainMsg.data.video_supports != null)
         {
             foreach (var item in uiMainMsg.data.video_supports)
             {
@@ -412,7 +416,7 @@ public class UIMain : UIBase
 
     public static void SetMainVideoClassifyNewByType(string type)
     {
-        if (uiMainMsg.data.video_supports != null)
+        if (uiMainMsg != null && uiMainMsg.data.video_supports != null)
         {
             foreach (var item in uiMainMsg.data.video_supports)
             {
