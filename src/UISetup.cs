@@ -160,8 +160,12 @@ public class UISetup : UIBase
 			return;
 		}
 
-		// Depends on versionInfo from a finished check; if the check failed, versionInfo is still
-		// null here.
+		// Depends on versionInfo from a finished check; if the check failed (its error was shown
+		// then), no version code is known and there is nothing to compare.
+		if (string.IsNullOrEmpty( versionInfo.data.version_code ))
+		{
+			return;
+		}
 		if (GUFunc.CheckNewAppVersion( versionInfo.data.version_code ) ) 
 		{
 			string path = GUFunc.GetApkPathByVersionCode(versionInfo.data.version_code);

@@ -216,6 +216,11 @@ public class StartupHomeJobsTests : SceneTest
         Assert.True(File.Exists(apk));
         Assert.Contains("[Android] InstallApp(\"CommonLibary\", \"" + apk + "\")", log.ToString());
         Assert.Contains("rtMsgBox/txtPro: 100%", Show());
+        Host.InternetReachability = NetworkReachability.NotReachable; // the settings' own check fails: Update then does nothing
+        Open("UISetup");
+        Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Assert.Equal("UISetup", Top);
+        Assert.DoesNotContain("-- dialog", Tap("UISetup", "OnClickBTN", "Update_BTN"));
 
         Tap("ForceUpdateVerBox", "OnCancel");
         Assert.True(Host.QuitRequested);
