@@ -40,7 +40,8 @@ public class PopUISignin : PopUIBase
             items[i] = tfpnl2.FindChild("Item" + (i + 1).ToString());
         }
 
-        // updateItems reads signinMsg, so it must be set before Start runs.
+        // A first open can run before Start (a pre-cached pop-up); _Open_ has then set signinMsg
+        // and left the layout to this call.
         initItems();
         updateItems();
     }
@@ -55,7 +56,11 @@ public class PopUISignin : PopUIBase
         if(openParams!=null && openParams.Length==1)
         {
             signinMsg = (SigninMsg)openParams[0];
-            updateItems();
+            // The panels and item arrays exist only once _Start_ has run.
+            if (items != null)
+            {
+                updateItems();
+            }
         }
     }
 
