@@ -26,8 +26,7 @@ public class UICharge : UIBase
     /// </summary>
     ChargeListMsg currData = new ChargeListMsg();
     /// <summary>
-    /// Product type (1 or 2) sent with the latest list request; passed to saveData.Add when the
-    /// reply arrives.
+    /// Product type (1 or 2) sent with the latest list request.
     /// </summary>
     int lastType = 0;
 
@@ -65,11 +64,12 @@ public class UICharge : UIBase
         Clear();
         toggles[1].gameObject.SetActive(UIMain.IsEnableChargeVIP);
         // If both toggles are on, toggle 1 is switched off; its change handler then returns early
-        // without fetching.
+        // without fetching, so the fetch is done here.
         if (toggles[0].isOn && toggles[1].isOn)
         {
             toggles[0].isOn = true;
             toggles[1].isOn = false;
+            GetHttpMsgs();
         }
         else if (toggles[0].isOn)
         {
@@ -222,6 +222,7 @@ public class UICharge : UIBase
         var uri = GetProductsHttpUri();
         // 获取充值列表
         LoadingPanel.Show(gameObject.name, true);
+        int reqType = getCurrToggle() + 1;
         HttpTask task = new HttpTask(uri, (text, succ) =>
         {
             LoadingPanel.Show(gameObject.name, false);
@@ -230,9 +231,9 @@ public class UICharge : UIBase
                 ChargeListMsg msg = JsonUtility.FromJson<ChargeListMsg>(text);
                 if (msg.status == 0)
                 {
-                    // Reply data is merged in under the type recorded when the request was sent,
+                    // Reply data is merged in under the type of the tab that sent the request,
                     // not the current toggle.
-                    saveData.Add(msg, lastType.ToString());
+                    saveData.Add(msg, reqType.ToString());
                     UserInfo.Gold = msg.data.pay_balance;
                     UpdateByType();
                 }
@@ -242,7 +243,7 @@ public class UICharge : UIBase
                 MessageBox.ShowOnlyText(text);
             }
         });
-        // Type is taken at send time and written to lastType so the reply can be tagged.
+        // Type is taken at send time and written to lastType.
         var currType = getCurrToggle()+1;
         lastType = currType;
         task.AddValue("p_type", currType.ToString());
@@ -526,6 +527,10 @@ public class UICharge : UIBase
                     // opening it, not after payment.
                     UIManager.OpenUI("UIPay", item.product_name, msg, item.type, item.giveCoin);
                 }
+                else
+                {
+                    MessageBox.ShowOnlyText("获取订单失败 " + msg.msg);
+                }
             }
             else
             {
@@ -550,20 +555,19 @@ public class UICharge : UIBase
 
         if (goldcount < 30)
         {
-            // A new Sprite copy is made on every call.
-            sprColour = GameObject.Instantiate(sprGoldList[0]) as Sprite;
+            sprColour = sprGoldList[0];
         }
         else if (goldcount > 0 && goldcount < 60)
         {
-            sprColour = GameObject.Instantiate(sprGoldList[1]) as Sprite;
+            sprColour = sprGoldList[1];
         }
         else if (goldcount > 0 && goldcount < 100)
         {
-            sprColour = GameObject.Instantiate(sprGoldList[2]) as Sprite;
+            sprColour = sprGoldList[2];
         }
         else
         {
-            sprColour = GameObject.Instantiate(sprGoldList[3]) as Sprite;
+            sprColour = sprGoldList[3];
         }
 
         return sprColour;
@@ -579,15 +583,15 @@ public class UICharge : UIBase
 
         if (desc.Contains("12个") || desc.Contains("年"))
         {
-            sprCard = GameObject.Instantiate(sprCardList[2]) as Sprite;
+            sprCard = sprCardList[2];
         }
         else if (desc.Contains("3个"))
         {
-            sprCard = GameObject.Instantiate(sprCardList[1]) as Sprite;
+            sprCard = sprCardList[1];
         }
         else
         {
-            sprCard = GameObject.Instantiate(sprCardList[0]) as Sprite;
+            sprCard = sprCardList[0];
         }
         return sprCard;
     }
