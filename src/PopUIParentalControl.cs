@@ -51,6 +51,12 @@ public class PopUIParentalControl : PopUIBase
             trf.GetComponent<Button>().onClick.AddListener(delegate ()
             {
                 LocalAudioPlayer.PlayEFT(0);
+                // After the third match the pop-up stays up for its close delay; no numeral is
+                // left to match then.
+                if (curIdx >= Line1Count)
+                {
+                    return;
+                }
                 // The correct digit disables the current numeral and moves on. After all three,
                 // the puzzle closes and the settings screen opens.
                 if (IsRight(j))
@@ -95,8 +101,8 @@ public class PopUIParentalControl : PopUIBase
 
     bool IsRight(int idx)
     {
-        // curIdx must be below Line1Count here. It is reset when the numerals are rerolled and the
-        // puzzle closes once it reaches the limit.
+        // curIdx must be below Line1Count here. It is reset when the numerals are rerolled, and the
+        // digit listener returns once it reaches the limit.
         return B_Number[idx] == itemTxts[curIdx].text;
     }
 

@@ -205,10 +205,10 @@ public class UIBindPhone : UIBase {
 			if(succ)
 			{
 				HttpCommonMsg msg = JsonUtility.FromJson<HttpCommonMsg>(text);
-				if(msg.status != 0)
+				if(msg.status != 0 && countdown)
 				{
-					// When the server refuses, the countdown is zeroed so the user can ask again
-					// sooner.
+					// When the server refuses, the countdown (if the panel has one) is zeroed so the
+					// user can ask again sooner.
 					countdown.allTick = 0;
 				}
 				

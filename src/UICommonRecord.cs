@@ -113,9 +113,9 @@ public class UICommonRecord : UIBase
             scrollView.SetHttpCallback(null
                 , () =>
                 {
-                    LoadingPanelEx.Show(gameObject.name, true);
                     if (UserInfo.IsLogin == false)
                         return;
+                    LoadingPanelEx.Show(gameObject.name, true);
                     HttpTask task = new HttpTask(URL, (string text, bool succ) =>
                     {
                         if (succ)
@@ -136,8 +136,7 @@ public class UICommonRecord : UIBase
                         {
                             MessageBox.ShowOnlyText(text);
                         }
-                        // Hidden on both success and failure, but not when the login check returns
-                        // early above.
+                        // Hidden on both success and failure.
                         LoadingPanelEx.Show(gameObject.name, false);
                     });
                     task.AddValue("pn", currPn.ToString());

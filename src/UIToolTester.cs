@@ -67,9 +67,10 @@ public class UIToolTester : UIBase
 		} 
 		else if(( type == 1 ) ) 
 		{
-			// Switches the request base address for the rest of the session; nothing here saves it
-			// to PlayerPrefs.
+			// Switches the request base address for the rest of the session and saves it for the
+			// field's restore in _Start_.
 			AppConfig.HttpRequestUrl = Url.text;
+			PlayerPrefs.SetString( "UIToolTester_Url", Url.text );
 		}
 	}
 }

@@ -382,7 +382,7 @@ public class ManagerJobsTests : SceneTest
         Commands.Type("UIToolTester", "Url", scene.Server.Url + "/x");
         Commands.Tap("UIToolTester", "OnBtnClicked", "1");
         Assert.Equal(scene.Server.Url + "/x", AppConfig.HttpRequestUrl);
-        Assert.Equal("http://127.0.0.1:1", PlayerPrefs.GetString("UIToolTester_Url"));
+        Assert.Equal(scene.Server.Url + "/x", PlayerPrefs.GetString("UIToolTester_Url"));
 
         File.WriteAllBytes(Path.Combine(AppConfig.VideoSavePath, "2.mp4"), http.GetByteArrayAsync(files + "video/2.mp4").Result);
         Commands.Tap("UIToolTester", "OnBtnClicked", "0");
