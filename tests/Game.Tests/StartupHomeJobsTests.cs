@@ -221,6 +221,7 @@ public class StartupHomeJobsTests : SceneTest
         Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Assert.Equal("UISetup", Top);
         Assert.DoesNotContain("-- dialog", Tap("UISetup", "OnClickBTN", "Update_BTN"));
+        scene.Wait(2); // the check's toast goes
 
         Tap("ForceUpdateVerBox", "OnCancel");
         Assert.True(Host.QuitRequested);
