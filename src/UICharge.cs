@@ -222,7 +222,8 @@ public class UICharge : UIBase
         var uri = GetProductsHttpUri();
         // 获取充值列表
         LoadingPanel.Show(gameObject.name, true);
-        int reqType = getCurrToggle() + 1;
+        // Type is taken at send time and written to lastType; the reply is tagged with it.
+        var currType = getCurrToggle()+1;
         HttpTask task = new HttpTask(uri, (text, succ) =>
         {
             LoadingPanel.Show(gameObject.name, false);
@@ -233,7 +234,7 @@ public class UICharge : UIBase
                 {
                     // Reply data is merged in under the type of the tab that sent the request,
                     // not the current toggle.
-                    saveData.Add(msg, reqType.ToString());
+                    saveData.Add(msg, currType.ToString());
                     UserInfo.Gold = msg.data.pay_balance;
                     UpdateByType();
                 }
@@ -243,8 +244,6 @@ public class UICharge : UIBase
                 MessageBox.ShowOnlyText(text);
             }
         });
-        // Type is taken at send time and written to lastType.
-        var currType = getCurrToggle()+1;
         lastType = currType;
         task.AddValue("p_type", currType.ToString());
         task.AddValue("productType", currType.ToString());

@@ -158,6 +158,10 @@ public class UIQRCodeScanner : UIBase
                 {
                     UIManager.OpenUI("ARWordModule", new string[] { msg.data.arword_url, msg.data.image_url });
                 }
+                else
+                {
+                    MessageBox.ShowOnlyText(msg.msg);
+                }
             }
             else
             {
