@@ -327,8 +327,7 @@ public class UIChildrenVideoList : UIBase
         int index = itemIndex + realIndex * lineCount;
         VideoListMsg.DataItem _dateitem = currData.data.list[index];
 
-        // videoPlayRequestMsg is not assigned before the first response, so this line needs an
-        // earlier successful request to have set it.
+        // videoPlayRequestMsg is a struct, so this holds before the first response too.
         videoPlayRequestMsg.status = 1;
         LoadingPanel.Show(gameObject.name, true);
         HttpTask task = new HttpTask("/api/0/video/app/get", (string text, bool succ) =>

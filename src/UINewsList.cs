@@ -441,7 +441,7 @@ public class UINewsList : UIBase
     { 
         NewsListMsg.DataItem dataitem = newsListMsgAll.data[realIndex];
         // The status is set to 1 before the request so that a stale success is not taken as
-        // current. This needs videoPlayRequestMsg to be a non-null instance.
+        // current; videoPlayRequestMsg is a struct, so it is never null.
         videoPlayRequestMsg.status = 1;
         LoadingPanel.Show(gameObject.name, true);
         HttpTask task = new HttpTask("/api/0/video/app/get", delegate (string text, bool succ)
