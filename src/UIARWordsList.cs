@@ -36,9 +36,8 @@ public class UIARWordsList : UIBase
 		int id = getCurrToggle();
 		return PNs[id].ToString();
 	}
-	private void AddCurrPN()
+	private void AddCurrPN(int id)
 	{
-		int id = getCurrToggle();
 		PNs[id]++;
 	}
 	/// <summary>
@@ -155,7 +154,7 @@ public class UIARWordsList : UIBase
 						// next scroll asks for the same page again.
 						if(msg.status == 0 && msg.data.list.Count!=0)
 						{
-							PNs[tab]++;
+							AddCurrPN(tab);
 							listDatas[tab].Add(msg);
 							UpdateGold(msg.data.pay_balance);
 							scrollViewRefresh();

@@ -72,9 +72,8 @@ public class UIChildrenVideoList : UIBase
         int index = getCurrToggle();
         return PNs[index].ToString();
     }
-    private void AddCurrPN()
+    private void AddCurrPN(int index)
     {
-        int index = getCurrToggle();
         PNs[index] += 1;
     }
     /// <summary>
@@ -184,7 +183,7 @@ public class UIChildrenVideoList : UIBase
                             {
                                 // The counter and the data go to the tab that asked, even if the
                                 // user switched tabs during the request.
-                                PNs[tab] += 1;
+                                AddCurrPN(tab);
                                 listDatas[tab].Add(msg);
                                 UpdateGold(msg.data.pay_balance);
                                 scrollViewRefresh();
