@@ -137,6 +137,11 @@ public class ThirdPlatformLoginLibary : MonoBehaviour
                         }
                         else if (text.Contains("超时"))
                         {
+                            MessageBox.ShowOnlyText("登录超时！");
+                        }
+                        else
+                        {
+                            MessageBox.ShowOnlyText(text);
                         }
                     });
                     httpTask.Type = HttpType.GET;
