@@ -54,23 +54,23 @@ public class HttpMgr : MonoBehaviour
     /// </summary>
     void Update()
     {
-        foreach (var i in Tasks)
+        foreach (var task in Tasks)
         {
-            DoingTask.Add(i);
+            DoingTask.Add(task);
 
             // timeOut holds a duration in seconds until the task starts, then an absolute
             // Time.time deadline. For example, 10 added at Time.time 3.5 gives a deadline of 13.5.
             // A value of 0 or less means the task never times out.
-            if (i.timeOut > 0)
-                i.timeOut += Time.time;
+            if (task.timeOut > 0)
+                task.timeOut += Time.time;
 
-            if(i.Type ==HttpType.GET)
+            if(task.Type ==HttpType.GET)
             {
-                StartCoroutine(GET(i));
+                StartCoroutine(GET(task));
             }
-            else if(i.Type == HttpType.POST)
+            else if(task.Type == HttpType.POST)
             {
-                StartCoroutine(POST(i));
+                StartCoroutine(POST(task));
             }
         }
 
@@ -106,9 +106,9 @@ public class HttpMgr : MonoBehaviour
             }
         }
 
-        foreach (var i in removeList)
+        foreach (var task in removeList)
         {
-            DoingTask.Remove(i);
+            DoingTask.Remove(task);
         }
     }
 
@@ -142,13 +142,13 @@ public class HttpMgr : MonoBehaviour
     /// Only requests already in flight are matched, by their exact URL string. Tasks still waiting
     /// in Tasks are not seen.
     /// </summary>
-    public static bool IsInTask(string _url)
+    public static bool IsInTask(string url)
     {
         if (_This != null)
         {
-            foreach(var i in _This.DoingTask)
+            foreach(var task in _This.DoingTask)
             {
-                if (i.URL == _url) return true;
+                if (task.URL == url) return true;
             }
         }
         return false;
@@ -244,9 +244,9 @@ public class HttpMgr : MonoBehaviour
             // URL-escaped; keys are appended as given.
             StringBuilder sb = new StringBuilder("?xxx=0");
 
-            foreach (var i in task.Values)
+            foreach (var pair in task.Values)
             {
-                sb.Append(string.Format("&{0}={1}", i.Key, Uri.EscapeDataString(i.Value)));
+                sb.Append(string.Format("&{0}={1}", pair.Key, Uri.EscapeDataString(pair.Value)));
             }
 
             WWW www = new WWW(url + sb);
