@@ -27,8 +27,7 @@ public class HttpMsgBase
     {
         string path = AppConfig.UIDataPath + "/" + data.ToString();
         string json = UIDataMgr.Load(path);
-        data = JsonUtility.FromJson<T>(json);
-        return data;
+        return JsonUtility.FromJson<T>(json);
     }
 
     /// <summary>
