@@ -982,21 +982,21 @@ public class PopMessageListMsg : HttpMsgBase
     /// This merges a single item with the same rules as Add. It lets a message be inserted without
     /// a whole reply.
     /// </summary>
-    public void AddEx(DataItem _item)
+    public void AddEx(DataItem newItem)
     {
         DataItem item = null;
-        if (!idSet.TryGetValue(_item.id, out item))
+        if (!idSet.TryGetValue(newItem.id, out item))
         {
-            idSet.Add(_item.id, _item);
-            this.data.Add(_item);
+            idSet.Add(newItem.id, newItem);
+            this.data.Add(newItem);
         }
         else
         {
-            item.summary = _item.summary;
-            item.popupStyle = _item.popupStyle;
-            item.link = _item.link;
-            item.title = _item.title;
-            item.content = _item.content;
+            item.summary = newItem.summary;
+            item.popupStyle = newItem.popupStyle;
+            item.link = newItem.link;
+            item.title = newItem.title;
+            item.content = newItem.content;
         }
         
     }
