@@ -17,10 +17,10 @@ public class ImageCloud : MonoBehaviour
         /// Time.time of the most recent request for this sprite.
         /// </summary>
         public float last_time;
-        public sprCache(Sprite _spr, float lt)
+        public sprCache(Sprite _spr, float lastTime)
         {
             spr = _spr;
-            last_time = lt;
+            last_time = lastTime;
         }
     }
 
@@ -71,8 +71,8 @@ public class ImageCloud : MonoBehaviour
             // every caller gets the one result.
             if (loadTex.ContainsKey(url))
             {
-                LoadTex lt = (LoadTex)loadTex[url];
-                lt.onResult += onResult;
+                LoadTex pending = (LoadTex)loadTex[url];
+                pending.onResult += onResult;
             }
             else
             {
@@ -90,12 +90,12 @@ public class ImageCloud : MonoBehaviour
         // With a query, the name is built from the part before '?' plus everything after the last
         // ',' in the URL. For "…/a.jpg?x=1,w200" that is the name of "…/a.jpg" followed by "w200".
         // With no ',', LastIndexOf gives -1 and the whole URL is appended.
-        int indelim = _url.IndexOf('?');
-        if (indelim >= 0)
+        int queryStart = _url.IndexOf('?');
+        if (queryStart >= 0)
         {
-            string tmpsname_url = Utility.GUFunc.URLToFileName(_url.Substring(0, indelim));
-            string tmpdai = _url.Substring(_url.LastIndexOf(',') + 1);
-            return tmpsname_url + tmpdai;
+            string baseName = Utility.GUFunc.URLToFileName(_url.Substring(0, queryStart));
+            string suffix = _url.Substring(_url.LastIndexOf(',') + 1);
+            return baseName + suffix;
         }
         else
         {

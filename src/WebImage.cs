@@ -70,7 +70,7 @@ public class WebImage : MonoBehaviour
 
     private void LoadImage(string _url)
     {
-        ImageCloud.Self.Load(_url, (_fhash, sprite, err) => 
+        ImageCloud.Self.Load(_url, (loadedUrl, sprite, err) => 
         {
             // Results for a URL that has since been replaced are dropped.
             if (_url == URL)
@@ -109,10 +109,10 @@ public class WebImage : MonoBehaviour
 
     public Vector2 GetNativeSize()
     {
-        Image PrefabImg = gameObject.GetComponent<Image>();
+        Image img = gameObject.GetComponent<Image>();
 
         // Throws if the Image has no sprite.
-        return PrefabImg.sprite.textureRect.size;
+        return img.sprite.textureRect.size;
     }
 
     void TryGagin()
