@@ -62,8 +62,7 @@ public class ImageCloud : MonoBehaviour
         {
             sprCache cache = (sprCache)spriteCache[url];
             cache.last_time = Time.time;
-            Sprite realimg = cache.spr;
-            onResult(url, realimg, null);
+            onResult(url, cache.spr, null);
         }
         else
         {
