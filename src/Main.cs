@@ -15,7 +15,7 @@ public class Main : MonoBehaviour
 
     private List<PopMessageListMsg.DataItem> notLoginMsgs = new List<PopMessageListMsg.DataItem>();
 
-    private bool doNotLoginMsgsed;
+    private bool notLoginMsgsShown;
 
     public static float verDownloadPro;
 
@@ -45,12 +45,12 @@ public class Main : MonoBehaviour
         };
         if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor)
         {
-            GameObject gameObject = GameObject.Find("AppStore");
-            if (gameObject == null)
+            GameObject appStoreObject = GameObject.Find("AppStore");
+            if (appStoreObject == null)
             {
-                gameObject = new GameObject("AppStore");
-                gameObject.transform.parent = null;
-                gameObject.AddComponent<AppStore>();
+                appStoreObject = new GameObject("AppStore");
+                appStoreObject.transform.parent = null;
+                appStoreObject.AddComponent<AppStore>();
             }
         }
     }
@@ -62,9 +62,9 @@ public class Main : MonoBehaviour
             registerGetui();
             ReGetui = false;
         }
-        if (!doNotLoginMsgsed && !string.IsNullOrEmpty(GetuiCID) && UserInfo.IsLogin)
+        if (!notLoginMsgsShown && !string.IsNullOrEmpty(GetuiCID) && UserInfo.IsLogin)
         {
-            doNotLoginMsgsed = true;
+            notLoginMsgsShown = true;
             foreach (PopMessageListMsg.DataItem notLoginMsg in notLoginMsgs)
             {
                 PopEffectMessageMgr.AddPopUI(notLoginMsg);
@@ -114,9 +114,9 @@ public class Main : MonoBehaviour
     {
         if (javaMsg.type == "cid")
         {
-            string[] array = javaMsg.data.Split(',');
-            GetuiCID = array[0];
-            AppConfig.MacAddress = array[1];
+            string[] cidAndMac = javaMsg.data.Split(',');
+            GetuiCID = cidAndMac[0];
+            AppConfig.MacAddress = cidAndMac[1];
         }
         else if (javaMsg.type == "show")
         {
@@ -160,12 +160,12 @@ public class Main : MonoBehaviour
                 verDownloadPro = 1f;
                 byte[] bytes = new byte[downloadversion.bytes.Length];
                 System.Buffer.BlockCopy(downloadversion.bytes, 0, bytes, 0, downloadversion.bytes.Length);
-                string apkPathByVersionCode = Utility.GUFunc.GetApkPathByVersionCode(versionInfo.data.version_code);
-                using (FileStream fileStream = File.Open(apkPathByVersionCode, FileMode.Create))
+                string apkPath = Utility.GUFunc.GetApkPathByVersionCode(versionInfo.data.version_code);
+                using (FileStream fileStream = File.Open(apkPath, FileMode.Create))
                 {
                     fileStream.Write(downloadversion.bytes, 0, downloadversion.bytes.Length);
                     fileStream.Close();
-                    _GoInstall(apkPathByVersionCode, isAutoInstall);
+                    _GoInstall(apkPath, isAutoInstall);
                 }
             }
             else
