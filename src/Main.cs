@@ -32,7 +32,7 @@ public class Main : MonoBehaviour
     private void Start()
     {
         Self = this;
-        if ((bool)MainCanvas)
+        if (MainCanvas)
         {
             MainCanvas.gameObject.SetActive(true);
         }
