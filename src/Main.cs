@@ -158,8 +158,6 @@ public class Main : MonoBehaviour
             if (downloadversion.isDone && downloadversion.error == null)
             {
                 verDownloadPro = 1f;
-                byte[] bytes = new byte[downloadversion.bytes.Length];
-                System.Buffer.BlockCopy(downloadversion.bytes, 0, bytes, 0, downloadversion.bytes.Length);
                 string apkPath = Utility.GUFunc.GetApkPathByVersionCode(versionInfo.data.version_code);
                 using (FileStream fileStream = File.Open(apkPath, FileMode.Create))
                 {

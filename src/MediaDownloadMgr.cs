@@ -182,9 +182,6 @@ public class MediaDownloadMgr : MonoBehaviour
 
         if (mdl.isDone && mdl.error == null)
         {
-            byte[] tmpbt = new byte[mdl.bytes.Length];
-            System.Buffer.BlockCopy(mdl.bytes, 0, tmpbt, 0, mdl.bytes.Length);
-
             string savePath = string.Empty;
             if (string.IsNullOrEmpty(task.SaveName))
             {

@@ -75,9 +75,6 @@ public class ZipMgr : MonoBehaviour {
             yield return dl1;
 
             if (dl1.isDone && dl1.error == null) {
-                byte[] pix = new byte[dl1.bytes.Length];
-                System.Buffer.BlockCopy (dl1.bytes, 0, pix, 0, dl1.bytes.Length);
-
                 string pngPath = Path.Combine (AppConfig.ZipFilePath, Utility.GUFunc.URLToFileName (task.URL));
                 try {
                     using (System.IO.FileStream fs = System.IO.File.Open (pngPath, System.IO.FileMode.Create)) {
