@@ -51,11 +51,11 @@ public class MediaDownloadMgr : MonoBehaviour
         count = count > waittingTasks.Count ? waittingTasks.Count : count;
         if (count > 0)
         {
-            List<MDLTask> tmp = waittingTasks.GetRange(0, count);
+            List<MDLTask> starting = waittingTasks.GetRange(0, count);
             waittingTasks.RemoveRange(0, count);
 
-            doingTasks.AddRange(tmp);
-            foreach (MDLTask task in tmp)
+            doingTasks.AddRange(starting);
+            foreach (MDLTask task in starting)
             {
                 StartCoroutine(GoDowanload(task));
             }
@@ -69,34 +69,34 @@ public class MediaDownloadMgr : MonoBehaviour
     /// </summary>
     bool HasDLTask(string _url, MediaType _type)
     {
-        string tmpName = Utility.GUFunc.URLToFileName(_url) + "DL";
+        string key = Utility.GUFunc.URLToFileName(_url) + "DL";
 
         if (_type == MediaType.Video)
-            tmpName += "OL";
+            key += "OL";
         else if (_type == MediaType.Audio)
-            tmpName += "OL";
+            key += "OL";
         else if (_type == MediaType.VideoEx)
-            tmpName += "DL";
+            key += "DL";
 
-        if (hasTasks.Contains(tmpName)) return true;
+        if (hasTasks.Contains(key)) return true;
 
-        hasTasks.Add(tmpName);
+        hasTasks.Add(key);
 
         return false;
     }
 
     void RemoveDLTask(string _url, MediaType _type)
     {
-        string tmpName = Utility.GUFunc.URLToFileName(_url) + "DL";
+        string key = Utility.GUFunc.URLToFileName(_url) + "DL";
 
         if (_type == MediaType.Video)
-            tmpName += "OL";
+            key += "OL";
         else if (_type == MediaType.Audio)
-            tmpName += "OL";
+            key += "OL";
         else if (_type == MediaType.VideoEx)
-            tmpName += "DL";
+            key += "DL";
 
-        hasTasks.Remove(tmpName);
+        hasTasks.Remove(key);
 
     }
 

@@ -38,14 +38,14 @@ public class ZipMgr : MonoBehaviour {
     void CheckTasks () { 
         // Free slots are the limit minus running jobs, capped at the waiting count. Example: limit
         // 3, 1 running, 5 waiting gives 2 started. A negative result starts nothing.
-        int _freeCount = AppConfig.MaxMediaDownloadCount - doingTasks.Count;
-        _freeCount = _freeCount > waittingTasks.Count ? waittingTasks.Count : _freeCount;
-        if (_freeCount > 0) {
-            List<ZipTask> _all = waittingTasks.GetRange (0, _freeCount);
-            waittingTasks.RemoveRange (0, _freeCount);
-            doingTasks.AddRange (_all);
-            foreach (ZipTask item in _all) {
-                StartCoroutine (GoDowanload (item));
+        int freeCount = AppConfig.MaxMediaDownloadCount - doingTasks.Count;
+        freeCount = freeCount > waittingTasks.Count ? waittingTasks.Count : freeCount;
+        if (freeCount > 0) {
+            List<ZipTask> starting = waittingTasks.GetRange (0, freeCount);
+            waittingTasks.RemoveRange (0, freeCount);
+            doingTasks.AddRange (starting);
+            foreach (ZipTask task in starting) {
+                StartCoroutine (GoDowanload (task));
             }
         }
         Invoke ("CheckTasks", checkTaskTime);
@@ -71,14 +71,14 @@ public class ZipMgr : MonoBehaviour {
         if (File.Exists (localPath)) {
             StartCoroutine (UnzipWithPath (task));
         } else if (Application.internetReachability != NetworkReachability.NotReachable) {
-            WWW dl1 = new WWW (task.URL);
-            yield return dl1;
+            WWW www = new WWW (task.URL);
+            yield return www;
 
-            if (dl1.isDone && dl1.error == null) {
-                string pngPath = Path.Combine (AppConfig.ZipFilePath, Utility.GUFunc.URLToFileName (task.URL));
+            if (www.isDone && www.error == null) {
+                string zipPath = Path.Combine (AppConfig.ZipFilePath, Utility.GUFunc.URLToFileName (task.URL));
                 try {
-                    using (System.IO.FileStream fs = System.IO.File.Open (pngPath, System.IO.FileMode.Create)) {
-                        fs.Write (dl1.bytes, 0, dl1.bytes.Length);
+                    using (System.IO.FileStream fs = System.IO.File.Open (zipPath, System.IO.FileMode.Create)) {
+                        fs.Write (www.bytes, 0, www.bytes.Length);
                         fs.Close ();
                         StartCoroutine (UnzipWithPath (task)); 
                     }
@@ -92,9 +92,9 @@ public class ZipMgr : MonoBehaviour {
                 // A failed download is reported and its URL may be queued again.
                 hasTasks.Remove (task.URL);
                 if (task.OnResult != null)
-                    task.OnResult (false, dl1.error);
+                    task.OnResult (false, www.error);
             }
-            dl1.Dispose ();
+            www.Dispose ();
         } else {
             hasTasks.Remove (task.URL);
             if (task.OnResult != null)
@@ -106,21 +106,21 @@ public class ZipMgr : MonoBehaviour {
     }
 
     IEnumerator UnzipWithPath (ZipTask task) {
-        string zipfilename = Utility.GUFunc.URLToFileName (task.URL);
-        string localPath = Path.Combine (AppConfig.ZipFilePath, zipfilename);
-        string zipfilename_noext = zipfilename.Replace (".zip", string.Empty);
-        ZipEntry zip = null;
+        string zipFileName = Utility.GUFunc.URLToFileName (task.URL);
+        string localPath = Path.Combine (AppConfig.ZipFilePath, zipFileName);
+        string folderName = zipFileName.Replace (".zip", string.Empty);
+        ZipEntry entry = null;
         ZipInputStream zipInStream = null;
         zipInStream = new ZipInputStream (File.OpenRead (localPath));
-        string filePath = string.Format ("{0}/{1}", AppConfig.ZipFilePath, zipfilename_noext);
-        if (!Directory.Exists (filePath)) {
-            Directory.CreateDirectory (filePath);
+        string dirPath = string.Format ("{0}/{1}", AppConfig.ZipFilePath, folderName);
+        if (!Directory.Exists (dirPath)) {
+            Directory.CreateDirectory (dirPath);
         }
         // doneCount is shared by all tasks. With indicatorStep 1, each entry gets its own frame.
         bool unzipped = false;
         try {
-            while ((zip = zipInStream.GetNextEntry ()) != null) {
-                UnzipFile (zip, zipInStream, filePath);
+            while ((entry = zipInStream.GetNextEntry ()) != null) {
+                UnzipFile (entry, zipInStream, dirPath);
                 doneCount++;
                 if (doneCount % indicatorStep == 0)
                     yield return new WaitForEndOfFrame ();
@@ -147,12 +147,12 @@ public class ZipMgr : MonoBehaviour {
         }
     }
 
-    static void UnzipFile (ZipEntry zip, ZipInputStream zipInStream, string dirPath) {
+    static void UnzipFile (ZipEntry entry, ZipInputStream zipInStream, string dirPath) {
         FileStream fileStream = null;
         try {
             // Directory entries and empty names are skipped; only files are written.
-            if (!string.IsNullOrEmpty (zip.Name) && !IsDirectory (zip.Name)) {
-                string fileName = Utility.GUFunc.URLToFileName (zip.Name);
+            if (!string.IsNullOrEmpty (entry.Name) && !IsDirectory (entry.Name)) {
+                string fileName = Utility.GUFunc.URLToFileName (entry.Name);
                 string filePathName = string.Format ("{0}/{1}", dirPath, fileName);
                 if (File.Exists (filePathName))
                     File.Delete (filePathName);
