@@ -110,8 +110,7 @@ public class ZipMgr : MonoBehaviour {
         string localPath = Path.Combine (AppConfig.ZipFilePath, zipFileName);
         string folderName = zipFileName.Replace (".zip", string.Empty);
         ZipEntry entry = null;
-        ZipInputStream zipInStream = null;
-        zipInStream = new ZipInputStream (File.OpenRead (localPath));
+        ZipInputStream zipInStream = new ZipInputStream (File.OpenRead (localPath));
         string dirPath = string.Format ("{0}/{1}", AppConfig.ZipFilePath, folderName);
         if (!Directory.Exists (dirPath)) {
             Directory.CreateDirectory (dirPath);
