@@ -60,9 +60,9 @@ public class UIDataCheckSave
         // Builds the path from ToString, not toString, and does not copy the parsed result into
         // dicDatas.
         string filePath = AppConfig.UIDataPath + "/" + ToString();
-        string tmpJson = UIDataMgr.Load(filePath);
-        Dictionary <string,bool> tmpDic = 
-            JsonUtility.FromJson<Dictionary<string, bool>>(tmpJson);
+        string json = UIDataMgr.Load(filePath);
+        Dictionary <string,bool> parsed = 
+            JsonUtility.FromJson<Dictionary<string, bool>>(json);
     }
 
     /// <summary>
@@ -129,16 +129,16 @@ public class UIDataMgr : MonoBehaviour
     {
         Invoke("CheckSave", saveTime);
 
-        List<UIDataBase> tmpDatas = new List<UIDataBase>();
+        List<UIDataBase> started = new List<UIDataBase>();
         foreach(UIDataBase data in Datas)
         {
             if (IsSaving.Contains(data.saveName))
                 continue;
             StartCoroutine(Save(data));
-            tmpDatas.Add(data);
+            started.Add(data);
         }
 
-        foreach(UIDataBase data in tmpDatas)
+        foreach(UIDataBase data in started)
         {
             Datas.Remove(data);
         }
@@ -151,11 +151,11 @@ public class UIDataMgr : MonoBehaviour
     /// </summary>
     void _Add(UIDataBase data)
     {
-        foreach (UIDataBase data_c in Datas)
+        foreach (UIDataBase pending in Datas)
         {
-            if (data_c.saveName == data.saveName)
+            if (pending.saveName == data.saveName)
             {
-                data_c.saveStr = data.saveStr;
+                pending.saveStr = data.saveStr;
                 return;
             }
         }
@@ -163,14 +163,14 @@ public class UIDataMgr : MonoBehaviour
         Datas.Add(data);
     }
 
-    public static void Add(string _fn,string _str)
+    public static void Add(string saveName,string saveStr)
     {
         if (Self != null)
         {
-            UIDataBase tmpData = new UIDataBase();
-            tmpData.saveName = _fn;
-            tmpData.saveStr = _str;
-            Self._Add(tmpData);
+            UIDataBase data = new UIDataBase();
+            data.saveName = saveName;
+            data.saveStr = saveStr;
+            Self._Add(data);
         }
     }
 
@@ -219,66 +219,66 @@ public class UIDataMgr : MonoBehaviour
     /// The key is the phone number followed by the screen name; logged out always reads false. A
     /// miss adds an empty record instead of reading the file.
     /// </summary>
-    public static bool IsCheck(string id, string _name)
+    public static bool IsCheck(string id, string screenName)
     {
-        _name = _name.Replace("(Clone)", string.Empty);
+        screenName = screenName.Replace("(Clone)", string.Empty);
         if (UserInfo.IsLogin)
         {
-            string _saveName = UserInfo.Self.PhoneNumber + _name;
+            string saveName = UserInfo.Self.PhoneNumber + screenName;
             UIDataCheckSave data = null;
 
-            if (dicUIDataCheckSaves.TryGetValue(_saveName, out data))
+            if (dicUIDataCheckSaves.TryGetValue(saveName, out data))
             {
                 return data.IsChecked(id);
             }
             else
             {
-                data = new UIDataCheckSave(_saveName);
-                dicUIDataCheckSaves.Add(_saveName, data);
+                data = new UIDataCheckSave(saveName);
+                dicUIDataCheckSaves.Add(saveName, data);
             }
         }
         return false;
     }
-    public static void SetCheck(string id, string _name, int v  = 1)
+    public static void SetCheck(string id, string screenName, int v  = 1)
     {
         // Strips Unity's clone suffix so instantiated screens share one key, as IsCheck, GetCheck
         // and GetCheckSave do.
-        _name = _name.Replace("(Clone)", string.Empty);
+        screenName = screenName.Replace("(Clone)", string.Empty);
 		if (UserInfo.IsLogin)
         {
-            string _saveName = UserInfo.Self.PhoneNumber + _name;
+            string saveName = UserInfo.Self.PhoneNumber + screenName;
             UIDataCheckSave data = null;
-            if (dicUIDataCheckSaves.TryGetValue(_saveName, out data))
+            if (dicUIDataCheckSaves.TryGetValue(saveName, out data))
             {
                 data.SetCheck(id, v);
             }
             else
             {
-                data = new UIDataCheckSave(_saveName);
-                dicUIDataCheckSaves.Add(_saveName, data);
+                data = new UIDataCheckSave(saveName);
+                dicUIDataCheckSaves.Add(saveName, data);
                 data.SetCheck(id, v);
             }
 			
 			// Writes the whole record again on every change; nothing is stored while logged out.
-			UIDataMgr.Add(_saveName,data.toString());
+			UIDataMgr.Add(saveName,data.toString());
         }
     }
-    public static int GetCheck(string id, string _name)
+    public static int GetCheck(string id, string screenName)
     {
-        _name = _name.Replace("(Clone)", string.Empty);
+        screenName = screenName.Replace("(Clone)", string.Empty);
         if (UserInfo.IsLogin)
         {
-            string _saveName = UserInfo.Self.PhoneNumber + _name;
+            string saveName = UserInfo.Self.PhoneNumber + screenName;
             UIDataCheckSave data = null;
 
-            if (dicUIDataCheckSaves.TryGetValue(_saveName, out data))
+            if (dicUIDataCheckSaves.TryGetValue(saveName, out data))
             {
                 return data.GetCheck(id);
             }
             else
             {
-                data = new UIDataCheckSave(_saveName);
-                dicUIDataCheckSaves.Add(_saveName, data);
+                data = new UIDataCheckSave(saveName);
+                dicUIDataCheckSaves.Add(saveName, data);
             }
         }
         return 0;
@@ -298,36 +298,36 @@ public class UIDataMgr : MonoBehaviour
 		dicUIDataCheckSaves.Clear();
         if (UserInfo.IsLogin)
         {
-            foreach (string s in checkSaveNames)
+            foreach (string screenName in checkSaveNames)
             {
-                string _saveName = UserInfo.Self.PhoneNumber + s;
-                string filePath = AppConfig.UIDataPath + "/" + _saveName;
-                UIDataCheckSave saveData = new UIDataCheckSave(_saveName);
+                string saveName = UserInfo.Self.PhoneNumber + screenName;
+                string filePath = AppConfig.UIDataPath + "/" + saveName;
+                UIDataCheckSave saveData = new UIDataCheckSave(saveName);
                 if (File.Exists(filePath))
                 {
                     using (FileStream fs = File.Open(filePath, FileMode.Open))
                     {
                         StreamReader sr = new StreamReader(fs);
-                        string str = string.Empty;
+                        string line = string.Empty;
 
 
                         while (!sr.EndOfStream)
                         {
-                            str = sr.ReadLine();
-                            string[] datas = str.Split('=');
+                            line = sr.ReadLine();
+                            string[] idAndValue = line.Split('=');
 
                             // Lines without exactly one '=' are skipped. "True" maps to 1; other
                             // values must be integers, or Convert throws. A repeated id throws on
                             // Add.
-                            if (datas != null && datas.Length == 2)
+                            if (idAndValue != null && idAndValue.Length == 2)
                             {
-                                if(datas[1]=="True")
+                                if(idAndValue[1]=="True")
                                 {
-                                    saveData.dicDatas.Add(datas[0], 1);
+                                    saveData.dicDatas.Add(idAndValue[0], 1);
                                 }
                                 else
                                 {
-                                    saveData.dicDatas.Add(datas[0], Convert.ToInt32(datas[1]));
+                                    saveData.dicDatas.Add(idAndValue[0], Convert.ToInt32(idAndValue[1]));
                                 }
                                 
                             }
@@ -339,7 +339,7 @@ public class UIDataMgr : MonoBehaviour
                     }
                 }
 
-                dicUIDataCheckSaves.Add(_saveName, saveData);
+                dicUIDataCheckSaves.Add(saveName, saveData);
             }
 			
 			UIMain.IsReLoadCheckSavesed = true;
@@ -349,15 +349,15 @@ public class UIDataMgr : MonoBehaviour
     /// <summary>
     /// Returns null when logged out or when nothing has been loaded for this screen.
     /// </summary>
-    public static UIDataCheckSave GetCheckSave(string _name)
+    public static UIDataCheckSave GetCheckSave(string screenName)
     {
-        _name = _name.Replace("(Clone)", string.Empty);
+        screenName = screenName.Replace("(Clone)", string.Empty);
         UIDataCheckSave checkSave = null;
         if (UserInfo.IsLogin)
         {
-            string _saveName = UserInfo.Self.PhoneNumber + _name;
+            string saveName = UserInfo.Self.PhoneNumber + screenName;
 
-            if (dicUIDataCheckSaves.TryGetValue(_saveName, out checkSave))
+            if (dicUIDataCheckSaves.TryGetValue(saveName, out checkSave))
             {
                 return checkSave;
             }
