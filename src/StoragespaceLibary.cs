@@ -32,13 +32,13 @@ public class StoragespaceLibary : BaseLibary
 
     protected override void ReceiveMessage(string str)
     {
-        string[] array = str.Split(',');
-        if (array != null && array.Length == 2)
+        string[] codeAndBytes = str.Split(',');
+        if (codeAndBytes != null && codeAndBytes.Length == 2)
         {
-            long num = System.Convert.ToInt64(array[0]);
-            long num2 = System.Convert.ToInt64(array[1]);
-            long num3 = num2 / 1048576;
-            if (num3 < MinSizeMb)
+            long code = System.Convert.ToInt64(codeAndBytes[0]);
+            long freeBytes = System.Convert.ToInt64(codeAndBytes[1]);
+            long freeMb = freeBytes / 1048576;
+            if (freeMb < MinSizeMb)
             {
                 MessageBox.ShowConfirm("您当前的储存空间不足，可能影响使用！");
             }
