@@ -157,40 +157,40 @@ public class ThirdPlatformLoginLibary : MonoBehaviour
 
     private void OnThirdPlatformLoginReady(string platform, object value)
     {
-        string value2 = string.Empty;
+        string userId = string.Empty;
         string platformIDX = getPlatformIDX(platform);
         switch (platform)
         {
             case "WX":
-                value2 = ((WXLoginMsg)value).openid;
+                userId = ((WXLoginMsg)value).openid;
                 break;
             case "QQ":
                 {
-                    string[] array2 = value.ToString().Split('#');
-                    if (array2.Length == 4)
+                    string[] qqParts = value.ToString().Split('#');
+                    if (qqParts.Length == 4)
                     {
-                        string text = array2[1];
-                        string text2 = array2[2];
-                        string text3 = array2[3];
-                        value2 = text3;
+                        string text = qqParts[1];
+                        string text2 = qqParts[2];
+                        string text3 = qqParts[3];
+                        userId = text3;
                     }
                     break;
                 }
             case "Sina":
                 {
-                    string[] array = value.ToString().Split('#');
-                    if (array.Length == 5)
+                    string[] sinaParts = value.ToString().Split('#');
+                    if (sinaParts.Length == 5)
                     {
-                        string text4 = array[1];
-                        string text5 = array[2];
-                        string text6 = array[3];
-                        string text7 = array[4];
-                        value2 = text4;
+                        string text4 = sinaParts[1];
+                        string text5 = sinaParts[2];
+                        string text6 = sinaParts[3];
+                        string text7 = sinaParts[4];
+                        userId = text4;
                     }
                     break;
                 }
         }
-        OnThirdPlatformLogin(platform, platformIDX, value2);
+        OnThirdPlatformLogin(platform, platformIDX, userId);
     }
 
     private void OnThirdPlatformLogin(string platform, string platformidx, string tp_userId)
@@ -205,66 +205,66 @@ public class ThirdPlatformLoginLibary : MonoBehaviour
             LoadingPanel.Show(base.gameObject.name, false);
             if (succ)
             {
-                WX_LoginMsg wX_LoginMsg = JsonUtility.FromJson<WX_LoginMsg>(text);
-                if (wX_LoginMsg.status == 0)
+                WX_LoginMsg loginMsg = JsonUtility.FromJson<WX_LoginMsg>(text);
+                if (loginMsg.status == 0)
                 {
                     UserInfo.Self.AccountType = platform;
                     UserInfo.Self.AccountValue = tp_userId;
-                    UserInfo.Self.PhoneNumber = wX_LoginMsg.data.phone;
+                    UserInfo.Self.PhoneNumber = loginMsg.data.phone;
                     UserInfo.Self.PassWord = string.Empty;
-                    UserInfo.Self.Accesstoken = wX_LoginMsg.data.access_token;
+                    UserInfo.Self.Accesstoken = loginMsg.data.access_token;
                     UserInfo.IsSchoolAccount = false;
                     UserInfo.Gold = "0";
                     UIDataMgr.ReLoadCheckSaves();
                     Main.ReGetui = true;
-                    FunctionalStaytime.SetDelayTime(wX_LoginMsg.data.residenceTime);
+                    FunctionalStaytime.SetDelayTime(loginMsg.data.residenceTime);
                     if (OnResult != null)
                     {
                         OnResult(platform);
                     }
                 }
-                else if (!string.IsNullOrEmpty(wX_LoginMsg.data.respCode) && wX_LoginMsg.data.respCode == "-1")
+                else if (!string.IsNullOrEmpty(loginMsg.data.respCode) && loginMsg.data.respCode == "-1")
                 {
                     UIManager.OpenUI("UIBindPhone", platformidx, tp_userId);
                 }
-                else if (!string.IsNullOrEmpty(wX_LoginMsg.msg))
+                else if (!string.IsNullOrEmpty(loginMsg.msg))
                 {
-                    MessageBox.ShowConfirm(wX_LoginMsg.msg);
+                    MessageBox.ShowConfirm(loginMsg.msg);
                     UIManager.OpenUI("UILogin");
                 }
             }
         });
-        ThridLogin_PMsg thridLogin_PMsg = new ThridLogin_PMsg();
-        thridLogin_PMsg.thridAccount = tp_userId;
-        thridLogin_PMsg.thridAccountType = platformidx;
-        httpTask.postJson = thridLogin_PMsg;
+        ThridLogin_PMsg loginRequest = new ThridLogin_PMsg();
+        loginRequest.thridAccount = tp_userId;
+        loginRequest.thridAccountType = platformidx;
+        httpTask.postJson = loginRequest;
         httpTask.RequestHttps = true;
         HttpMgr.AddTask(httpTask);
     }
 
     public void ReceiveMessage(string str)
     {
-        string[] array = str.Split('#');
-        if (array == null || array.Length <= 0)
+        string[] parts = str.Split('#');
+        if (parts == null || parts.Length <= 0)
         {
             return;
         }
-        switch (array[0])
+        switch (parts[0])
         {
             case "WX":
-                if (array.Length == 3)
+                if (parts.Length == 3)
                 {
-                    ReceiveLogin_WX(array[1], array[2]);
+                    ReceiveLogin_WX(parts[1], parts[2]);
                 }
                 break;
             case "QQ":
-                if (array.Length == 4)
+                if (parts.Length == 4)
                 {
                     OnThirdPlatformLoginReady("QQ", str);
                 }
                 break;
             case "Sina":
-                if (array.Length == 5)
+                if (parts.Length == 5)
                 {
                     OnThirdPlatformLoginReady("Sina", str);
                 }
@@ -288,9 +288,9 @@ public class ThirdPlatformLoginLibary : MonoBehaviour
         }
     }
 
-    private void _Login(string platform, delegate_OnResult _onRet = null)
+    private void _Login(string platform, delegate_OnResult onResult = null)
     {
-        OnResult = _onRet;
+        OnResult = onResult;
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
             AppStore.ThirdPlatformLogin_CS(platform, getAPPID(platform), delegate (string str)
@@ -314,25 +314,25 @@ public class ThirdPlatformLoginLibary : MonoBehaviour
         }
     }
 
-    public static void Login(string platform, delegate_OnResult _onRet = null)
+    public static void Login(string platform, delegate_OnResult onResult = null)
     {
         if (Self != null)
         {
-            Self._Login(platform, _onRet);
+            Self._Login(platform, onResult);
         }
     }
 
-    private void _SimpleLogin(string platform, string tp_userId, delegate_OnResult _onRet = null)
+    private void _SimpleLogin(string platform, string tp_userId, delegate_OnResult onResult = null)
     {
-        OnResult = _onRet;
+        OnResult = onResult;
         OnThirdPlatformLogin(platform, getPlatformIDX(platform), tp_userId);
     }
 
-    public static void SimpleLogin(string platform, string tp_userId, delegate_OnResult _onRet = null)
+    public static void SimpleLogin(string platform, string tp_userId, delegate_OnResult onResult = null)
     {
         if (Self != null)
         {
-            Self._SimpleLogin(platform, tp_userId, _onRet);
+            Self._SimpleLogin(platform, tp_userId, onResult);
         }
     }
 }
