@@ -169,10 +169,7 @@ public class ThirdPlatformLoginLibary : MonoBehaviour
                     string[] qqParts = value.ToString().Split('#');
                     if (qqParts.Length == 4)
                     {
-                        string text = qqParts[1];
-                        string text2 = qqParts[2];
-                        string text3 = qqParts[3];
-                        userId = text3;
+                        userId = qqParts[3];
                     }
                     break;
                 }
@@ -181,11 +178,7 @@ public class ThirdPlatformLoginLibary : MonoBehaviour
                     string[] sinaParts = value.ToString().Split('#');
                     if (sinaParts.Length == 5)
                     {
-                        string text4 = sinaParts[1];
-                        string text5 = sinaParts[2];
-                        string text6 = sinaParts[3];
-                        string text7 = sinaParts[4];
-                        userId = text4;
+                        userId = sinaParts[1];
                     }
                     break;
                 }
