@@ -81,11 +81,11 @@ public class BaseLibary : MonoBehaviour
         OnCallBack = _OnCallBack;
         try
         {
-            using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
-                    androidJavaObject.Call(callFunc, args);
+                    activity.Call(callFunc, args);
                 }
             }
         }
@@ -118,11 +118,11 @@ public class BaseLibary : MonoBehaviour
         string result = string.Empty;
         try
         {
-            using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
-                    result = androidJavaObject.CallStatic<string>(callFunc, args);
+                    result = activity.CallStatic<string>(callFunc, args);
                 }
             }
         }

@@ -17,11 +17,11 @@ public class Test : MonoBehaviour {
 
 	public void click(){
 		try{
-			using(AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using(AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 			{
-				using(AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity"))
+				using(AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject> ("currentActivity"))
 				{
-					jo.Call( "TestUnitySendMessage" ,new string[]{"xxx" , "xxxxxxxxxxxxxxx"} );
+					activity.Call( "TestUnitySendMessage" ,new string[]{"xxx" , "xxxxxxxxxxxxxxx"} );
 				}
 			}
 		}catch(System.Exception ex){

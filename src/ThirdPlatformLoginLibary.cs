@@ -293,11 +293,11 @@ public class ThirdPlatformLoginLibary : MonoBehaviour
         }
         else if (Application.platform == RuntimePlatform.Android)
         {
-            using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
-                    androidJavaObject.Call("Login_" + platform, "ThirdPlatformLoginLibary", getAPPID(platform));
+                    activity.Call("Login_" + platform, "ThirdPlatformLoginLibary", getAPPID(platform));
                 }
             }
         }

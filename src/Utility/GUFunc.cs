@@ -222,9 +222,9 @@ namespace Utility
 		public static void RefreshDCIMPath(string filepath)
 		{	
 			try {
-				using(AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
-					using(AndroidJavaObject jo = player.GetStatic<AndroidJavaObject>("currentActivity")) {
-						jo.Call("freshenPhotos", filepath);
+				using(AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
+					using(AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity")) {
+						activity.Call("freshenPhotos", filepath);
 					}
 				}
 			} catch ( Exception exception ) {
@@ -314,9 +314,9 @@ namespace Utility
 			// On iOS, only "camera" and "album" are really checked. Other names and other
 			// platforms report true.
 			if (Application.platform == RuntimePlatform.Android) {
-				using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
-					using (AndroidJavaObject jo = player.GetStatic<AndroidJavaObject>("currentActivity")) {
-						return jo.Call<bool>("CheckPermission", permission);
+				using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
+					using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity")) {
+						return activity.Call<bool>("CheckPermission", permission);
 					}
 				}
 			}
@@ -338,9 +338,9 @@ namespace Utility
 		public static void OpenWebView(string uri, string title)
 		{
 			if (Application.platform == RuntimePlatform.Android) {
-				using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
-					using (AndroidJavaObject jo = player.GetStatic<AndroidJavaObject>("currentActivity")) {
-						jo.Call("OpenWebView", uri, title);
+				using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
+					using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity")) {
+						activity.Call("OpenWebView", uri, title);
 					}
 				}
 			}
