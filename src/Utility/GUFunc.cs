@@ -34,12 +34,12 @@ namespace Utility
 		public static int TimeToSecond(string time)
 		{
 			//3600 * hour + 60 * min + sec;
-			int firstsec = time.IndexOf(":");
-			int lastsec = time.LastIndexOf(":");
+			int firstColon = time.IndexOf(":");
+			int lastColon = time.LastIndexOf(":");
 
-			int hour = Convert.ToInt32(time.Substring(0, firstsec));
-			int min = Convert.ToInt32(time.Substring(firstsec + 1, 2));
-			int sec = Convert.ToInt32(time.Substring(lastsec + 1));
+			int hour = Convert.ToInt32(time.Substring(0, firstColon));
+			int min = Convert.ToInt32(time.Substring(firstColon + 1, 2));
+			int sec = Convert.ToInt32(time.Substring(lastColon + 1));
 			sec += min * 60 + hour * 3600;
 
 			return sec;
@@ -63,12 +63,12 @@ namespace Utility
 		public static string GetFloatDotCount(float f, int dot)
 		{
 			string strF = f.ToString();
-			int indexdot = strF.IndexOf(".");
-			if (indexdot < 0) {
+			int dotIndex = strF.IndexOf(".");
+			if (dotIndex < 0) {
 				return strF;
 			}
 
-			int subCount = indexdot + dot + 1;
+			int subCount = dotIndex + dot + 1;
 			if (subCount > strF.Length) {
 				subCount = strF.Length;
 			}
@@ -79,12 +79,12 @@ namespace Utility
 		// Gets the numbers from zero up to count.
 		public static List<int> GetRandomNumbers(int count)
 		{
-			List<int> l = new List<int> ();
+			List<int> numbers = new List<int> ();
 			for (int i = 0; i < count; ++i) {
-				l.Add (i);
+				numbers.Add (i);
 			}
 
-			return l;
+			return numbers;
 		}
 
 		// Gets a scale value by parameters.
@@ -100,42 +100,42 @@ namespace Utility
 		// Convert string to unicon-string.
 		public static string StringToUnicon(string str)
 		{
-			string nu = string.Empty;
+			string escaped = string.Empty;
 
 			if (!string.IsNullOrEmpty(str)) {
 				for (int i = 0; i < str.Length; i++) {
-					nu += "\\u" + ((int)str[i]).ToString("x");
+					escaped += "\\u" + ((int)str[i]).ToString("x");
 				}
 			}
 
-			return nu;
+			return escaped;
 		}
 
         // Convert unicon-string to string.
 		public static string UniconToString(string str)
 		{
-			string cn = string.Empty;
+			string text = string.Empty;
 
 			if (!string.IsNullOrEmpty(str)) {
 				// Removes every backslash and splits on 'u', so the text before the first 'u' is
 				// dropped.
-				string[] strs = str.Replace("\\", string.Empty).Split('u');
+				string[] hexCodes = str.Replace("\\", string.Empty).Split('u');
 
 				try {
-					for (int i = 1; i < strs.Length; i++) {
-						cn += (char)int.Parse(
-							strs[i],
+					for (int i = 1; i < hexCodes.Length; i++) {
+						text += (char)int.Parse(
+							hexCodes[i],
 							System.Globalization.NumberStyles.HexNumber
 						);
 					}
 				} catch (FormatException ex) {
 					// If any part is not hex, the exception message is returned instead of the
 					// text.
-					cn = ex.Message;
+					text = ex.Message;
 				}
 			}
 
-			return cn;
+			return text;
 		}
 
 		// Convert url to file-name.
@@ -143,14 +143,14 @@ namespace Utility
 		{
 			string fileName = _url;
 
-			int lastLine1 = _url.LastIndexOf('/');
-			int lastLine2 = _url.LastIndexOf('\\');
+			int lastSlash = _url.LastIndexOf('/');
+			int lastBackslash = _url.LastIndexOf('\\');
 
-			if (lastLine1 > 0) {
-				fileName = _url.Substring(lastLine1 + 1);
+			if (lastSlash > 0) {
+				fileName = _url.Substring(lastSlash + 1);
 			}
-			if (lastLine2 > 0) {
-				fileName = _url.Substring(lastLine2 + 1);
+			if (lastBackslash > 0) {
+				fileName = _url.Substring(lastBackslash + 1);
 			}
 
 			int endMarkIndex = fileName.IndexOf('?');
@@ -250,14 +250,14 @@ namespace Utility
 				}
 			}
 			
-			string ss = sb.ToString();
-			if (!string.IsNullOrEmpty(ss)) {
+			string merged = sb.ToString();
+			if (!string.IsNullOrEmpty(merged)) {
 				// Only one character is removed, so tar is expected to be a single character. For
 				// example, ["a","b"] with "," gives "a,b".
-				ss = ss.Remove(ss.Length - 1);
+				merged = merged.Remove(merged.Length - 1);
 			}
 			
-			return ss;
+			return merged;
 		}
 
 
@@ -270,18 +270,18 @@ namespace Utility
 
 			string addr = string.Empty;
 
-			System.Net.NetworkInformation.NetworkInterface[] nis = 
+			System.Net.NetworkInformation.NetworkInterface[] interfaces = 
                 System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces();
 
-			foreach (System.Net.NetworkInformation.NetworkInterface ni in nis) {
-				Debug.Log(ni.Description);
+			foreach (System.Net.NetworkInformation.NetworkInterface nic in interfaces) {
+				Debug.Log(nic.Description);
 
-				if (ni.Description == "en0") {
-					addr = ni.GetPhysicalAddress().ToString();
+				if (nic.Description == "en0") {
+					addr = nic.GetPhysicalAddress().ToString();
 					break;
 				}
 
-				addr = ni.GetPhysicalAddress().ToString();
+				addr = nic.GetPhysicalAddress().ToString();
 				if (addr != string.Empty) {
 					break;
 				}
@@ -358,17 +358,17 @@ namespace Utility
 		// Convert an app-version string to int.
 		public static int StringAppVersion2Int(string vercode)
 		{
-			string[] strs = vercode.Split('.');
-			int tid = 0;
-			if (strs != null && strs.Length > 0) {
-				int tmpid = 0;
-				for (int i = 0; i < strs.Length; i++) {
-					tmpid = Convert.ToInt32(strs[i]);
-					tid += tmpid * (int)Math.Pow(100, strs.Length - (i + 1));
+			string[] parts = vercode.Split('.');
+			int version = 0;
+			if (parts != null && parts.Length > 0) {
+				int part = 0;
+				for (int i = 0; i < parts.Length; i++) {
+					part = Convert.ToInt32(parts[i]);
+					version += part * (int)Math.Pow(100, parts.Length - (i + 1));
 				}
 			}
 
-			return tid;
+			return version;
 		}
 
 		// Check a new app-version.
@@ -382,12 +382,12 @@ namespace Utility
 		public static DateTime ConvertStringToDateTime (string timeStamp)  
 		{  
 			//timestamp : milliseconds
-            DateTime d1970 = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970,1,1));  
+            DateTime epoch = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970,1,1));  
 			// Appending "0000" multiplies milliseconds by 10,000 to get 100-ns ticks. For example,
 			// "1000" gives 10,000,000 ticks, which is one second after the local-time 1970 epoch.
-			long lTime = long.Parse(timeStamp + "0000");  
-            TimeSpan toNow = new TimeSpan(lTime);          
-			return d1970.Add(toNow);  
+			long ticks = long.Parse(timeStamp + "0000");  
+            TimeSpan toNow = new TimeSpan(ticks);          
+			return epoch.Add(toNow);  
 		}  
 		//ConvertStringToDateString  
 		public static string ConvertStringToDateString(string timeStamp)  
