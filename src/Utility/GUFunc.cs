@@ -361,10 +361,8 @@ namespace Utility
 			string[] parts = vercode.Split('.');
 			int version = 0;
 			if (parts != null && parts.Length > 0) {
-				int part = 0;
 				for (int i = 0; i < parts.Length; i++) {
-					part = Convert.ToInt32(parts[i]);
-					version += part * (int)Math.Pow(100, parts.Length - (i + 1));
+					version += Convert.ToInt32(parts[i]) * (int)Math.Pow(100, parts.Length - (i + 1));
 				}
 			}
 
