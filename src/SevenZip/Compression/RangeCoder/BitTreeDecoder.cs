@@ -18,52 +18,52 @@ namespace SevenZip.Compression.RangeCoder
 
 		public void Init()
 		{
-			for (uint num = 1u; num < 1 << NumBitLevels; num++)
+			for (uint i = 1u; i < 1 << NumBitLevels; i++)
 			{
-				Models[num].Init();
+				Models[i].Init();
 			}
 		}
 
 		public uint Decode(Decoder rangeDecoder)
 		{
-			uint num = 1u;
-			for (int numBitLevels = NumBitLevels; numBitLevels > 0; numBitLevels--)
+			uint index = 1u;
+			for (int bitIndex = NumBitLevels; bitIndex > 0; bitIndex--)
 			{
-				num = (num << 1) + Models[num].Decode(rangeDecoder);
+				index = (index << 1) + Models[index].Decode(rangeDecoder);
 			}
-			// num starts at 1 and gains one bit per level, so it ends in [2^N, 2^(N+1)).
-			// Subtracting 2^N leaves the N-bit symbol; with N=3 and num=13, the result is 5.
-			return num - (uint)(1 << NumBitLevels);
+			// index starts at 1 and gains one bit per level, so it ends in [2^N, 2^(N+1)).
+			// Subtracting 2^N leaves the N-bit symbol; with N=3 and index=13, the result is 5.
+			return index - (uint)(1 << NumBitLevels);
 		}
 
 		public uint ReverseDecode(Decoder rangeDecoder)
 		{
-			uint num = 1u;
-			uint num2 = 0u;
+			uint index = 1u;
+			uint symbol = 0u;
 			for (int i = 0; i < NumBitLevels; i++)
 			{
-				uint num3 = Models[num].Decode(rangeDecoder);
-				num <<= 1;
-				num += num3;
+				uint bit = Models[index].Decode(rangeDecoder);
+				index <<= 1;
+				index += bit;
 				// Reverse order: the first decoded bit becomes the least significant bit of the
 				// result.
-				num2 |= num3 << i;
+				symbol |= bit << i;
 			}
-			return num2;
+			return symbol;
 		}
 
-		public static uint ReverseDecode(BitDecoder[] Models, uint startIndex, Decoder rangeDecoder, int NumBitLevels)
+		public static uint ReverseDecode(BitDecoder[] models, uint startIndex, Decoder rangeDecoder, int numBitLevels)
 		{
-			uint num = 1u;
-			uint num2 = 0u;
-			for (int i = 0; i < NumBitLevels; i++)
+			uint index = 1u;
+			uint symbol = 0u;
+			for (int i = 0; i < numBitLevels; i++)
 			{
-				uint num3 = Models[startIndex + num].Decode(rangeDecoder);
-				num <<= 1;
-				num += num3;
-				num2 |= num3 << i;
+				uint bit = models[startIndex + index].Decode(rangeDecoder);
+				index <<= 1;
+				index += bit;
+				symbol |= bit << i;
 			}
-			return num2;
+			return symbol;
 		}
 	}
 }
