@@ -30,8 +30,8 @@ public class FunctionalStaytime : MonoBehaviour {
 		
 		HttpTask task = new HttpTask( "/api/1/auth/app/residence_time" ,(string text, bool succ)=>{
 			if ( succ ) {
-				HttpMsgNormal pmsg = JsonUtility.FromJson<HttpMsgNormal>( text );
-				if( pmsg.status == 0 ){
+				HttpMsgNormal reply = JsonUtility.FromJson<HttpMsgNormal>( text );
+				if( reply.status == 0 ){
 
 				} else {
 					

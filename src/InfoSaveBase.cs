@@ -36,13 +36,13 @@ public class InfoSaveBase : MonoBehaviour
         {
             return dicStrings[key];
         }
-        string v = PlayerPrefs.GetString(key);
+        string saved = PlayerPrefs.GetString(key);
         // Empty values are not cached, so a missing key reads PlayerPrefs again on every call.
-        if (!string.IsNullOrEmpty(v))
+        if (!string.IsNullOrEmpty(saved))
         {
-            dicStrings.Add(key, v);
+            dicStrings.Add(key, saved);
         }
-        return v;
+        return saved;
     }
 
     void Start()

@@ -47,24 +47,24 @@ public class ShowLogger : MonoBehaviour {
             int len = data.Length;
             for (int i = 0; i < len; i++)
             {
-                LogData ld = data[i];
+                LogData entry = data[i];
 
                 // The default showTime of -1 means an entry is removed on the first Update.
-                if (ld.showTime < Time.time)
+                if (entry.showTime < Time.time)
                 {
-                    logDatas.Remove(ld);
+                    logDatas.Remove(entry);
                 }
                 else
                 {
-                    if (ld.write2file)
+                    if (entry.write2file)
                     {
 
                     }
                 }
             }
 
-            string tmpStr = sb.ToString();
-            if (!string.IsNullOrEmpty(tmpStr))
+            string text = sb.ToString();
+            if (!string.IsNullOrEmpty(text))
             {
 
             }

@@ -23,24 +23,24 @@ public class UILDLSMgr
 
         using (FileStream fs = File.Open(filePath, FileMode.Create))
         {
-            byte[] bys = Encoding.UTF8.GetBytes(str);
+            byte[] bytes = Encoding.UTF8.GetBytes(str);
 
-            fs.Write(bys, 0, bys.Length);
+            fs.Write(bytes, 0, bytes.Length);
             fs.Close();
         }
 
     }
 
-    public static void Save(string filename, byte[] bys)
+    public static void Save(string filename, byte[] bytes)
     {
-        if (bys == null || bys.Length == 0) return;
+        if (bytes == null || bytes.Length == 0) return;
         string filePath = AppConfig.UIListDataSaveLoadPath + "/" + filename;
         if (!Directory.Exists(AppConfig.UIListDataSaveLoadPath))
             Directory.CreateDirectory(AppConfig.UIListDataSaveLoadPath);
 
         using (FileStream fs = File.Open(filePath, FileMode.Create))
         {
-            fs.Write(bys, 0, bys.Length);
+            fs.Write(bytes, 0, bytes.Length);
             fs.Close();
         }
     }
