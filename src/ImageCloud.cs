@@ -156,9 +156,7 @@ public class ImageCloud : MonoBehaviour
         }
         else
         {
-            string loadPath = url;
-
-            using (WWW www = new WWW(loadPath))
+            using (WWW www = new WWW(url))
             {
                 yield return www;
 
