@@ -6,6 +6,8 @@ public class FunctionalStaytime : MonoBehaviour {
 
 	static float delayTime = 600;
 
+	static HttpTask.delegate_OnResult dh;
+
 	// Use this for initialization
 	void Start () {
 		Self = this;

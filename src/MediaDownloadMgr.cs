@@ -228,6 +228,7 @@ public class MediaDownloadMgr : MonoBehaviour
     }
 
 
+    static AppStore.Delegate_vs dj;
     /// <summary>
     /// On iOS the video is handed to the photo library; on other platforms the gallery path is
     /// refreshed so the new file shows up.
