@@ -17,10 +17,10 @@ public class ImageCloud : MonoBehaviour
         /// Time.time of the most recent request for this sprite.
         /// </summary>
         public float last_time;
-        public sprCache(Sprite _spr, float lt)
+        public sprCache(Sprite _spr, float lastTime)
         {
             spr = _spr;
-            last_time = lt;
+            last_time = lastTime;
         }
     }
 
@@ -62,8 +62,7 @@ public class ImageCloud : MonoBehaviour
         {
             sprCache cache = (sprCache)spriteCache[url];
             cache.last_time = Time.time;
-            Sprite realimg = cache.spr;
-            onResult(url, realimg, null);
+            onResult(url, cache.spr, null);
         }
         else
         {
@@ -71,8 +70,8 @@ public class ImageCloud : MonoBehaviour
             // every caller gets the one result.
             if (loadTex.ContainsKey(url))
             {
-                LoadTex lt = (LoadTex)loadTex[url];
-                lt.onResult += onResult;
+                LoadTex pending = (LoadTex)loadTex[url];
+                pending.onResult += onResult;
             }
             else
             {
@@ -90,12 +89,12 @@ public class ImageCloud : MonoBehaviour
         // With a query, the name is built from the part before '?' plus everything after the last
         // ',' in the URL. For "…/a.jpg?x=1,w200" that is the name of "…/a.jpg" followed by "w200".
         // With no ',', LastIndexOf gives -1 and the whole URL is appended.
-        int indelim = _url.IndexOf('?');
-        if (indelim >= 0)
+        int queryStart = _url.IndexOf('?');
+        if (queryStart >= 0)
         {
-            string tmpsname_url = Utility.GUFunc.URLToFileName(_url.Substring(0, indelim));
-            string tmpdai = _url.Substring(_url.LastIndexOf(',') + 1);
-            return tmpsname_url + tmpdai;
+            string baseName = Utility.GUFunc.URLToFileName(_url.Substring(0, queryStart));
+            string suffix = _url.Substring(_url.LastIndexOf(',') + 1);
+            return baseName + suffix;
         }
         else
         {
@@ -157,9 +156,7 @@ public class ImageCloud : MonoBehaviour
         }
         else
         {
-            string loadPath = url;
-
-            using (WWW www = new WWW(loadPath))
+            using (WWW www = new WWW(url))
             {
                 yield return www;
 
