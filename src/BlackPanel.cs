@@ -15,16 +15,16 @@ public class BlackPanel : MonoBehaviour
         this.gameObject.SetActive(false);
     }
 
-    void _Show(bool v=true)
+    void _Show(bool show=true)
     {
-        gameObject.SetActive(v);
+        gameObject.SetActive(show);
     }
 
-    public static void Show(bool v=true)
+    public static void Show(bool show=true)
     {
         if (Self)
         {
-            Self._Show(v);
+            Self._Show(show);
         }
     }
 }

@@ -46,8 +46,8 @@ public class ImgPageIdx : MonoBehaviour {
         }
 	}
 
-    public void SetChecked(bool v) {
+    public void SetChecked(bool isChecked) {
         // The current page's dot is made non-interactable, so it cannot be clicked again.
-        btnCheck.interactable = !v;
+        btnCheck.interactable = !isChecked;
     }
 }

@@ -15,7 +15,7 @@ public class LoadingPanel : MonoBehaviour
 
     float autoHideTime = float.MaxValue;
 
-    HashSet<string> hasSet = new HashSet<string>();
+    HashSet<string> ownerNames = new HashSet<string>();
 
     // Start is called before the first frame update
     void Start()
@@ -40,21 +40,21 @@ public class LoadingPanel : MonoBehaviour
         }
     }
 
-    void _Show(string _name, bool v=true)
+    void _Show(string _name, bool show=true)
     {
-        if (v)
+        if (show)
         {
             autoHideTime = float.MaxValue;
         }
 
-        gameObject.SetActive(v);
+        gameObject.SetActive(show);
     }
 
-    public static void Show(string _name, bool v = true)
+    public static void Show(string _name, bool show = true)
     {
         if (Self)
         {
-            Self._Show(_name,v);
+            Self._Show(_name,show);
         }
     }
 
@@ -81,8 +81,8 @@ public class LoadingPanel : MonoBehaviour
     /// </summary>
     void _ForceClsoe()
     {
-        hasSet.Clear();
-        gameObject.SetActive(hasSet.Count > 0);
+        ownerNames.Clear();
+        gameObject.SetActive(ownerNames.Count > 0);
     }
 
     public static void ForceClsoe()

@@ -13,7 +13,7 @@ public class LoadingPanelEx : MonoBehaviour
     public bool IsRotate;
     float speed = -350.0f;
 
-    HashSet<string> hasSet = new HashSet<string>();
+    HashSet<string> ownerNames = new HashSet<string>();
 
     // Start is called before the first frame update
     void Start()
@@ -30,20 +30,20 @@ public class LoadingPanelEx : MonoBehaviour
             loadImg.Rotate(Vector3.forward, Time.deltaTime * speed);
         }
 
-        if (hasSet.Count == 0)
+        if (ownerNames.Count == 0)
         {
             loadImg.gameObject.SetActive(false);
         }
         else
         {
-            string ui_name = UIManager.GetCurrShowUIName();
-            if (string.IsNullOrEmpty(ui_name) == false)
+            string currUIName = UIManager.GetCurrShowUIName();
+            if (string.IsNullOrEmpty(currUIName) == false)
             {
                 // With several owners, it shows if any of them is the current screen.
-                foreach(string _showname in hasSet)
+                foreach(string ownerName in ownerNames)
                 {
-                    loadImg.gameObject.SetActive(_showname == ui_name);
-                    if (_showname == ui_name)
+                    loadImg.gameObject.SetActive(ownerName == currUIName);
+                    if (ownerName == currUIName)
                     {
                         break;
                     }
@@ -52,27 +52,27 @@ public class LoadingPanelEx : MonoBehaviour
         }
     }
 
-    void _Show(string _name, bool v = true)
+    void _Show(string _name, bool show = true)
     {
-        if (v)
+        if (show)
         {
             // Showing twice under one name needs only one hide to remove it.
-            if (hasSet.Contains(_name) == false)
+            if (ownerNames.Contains(_name) == false)
             {
-                hasSet.Add(_name);
+                ownerNames.Add(_name);
             }
         }
         else
         {
-            hasSet.Remove(_name);
+            ownerNames.Remove(_name);
         }
     }
 
-    public static void Show(string _name, bool v = true)
+    public static void Show(string _name, bool show = true)
     {
         if (Self)
         {
-            Self._Show(_name, v);
+            Self._Show(_name, show);
         }
     }
 }
