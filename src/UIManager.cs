@@ -80,7 +80,7 @@ public class UIManager : MonoBehaviour
             var prefab = WebResources.Load<GameObject>("OtherUIs/" + sUINames[i] + ".prefab");
             if (null != prefab)
             {
-                var ins = Instantiate(prefab) as GameObject;
+                var ins = Instantiate(prefab);
                 ins.transform.SetParent(Layer2, false);
                 ins.SetActive(true);
             }
@@ -162,7 +162,7 @@ public class UIManager : MonoBehaviour
 
             if (null != obj)
             {
-                var ins = Instantiate(obj) as GameObject;
+                var ins = Instantiate(obj);
                 yield return null;    //防止数据加载得太快
 
                 UIBase ui = ins.GetComponent<UIBase>();
