@@ -28,25 +28,25 @@ public class PopEffectMessageMgr {
     private static PopMessageListMsg.DataItem PopDataItem()
     {
         //从popDataItems头部弹出一个数据
-        PopMessageListMsg.DataItem _DataItem = null;
+        PopMessageListMsg.DataItem dataItem = null;
 
         if(popDataItems.Count>0)
         {
-            _DataItem = popDataItems[0];
+            dataItem = popDataItems[0];
             popDataItems.RemoveAt(0);
         }
 
-        return _DataItem;
+        return dataItem;
     }
 
     public static void PopNext()
     {
         if (!IsPoping && UIManager.IsInMainUI)
         {
-            PopMessageListMsg.DataItem _DataItem = PopDataItem();
-            if (_DataItem != null)
+            PopMessageListMsg.DataItem dataItem = PopDataItem();
+            if (dataItem != null)
             {
-                FrameAniPlayer.AddPlay(_DataItem);
+                FrameAniPlayer.AddPlay(dataItem);
             }
         }
     }

@@ -48,22 +48,22 @@ public class PopUIManager : MonoBehaviour
     {
         // The cache key is the GameObject name, so prefab names must match the names later passed
         // to PopUI. Add throws on a duplicate name.
-        PopUIBase[] ls = Layer.GetComponentsInChildren<PopUIBase>(true);
-        for (int i = 0; i < ls.Length; i++)
+        PopUIBase[] preloadedUIs = Layer.GetComponentsInChildren<PopUIBase>(true);
+        for (int i = 0; i < preloadedUIs.Length; i++)
         {
-            dicCacheUIs.Add(ls[i].name, ls[i]);
+            dicCacheUIs.Add(preloadedUIs[i].name, preloadedUIs[i]);
             // Preloaded pop-ups start hidden and are shown only when requested.
-            ls[i].ForceClose();
+            preloadedUIs[i].ForceClose();
         }
     }
 
     private void openUI(string _name)
     {
-        PopUIBase outui;
+        PopUIBase ui;
         //从缓存中取，直接打开
-        if (dicCacheUIs.TryGetValue(_name, out outui))
+        if (dicCacheUIs.TryGetValue(_name, out ui))
         {
-            RealOpenUI(outui);
+            RealOpenUI(ui);
         }
         else
         { //从包中读取
@@ -97,14 +97,14 @@ public class PopUIManager : MonoBehaviour
     {
         LoadingPanel.Show(this.gameObject.name, true);
         yield return null;
-        GameObject item = WebResources.Load<GameObject>("PopUIs/" + _name + ".prefab");
-        if (item != null)
+        GameObject prefab = WebResources.Load<GameObject>("PopUIs/" + _name + ".prefab");
+        if (prefab != null)
         {
-            GameObject objUI = GameObject.Instantiate(item);
+            GameObject ins = GameObject.Instantiate(prefab);
             // Lets the new instance run a frame before it is parented and opened.
             yield return null;
 
-            PopUIBase ui = objUI.GetComponent<PopUIBase>();
+            PopUIBase ui = ins.GetComponent<PopUIBase>();
             if (ui)
             {
                 // The loaded pop-up is cached under the requested name, not its instance name, so

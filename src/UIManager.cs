@@ -150,19 +150,19 @@ public class UIManager : MonoBehaviour
         bool isModule = _name.Contains("Module");
 
         {
-            GameObject obj = null;
+            GameObject prefab = null;
             if (isModule)
             {
-                obj = WebResources.Load<GameObject>("Modules/" + _name + ".prefab");
+                prefab = WebResources.Load<GameObject>("Modules/" + _name + ".prefab");
             }
             else
             {
-                obj = WebResources.Load<GameObject>("UIs/" + _name + ".prefab");
+                prefab = WebResources.Load<GameObject>("UIs/" + _name + ".prefab");
             }
 
-            if (null != obj)
+            if (null != prefab)
             {
-                var ins = Instantiate(obj);
+                var ins = Instantiate(prefab);
                 yield return null;    //防止数据加载得太快
 
                 UIBase ui = ins.GetComponent<UIBase>();
