@@ -50,7 +50,7 @@ public class ScrollViewLoopUse : MonoBehaviour {
     /// </summary>
     bool IsNeedLoopUse = true;                      //数据单数整数值小于可循环的视口个数——固定逻辑
 
-    float viewportWitdh = 0;                        //滑动区域宽度
+    float viewportWidth = 0;                        //滑动区域宽度
     float viewportHeight = 0;                       //滑动区域高度
     float itemWidth = 0;                            //每个Item的宽度
     float itemHeight = 0;                           //每个Item的高度
@@ -66,8 +66,8 @@ public class ScrollViewLoopUse : MonoBehaviour {
     /// once.
     /// </summary>
     const float spaceOnHttpTime = 1.5f;             //触发Http请求的时间间隔，单位：秒
-    float liastOnForwardHttpTime;                   //最近OnForwardHttp的执行时间
-    float liastOnBackHttpTime;                      //最近OnBackHttp的执行时间
+    float nextOnForwardHttpTime;                    //最近OnForwardHttp的执行时间
+    float nextOnBackHttpTime;                       //最近OnBackHttp的执行时间
 
     void Start() {
         TempItem.gameObject.SetActive(false);
@@ -97,7 +97,7 @@ public class ScrollViewLoopUse : MonoBehaviour {
             // Example: 20 items of width 200 in an 800 viewport give 20*200-800-200 = 3000; the
             // last item is left out so the wrapped layout never places a view past the end of the
             // data.
-            maxMoveDist = itemWidth * MaxItemListCount - viewportWitdh - itemWidth;
+            maxMoveDist = itemWidth * MaxItemListCount - viewportWidth - itemWidth;
             srContent.sizeDelta = new Vector2(itemWidth * MaxItemListCount, 0);
         } else {
             if (OldConstraintCount >= MaxItemListCount) {
@@ -141,20 +141,20 @@ public class ScrollViewLoopUse : MonoBehaviour {
             scrollRect.gameObject.SetActive(true);
             // Registered here only once, since this body runs only on the pass that builds the
             // pool.
-            scrollRect.onValueChanged.AddListener(v2 => OnValueChanged());
+            scrollRect.onValueChanged.AddListener(pos => OnValueChanged());
 
             srContent = scrollRect.content;
             scrollRect.horizontal = arrangeType == ArrangeType.Horizontal;
             scrollRect.vertical = arrangeType == ArrangeType.Vertical;
 
-            viewportWitdh = scrollRect.viewport.rect.width;
+            viewportWidth = scrollRect.viewport.rect.width;
             viewportHeight = scrollRect.viewport.rect.height;
             itemWidth = TempItem.sizeDelta.x;
             itemHeight = TempItem.sizeDelta.y;
             if (arrangeType == ArrangeType.Horizontal) {
                 // One extra view covers the partly shown item at each edge; e.g. an 800 viewport
                 // with 200-wide items gives 4+1 = 5 views.
-                OldConstraintCount = Mathf.CeilToInt(viewportWitdh / itemWidth) + 1;
+                OldConstraintCount = Mathf.CeilToInt(viewportWidth / itemWidth) + 1;
                 srContent.anchorMin = new Vector2(0, 0);
                 srContent.anchorMax = new Vector2(0, 1);
                 srContent.pivot = new Vector2(0, 0.5f);
@@ -167,11 +167,11 @@ public class ScrollViewLoopUse : MonoBehaviour {
 
             ConstraintItems = new ScrollViewLoopUseItemBase[OldConstraintCount];
             for (int i = 0; i < OldConstraintCount; ++i) {
-                var cloneGo = Instantiate(TempItem);
-                cloneGo.gameObject.SetActive(false);
-                cloneGo.SetParent(srContent, false);
-                ConstraintItems[i] = cloneGo.GetComponent<ScrollViewLoopUseItemBase>();
-                ConstraintItems[i].RTTransform = cloneGo;
+                var clone = Instantiate(TempItem);
+                clone.gameObject.SetActive(false);
+                clone.SetParent(srContent, false);
+                ConstraintItems[i] = clone.GetComponent<ScrollViewLoopUseItemBase>();
+                ConstraintItems[i].RTTransform = clone;
                 // WrapIndex is the fixed slot in the pool; RealIndex -1 marks no data yet, so the
                 // first layout always calls OnUpdateItem.
                 ConstraintItems[i].WrapIndex = i;
@@ -244,16 +244,16 @@ public class ScrollViewLoopUse : MonoBehaviour {
             int newViewIndex = itemIndex % ConstraintCount;
             //循环使用Item列表重新布局
             for (int i = 0; i < ConstraintCount; ++i) {
-                int realIndex_new = -1;
+                int newRealIndex = -1;
                 if (i < newViewIndex) {
                     ConstraintItems[i].RTTransform.anchoredPosition = new Vector2(itemWidth * ConstraintCount * (currCycle + 1) + i * itemWidth, 0);
-                    realIndex_new = ConstraintCount * (currCycle + 1) + i;
+                    newRealIndex = ConstraintCount * (currCycle + 1) + i;
                 } else {
                     ConstraintItems[i].RTTransform.anchoredPosition = new Vector2(itemWidth * ConstraintCount * currCycle + i * itemWidth, 0);
-                    realIndex_new = ConstraintCount * currCycle + i;
+                    newRealIndex = ConstraintCount * currCycle + i;
                 }
-                if (ConstraintItems[i].RealIndex != realIndex_new || forceUpdateItem) {
-                    ConstraintItems[i].RealIndex = realIndex_new;
+                if (ConstraintItems[i].RealIndex != newRealIndex || forceUpdateItem) {
+                    ConstraintItems[i].RealIndex = newRealIndex;
                     if (OnUpdateItem != null) {
                         OnUpdateItem(ConstraintItems[i]);
                     }
@@ -279,17 +279,17 @@ public class ScrollViewLoopUse : MonoBehaviour {
             //  uiItems列表的第 i 个Item
             for (int i = 0; i < ConstraintCount; ++i) {
                 //  要显示的Item，对应在列表中的序号
-                int realIndex_new = -1;
+                int newRealIndex = -1;
                 if (i < newViewIndex) {
                     // Rows grow downward, hence the negative y.
                     ConstraintItems[i].RTTransform.anchoredPosition = new Vector2(0, -(itemHeight * ConstraintCount * (currCycle + 1) + i * itemHeight));
-                    realIndex_new = ConstraintCount * (currCycle + 1) + i;
+                    newRealIndex = ConstraintCount * (currCycle + 1) + i;
                 } else {
                     ConstraintItems[i].RTTransform.anchoredPosition = new Vector2(0, -(itemHeight * ConstraintCount * currCycle + i * itemHeight));
-                    realIndex_new = ConstraintCount * currCycle + i;
+                    newRealIndex = ConstraintCount * currCycle + i;
                 }
-                if (ConstraintItems[i].RealIndex != realIndex_new || forceUpdateItem) {
-                    ConstraintItems[i].RealIndex = realIndex_new;
+                if (ConstraintItems[i].RealIndex != newRealIndex || forceUpdateItem) {
+                    ConstraintItems[i].RealIndex = newRealIndex;
                     if (OnUpdateItem != null) {
                         OnUpdateItem(ConstraintItems[i]);
                     }
@@ -323,9 +323,9 @@ public class ScrollViewLoopUse : MonoBehaviour {
             checkValue = itemWidth / 3;
             float currPos = this.srContent.anchoredPosition.x;
             if (currPos > 0) {
-                if (currPos > checkValue && liastOnForwardHttpTime < Time.time) {
+                if (currPos > checkValue && nextOnForwardHttpTime < Time.time) {
                     // Stores the next allowed time, not the last run time.
-                    liastOnForwardHttpTime = Time.time + spaceOnHttpTime;
+                    nextOnForwardHttpTime = Time.time + spaceOnHttpTime;
                     if (OnForwardHttp != null) {
                         OnForwardHttp();
                     }
@@ -333,15 +333,15 @@ public class ScrollViewLoopUse : MonoBehaviour {
             } else if (currPos < 0) {
                 // When the content is shorter than the viewport its end is at 0, so only the
                 // margin counts.
-                if (itemWidth * MaxItemListCount < viewportWitdh) {
+                if (itemWidth * MaxItemListCount < viewportWidth) {
                     checkValue = -checkValue;
                 } else {
                     // Example: 20 items of width 200 in an 800 viewport end at -3200, so back
                     // fires below -3200-66.7.
-                    checkValue = -(itemWidth * MaxItemListCount - viewportWitdh) - checkValue;
+                    checkValue = -(itemWidth * MaxItemListCount - viewportWidth) - checkValue;
                 }
-                if (currPos < checkValue && liastOnBackHttpTime < Time.time) {
-                    liastOnBackHttpTime = Time.time + spaceOnHttpTime;
+                if (currPos < checkValue && nextOnBackHttpTime < Time.time) {
+                    nextOnBackHttpTime = Time.time + spaceOnHttpTime;
                     if (OnBackHttp != null) {
                         OnBackHttp();
                     }
@@ -353,8 +353,8 @@ public class ScrollViewLoopUse : MonoBehaviour {
             // case does.
             float currPos = -this.srContent.anchoredPosition.y;
             if (currPos > 0) {
-                if (currPos > checkValue && liastOnForwardHttpTime < Time.time) {
-                    liastOnForwardHttpTime = Time.time + spaceOnHttpTime;
+                if (currPos > checkValue && nextOnForwardHttpTime < Time.time) {
+                    nextOnForwardHttpTime = Time.time + spaceOnHttpTime;
                     if (OnForwardHttp != null) {
                         OnForwardHttp();
                     }
@@ -365,8 +365,8 @@ public class ScrollViewLoopUse : MonoBehaviour {
                 } else {
                     checkValue = -(itemHeight * MaxItemListCount - viewportHeight) - checkValue;
                 }
-                if (currPos < checkValue && liastOnBackHttpTime < Time.time) {
-                    liastOnBackHttpTime = Time.time + spaceOnHttpTime;
+                if (currPos < checkValue && nextOnBackHttpTime < Time.time) {
+                    nextOnBackHttpTime = Time.time + spaceOnHttpTime;
                     if (OnBackHttp != null) {
                         OnBackHttp();
                     }
