@@ -105,7 +105,6 @@ public class ScrollViewText : MonoBehaviour {
         if (lastTxtWidth <= 0 || lastTxtWidth != targetTxt.preferredWidth)
         {
             lastTxtWidth = targetTxt.preferredWidth;
-            RectTransform rt = targetTxt.GetComponent<RectTransform>();
             RectTransform rtScrollContent = scrollRect.content.GetComponent<RectTransform>();
             // Example: text 1500 wide in a 400 viewport gives ceil(3.75)+1 = 5 lines.
             float lineCount = Mathf.Ceil(targetTxt.preferredWidth / scrollRect.viewport.rect.size.x) + lineCountOff;
