@@ -45,12 +45,12 @@ public class ForceUpdateVerBox : MonoBehaviour
         LocalAudioPlayer.PlayEFT(1);
 
         // 直接进行安装，安装需要检查手机设置
-        string FilePath = Utility.GUFunc.GetApkPathByVersionCode(versionInfo.data.version_code);
+        string apkPath = Utility.GUFunc.GetApkPathByVersionCode(versionInfo.data.version_code);
         // An APK already downloaded for this version code is installed directly instead of
         // downloaded again.
-        if (File.Exists(FilePath))
+        if (File.Exists(apkPath))
         {
-            Main.GoInstall(FilePath, true);
+            Main.GoInstall(apkPath, true);
         }
         else
         {

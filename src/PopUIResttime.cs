@@ -20,10 +20,10 @@ public class PopUIResttime : PopUIBase
     /// </summary>
     public static void initResttime()
     {
-        using (AndroidJavaClass jcon = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-        using (AndroidJavaObject obj = jcon.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
         {
-            obj.Call("initParentalControl");
+            activity.Call("initParentalControl");
         }
     }
     int SelectedIdx
@@ -34,13 +34,13 @@ public class PopUIResttime : PopUIBase
             selectedIdx = value;
             updateItems();
             // Minutes become milliseconds for the host, e.g. 15 → 900000.
-            long lt = lsTimes[SelectedIdx] * 60000L;
+            long limitMs = lsTimes[SelectedIdx] * 60000L;
             // Every assignment through this setter also pushes the limit to the Android activity.
-            using (AndroidJavaClass jcon = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             //当前activity
-            using (AndroidJavaObject obj = jcon.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                obj.Call("setParentalControltime", lt.ToString());
+                activity.Call("setParentalControltime", limitMs.ToString());
             }
         }
     }
@@ -52,14 +52,14 @@ public class PopUIResttime : PopUIBase
 
         for (int i = 0; i < lsTimes.Length; i++)
         {
-            var trf = itemPanel.FindChild("Item1 (" + i + ")");
-            itemTxts[i] = trf.FindChild("Title").GetComponent<Text>();
-            itemBtns[i] = trf.GetComponent<Button>();
-            int j = i;
+            var item = itemPanel.FindChild("Item1 (" + i + ")");
+            itemTxts[i] = item.FindChild("Title").GetComponent<Text>();
+            itemBtns[i] = item.GetComponent<Button>();
+            int idx = i;
             itemBtns[i].onClick.AddListener(delegate ()
             {
                 LocalAudioPlayer.PlayEFT(0);
-                SelectedIdx = j;
+                SelectedIdx = idx;
             });
             // A value of 0 or less is labelled as no limit.
             if (lsTimes[i] <= 0)
@@ -83,12 +83,12 @@ public class PopUIResttime : PopUIBase
     /// <summary>
     /// Returns -1 when the stored milliseconds match no option.
     /// </summary>
-    int getSel(long _lt)
+    int getSel(long limitMs)
     {
         int ret = -1;
         for (int i = 0; i < lsTimes.Length; i++)
         {
-            if (lsTimes[i] * 60000L == _lt)
+            if (lsTimes[i] * 60000L == limitMs)
             {
                 ret = i;
                 break;
@@ -99,14 +99,14 @@ public class PopUIResttime : PopUIBase
     }
     void initItems()
     {
-        long lt = 0;
-        using (AndroidJavaClass jcon = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-        using (AndroidJavaObject obj = jcon.GetStatic<AndroidJavaObject>("currentActivity"))
+        long limitMs = 0;
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
         {
             // Reads the current limit from the Android host.
-            lt = obj.Call<long>("getParentalControltime");
+            limitMs = activity.Call<long>("getParentalControltime");
         }
-        int sel = getSel(lt);
+        int sel = getSel(limitMs);
         // An unrecognised stored value is reset to "no limit" and written back to the host.
         if (sel < 0)
             SelectedIdx = 0;
