@@ -66,11 +66,11 @@ public class HistoryPanel : InfoSaveBase {
         fromType = _from;
         historyText.Clear();
         for (int i = 0; i < Items.Length; i++) {
-            string _key2 = ItemFromType + i.ToString();
-            string _histext = GetString(_key2);
+            string _key = ItemFromType + i.ToString();
+            string _text = GetString(_key);
             // Blank slots are skipped, so gaps close up on load.
-            if (!string.IsNullOrEmpty(_histext)) {
-                historyText.Add(_histext);
+            if (!string.IsNullOrEmpty(_text)) {
+                historyText.Add(_text);
             }
         }
         Refresh();

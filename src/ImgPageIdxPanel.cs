@@ -44,11 +44,11 @@ public class ImgPageIdxPanel : MonoBehaviour {
         }
     }
 
-	public void OnItemClicked (int RealIndex) {
+	public void OnItemClicked (int realIndex) {
         if (onItemClicked != null)  {
             // currPage only changes here when a listener is attached.
-            currPage = RealIndex;
-            onItemClicked(RealIndex);
+            currPage = realIndex;
+            onItemClicked(realIndex);
         }
 	}
 

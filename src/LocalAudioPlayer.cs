@@ -211,11 +211,11 @@ public class LocalAudioPlayer : MonoBehaviour
     /// The default argument turns sound off, so a bare call mutes. The choice is written to
     /// PlayerPrefs before the instance check, so it persists even with no player alive.
     /// </summary>
-    public static void EnableSound(bool en = false)
+    public static void EnableSound(bool enable = false)
     {
-        SoundEnabled = en;
+        SoundEnabled = enable;
 
-        PlayerPrefs.SetInt(SaveSoundEnabled, en ? 1 : 0);
+        PlayerPrefs.SetInt(SaveSoundEnabled, enable ? 1 : 0);
 
         if (Self != null)
         {

@@ -69,37 +69,37 @@ public class TextSpacing : BaseMeshEffect
         string[] lines = _text.text.Split('\n');
 
 
-        TPLine[] Lines = new TPLine[lines.Length];
+        TPLine[] lineRanges = new TPLine[lines.Length];
 
-        for (int line = 0; line < Lines.Length; line++)
+        for (int line = 0; line < lineRanges.Length; line++)
         {
             if (line == 0)
             {
                 // Every line except the last counts one extra character for its '\n'.
-                Lines[line] = new TPLine(0, lines[line].Length + 1);
+                lineRanges[line] = new TPLine(0, lines[line].Length + 1);
             }
-            else if (line > 0 && line < Lines.Length - 1)
+            else if (line > 0 && line < lineRanges.Length - 1)
             {
-                Lines[line] = new TPLine(Lines[line - 1].EndVertexIndex + 1, lines[line].Length + 1);
+                lineRanges[line] = new TPLine(lineRanges[line - 1].EndVertexIndex + 1, lines[line].Length + 1);
             }
             else
             {
                 // A single-line text also takes this branch, so it gets no '\n' slot.
-                Lines[line] = new TPLine(Lines[line - 1].EndVertexIndex + 1, lines[line].Length);
+                lineRanges[line] = new TPLine(lineRanges[line - 1].EndVertexIndex + 1, lines[line].Length);
             }
         }
 
-        for (int line = 0; line < Lines.Length; line++)
+        for (int line = 0; line < lineRanges.Length; line++)
         {
             // Starts at +6 so the first character of each line stays put.
-            for (int index = Lines[line].StartVertexIndex + 6; index <= Lines[line].EndVertexIndex; index++)
+            for (int index = lineRanges[line].StartVertexIndex + 6; index <= lineRanges[line].EndVertexIndex; index++)
             {
                 // Skips indices past the generated mesh, such as characters that are not rendered.
                 if (index < 0 || index >= vertexList.Count) { continue; }
                 UIVertex uiVertex = vertexList[index];
                 // The offset grows with the character position in the line, e.g. the third
                 // character (index 12 to 17) moves 2 × spacing.
-                uiVertex.position += new Vector3(_textSpacing * ((index - Lines[line].StartVertexIndex) / 6), 0f, 0f);
+                uiVertex.position += new Vector3(_textSpacing * ((index - lineRanges[line].StartVertexIndex) / 6), 0f, 0f);
                 vertexList[index] = uiVertex;
 
                 //设置0，1，2
