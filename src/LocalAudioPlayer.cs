@@ -187,7 +187,7 @@ public class LocalAudioPlayer : MonoBehaviour
     {
         if (SoundEnabled)
         {
-            if (ACBGs != null && ACBGs != null && currACBGIdx >= 0 && currACBGIdx < ACBGs.Length)
+            if (ACBGs != null && currACBGIdx >= 0 && currACBGIdx < ACBGs.Length)
             {
                 ASBG.volume = lastVolume;
                 ASBG.loop = true;
