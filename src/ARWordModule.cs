@@ -170,7 +170,7 @@ public class ARWordModule : UIBase
                     // Compared against the URL current at callback time, so a bundle that finishes
                     // after the user moved to another word is cached but kept hidden.
                     string currzipfilename = Utility.GUFunc.URLToFileName(arword_zip_url);
-                    for (int ij = 0; ij < objs.Length; ij++)
+                    for (int i = 0; i < objs.Length; i++)
                     {
                         if (!IsActived)
                             return;
@@ -182,7 +182,7 @@ public class ARWordModule : UIBase
                         // is instantiated and cached; later ones find it in the cache.
                         if (!cacheModels.TryGetValue(zipfilename,out currOPModel))
                         {
-                            GameObject go = (GameObject)GameObject.Instantiate(objs[ij]);
+                            GameObject go = (GameObject)GameObject.Instantiate(objs[i]);
                             if (opObj != null)
                             {
                                 go.transform.SetParent(opObj.transform, false);
@@ -264,16 +264,16 @@ public class ARWordModule : UIBase
     {
         // "0-001.zip".Replace(".zip", string.Empty)
 
-        string m_sFolderPath = zipfilename.Replace(".zip", string.Empty);
+        string folderName = zipfilename.Replace(".zip", string.Empty);
         
         // rabbit/word.txt
-        string m_sWordTxtPath = string.Format("{0}/{1}/word.txt", AppConfig.ZipFilePath, m_sFolderPath);
+        string wordTxtPath = string.Format("{0}/{1}/word.txt", AppConfig.ZipFilePath, folderName);
 
         // Nothing is shown when word.txt is missing or malformed; the label stays as cleared on
         // open.
-        if (System.IO.File.Exists(m_sWordTxtPath))
+        if (System.IO.File.Exists(wordTxtPath))
         {
-            using (System.IO.FileStream fs = System.IO.File.Open(m_sWordTxtPath, System.IO.FileMode.Open))
+            using (System.IO.FileStream fs = System.IO.File.Open(wordTxtPath, System.IO.FileMode.Open))
             {
                 System.IO.StreamReader sr = new System.IO.StreamReader(fs);
                 string strFileText = sr.ReadToEnd();
@@ -282,22 +282,22 @@ public class ARWordModule : UIBase
 
                 // JM_CN=兔子,JM_EL=rabbit
                 strFileText = strFileText.Replace("\r\n", ",");
-                string[] _strs = strFileText.Split(',');
+                string[] entries = strFileText.Split(',');
 
                 // JM_CN=兔子
                 // JM_EL=rabbit
-                if (_strs.Length >= 2)
+                if (entries.Length >= 2)
                 {
                     // JM_CN;兔子
-                    string[] _ls1 = _strs[0].Split('=');
+                    string[] cnParts = entries[0].Split('=');
 
                     // JM_EL;rabbit
-                    string[] _ls2 = _strs[1].Split('=');
+                    string[] enParts = entries[1].Split('=');
 
                     // 兔子 rabbit
-                    if (_ls1.Length == 2 && _ls2.Length == 2)
+                    if (cnParts.Length == 2 && enParts.Length == 2)
                     {
-                        txtCNEN.text = string.Format("{0} {1}", _ls1[1], _ls2[1]);
+                        txtCNEN.text = string.Format("{0} {1}", cnParts[1], enParts[1]);
                         txtBGImgObj.SetActive(true);
                     }
                 }
@@ -346,11 +346,11 @@ public class ARWordModule : UIBase
             RealLookAt();
 
             // 0-001
-            string m_sFolderPath = zipfilename.Replace(".zip", string.Empty);
+            string folderName = zipfilename.Replace(".zip", string.Empty);
 
             // Bundle path is ZipFilePath/<zip name without .zip>/word.ab, e.g. "0-001.zip" gives
             // ".../0-001/word.ab".
-            string abfilename = string.Format("{0}/{1}/word.ab", AppConfig.ZipFilePath, m_sFolderPath);
+            string abfilename = string.Format("{0}/{1}/word.ab", AppConfig.ZipFilePath, folderName);
 
             // ab is exists!
             if (System.IO.File.Exists(abfilename))
@@ -430,8 +430,8 @@ public class ARWordModule : UIBase
 
         if (IsNeedClear)
         {
-            InteractiveModel[] ocModels = opObj.gameObject.GetComponentsInChildren<InteractiveModel>(true);
-            foreach(var _model in ocModels)
+            InteractiveModel[] models = opObj.gameObject.GetComponentsInChildren<InteractiveModel>(true);
+            foreach(var _model in models)
             {
                 GameObject.Destroy(_model.gameObject);
             }
