@@ -25,7 +25,7 @@ public class ARWordQRScanModule : UIBase
     public int webCamTextureFPS = 30;
     public float webCamTextureScale = 1.0f;
 
-    Vector2 vec2_swh=Vector2.zero;
+    Vector2 scanBoxSize=Vector2.zero;
 
     Color32[] color32Datas;
 
@@ -91,7 +91,7 @@ public class ARWordQRScanModule : UIBase
             }
 
             // Waits frame by frame until the scan box size can be computed from the canvas scaler.
-            while (vec2_swh == Vector2.zero)
+            while (scanBoxSize == Vector2.zero)
             {
                 initImageScanler_PXY();
                 yield return null;
@@ -104,9 +104,9 @@ public class ARWordQRScanModule : UIBase
                 string currCamName = cameraDevices[currCamIdx].name;
                 // Requested size is the screen size times webCamTextureScale, e.g. 1080x1920 at
                 // 0.5 gives 540x960; the device may pick a different one.
-                int _height = (int)(Screen.height * webCamTextureScale);
-                int _width = (int)(Screen.width * webCamTextureScale);
-                webCamTexture = new WebCamTexture(currCamName, _width, _height, webCamTextureFPS);
+                int height = (int)(Screen.height * webCamTextureScale);
+                int width = (int)(Screen.width * webCamTextureScale);
+                webCamTexture = new WebCamTexture(currCamName, width, height, webCamTextureFPS);
                 showImg.canvasRenderer.SetTexture(webCamTexture);
                 webCamTexture.Play();
             }
@@ -148,30 +148,30 @@ public class ARWordQRScanModule : UIBase
         {
             // Canvas units per screen pixel on each axis, e.g. reference width 750 over a 1500 px
             // screen gives 0.5.
-            float m_fOriginalWidth = mainCanvasScaler.referenceResolution.x / Screen.width;
-            float m_fOriginalHeight = mainCanvasScaler.referenceResolution.y / Screen.height;
+            float widthRatio = mainCanvasScaler.referenceResolution.x / Screen.width;
+            float heightRatio = mainCanvasScaler.referenceResolution.y / Screen.height;
 
-            float m_fConversionRatio = 0.0f;
+            float conversionRatio = 0.0f;
             if (mainCanvasScaler.screenMatchMode == CanvasScaler.ScreenMatchMode.Shrink)
             {
-                m_fConversionRatio = m_fOriginalWidth < m_fOriginalHeight ? m_fOriginalWidth : m_fOriginalHeight;
+                conversionRatio = widthRatio < heightRatio ? widthRatio : heightRatio;
             }
             else if(mainCanvasScaler.screenMatchMode == CanvasScaler.ScreenMatchMode.MatchWidthOrHeight)
             {
-                m_fConversionRatio = m_fOriginalWidth > m_fOriginalHeight ? m_fOriginalWidth : m_fOriginalHeight;
+                conversionRatio = widthRatio > heightRatio ? widthRatio : heightRatio;
             }
             
-            // Other match modes leave the ratio at zero, so vec2_swh stays zero and CallCamera
+            // Other match modes leave the ratio at zero, so scanBoxSize stays zero and CallCamera
             // keeps waiting.
-            if (m_fConversionRatio > 0.0f)
+            if (conversionRatio > 0.0f)
             {
                 // Both sides use the box width, so the scan area is square.
-                vec2_swh = new Vector2(rtImageScanler.sizeDelta.x / m_fConversionRatio, rtImageScanler.sizeDelta.x / m_fConversionRatio);
+                scanBoxSize = new Vector2(rtImageScanler.sizeDelta.x / conversionRatio, rtImageScanler.sizeDelta.x / conversionRatio);
 
-                int begin_x = (int)(Screen.width - vec2_swh.x - Add_XY) / 2;
-                int begin_y = (int)(Screen.height - vec2_swh.y - Add_XY) / 2;
+                int begin_x = (int)(Screen.width - scanBoxSize.x - Add_XY) / 2;
+                int begin_y = (int)(Screen.height - scanBoxSize.y - Add_XY) / 2;
 
-                Vector2 vec2_swv2 = new Vector2(vec2_swh.x + Add_XY, vec2_swh.y + Add_XY);
+                Vector2 vec2_swv2 = new Vector2(scanBoxSize.x + Add_XY, scanBoxSize.y + Add_XY);
             }
         }
     }
@@ -185,8 +185,8 @@ public class ARWordQRScanModule : UIBase
 
         // Bytes per Color element times the element count; the array is pinned while copied so it
         // cannot move.
-        int lengthOfColor32 = Marshal.SizeOf(typeof(Color));
-        int length = lengthOfColor32 * colors.Length;
+        int sizeOfColor = Marshal.SizeOf(typeof(Color));
+        int length = sizeOfColor * colors.Length;
         byte[] bytes = new byte[length];
 
         GCHandle handle = default(GCHandle);
@@ -208,11 +208,11 @@ public class ARWordQRScanModule : UIBase
 
     static Color32[] ColorArrayToColor32Array(Color[] colors)
     {
-        Color32[] bytes = new Color32[colors.Length];
-        for (int i = 0; i < bytes.Length; i++)
+        Color32[] colors32 = new Color32[colors.Length];
+        for (int i = 0; i < colors32.Length; i++)
         {
         }
-        return bytes;
+        return colors32;
     }
 
     IEnumerator ScanQRcode()
