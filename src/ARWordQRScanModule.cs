@@ -167,11 +167,6 @@ public class ARWordQRScanModule : UIBase
             {
                 // Both sides use the box width, so the scan area is square.
                 scanBoxSize = new Vector2(rtImageScanler.sizeDelta.x / conversionRatio, rtImageScanler.sizeDelta.x / conversionRatio);
-
-                int begin_x = (int)(Screen.width - scanBoxSize.x - Add_XY) / 2;
-                int begin_y = (int)(Screen.height - scanBoxSize.y - Add_XY) / 2;
-
-                Vector2 vec2_swv2 = new Vector2(scanBoxSize.x + Add_XY, scanBoxSize.y + Add_XY);
             }
         }
     }
