@@ -134,8 +134,7 @@ public class InteractiveBase : MonoBehaviour
         if (!IsActived)
             return;
 
-        string zipUrl = Arword_zip_url;
-        if (!zipUrl.Contains("http"))
+        if (!Arword_zip_url.Contains("http"))
         {
             MessageBox.ShowOnlyText("音频地址无效");
             return;

@@ -40,8 +40,7 @@ public class InteractiveOPObj : MonoBehaviour
             transform.position = LookAtCamera.transform.position;
 
             // initPosition is read in camera axes: z is forward, x is right and y is up.
-            Vector3 afterPosition = LookAtCamera.transform.position + LookAtCamera.transform.forward * initPosition.z + LookAtCamera.transform.right * initPosition.x + LookAtCamera.transform.up * initPosition.y;
-            transform.position = afterPosition;
+            transform.position = LookAtCamera.transform.position + LookAtCamera.transform.forward * initPosition.z + LookAtCamera.transform.right * initPosition.x + LookAtCamera.transform.up * initPosition.y;
             
             if(initScaled.x != 0)
                 transform.localScale = initScaled;
