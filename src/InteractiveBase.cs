@@ -140,8 +140,8 @@ public class InteractiveBase : MonoBehaviour
             return;
         }
 
-        string folderName = GUFunc.URLToFileName(Arword_zip_url);
-        string extractFolderName = folderName.Replace(".zip", string.Empty);
+        string zipFileName = GUFunc.URLToFileName(Arword_zip_url);
+        string extractFolderName = zipFileName.Replace(".zip", string.Empty);
         // Path pattern is ZipFilePath/<zip name without ".zip">/<mp3Name>.mp3. For example,
         // ".../words.zip" with "a" gives ".../words/a.mp3".
         string mp3filename = string.Format("{0}/{1}/{2}.mp3", AppConfig.ZipFilePath, extractFolderName, mp3Name);

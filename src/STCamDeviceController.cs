@@ -99,9 +99,9 @@ public class STCamDeviceController : MonoBehaviour
     }
 
     //拍照
-    public void TakePhoto(int win = 0)
+    public void TakePhoto(int whereIn = 0)
     {
-        whereIn = win;
+        this.whereIn = whereIn;
         
         onTakingPickture();
         StartCoroutine("GetT2DPhoto");

@@ -11,8 +11,8 @@ public class UIARWordsClassifyItem : ScrollViewLoopUseItemBase {
 
 	public override void Initialize() {
 	}
-	public void UpdateItem(string url,bool v) {
+	public void UpdateItem(string url,bool isNew) {
 		img.URL = url+ ImgResizeH;
-		newimg.SetActive(v);
+		newimg.SetActive(isNew);
 	}
 }
