@@ -151,7 +151,7 @@ public class UIARWordsClassify : UIBase
     //搜索
     public void OnSearch()
     {
-        UIManager.OpenUI("UICommonSearchList", (int)1);
+        UIManager.OpenUI("UICommonSearchList", 1);
     }
 
     #endregion
