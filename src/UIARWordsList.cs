@@ -33,12 +33,12 @@ public class UIARWordsList : UIBase
 	
 	private string GetCurrPN()
 	{
-		int id = getCurrToggle();
-		return PNs[id].ToString();
+		int tab = getCurrToggle();
+		return PNs[tab].ToString();
 	}
-	private void AddCurrPN(int id)
+	private void AddCurrPN(int tab)
 	{
-		PNs[id]++;
+		PNs[tab]++;
 	}
 	/// <summary>
 	/// If both toggles report on, tab 1 wins. Returns -1 when neither is on, so callers must check
@@ -60,18 +60,18 @@ public class UIARWordsList : UIBase
 	}
 	private string getCurrUrl()
 	{
-		int id = getCurrToggle();
+		int tab = getCurrToggle();
 		// With no tab selected, falls back to the first URL so a request can still be built.
-		if(id < 0)
+		if(tab < 0)
 		{
-			id = 0;
+			tab = 0;
 		}
-		return URLS[id];
+		return URLS[tab];
 	}
 	public void OnChangeValue0()
 	{
-		int id = 0;
-		if(toggles[id].isOn)
+		int tab = 0;
+		if(toggles[tab].isOn)
 		{
 			// isfrisin skips the click sound for the first selection, which comes from _Open_
 			// setting isOn rather than from a tap.
@@ -89,8 +89,8 @@ public class UIARWordsList : UIBase
 	}
 	public void OnChangeValue1()
 	{
-		int id = 1;
-		if(toggles[id].isOn)
+		int tab = 1;
+		if(toggles[tab].isOn)
 		{
 			if(!isfrisin)
 			{
@@ -376,7 +376,7 @@ public class UIARWordsList : UIBase
 	private void GetHttpMsgs()
 	{
 		string WordsListUrl = getCurrUrl();
-		int status = getCurrToggle();
+		int tab = getCurrToggle();
 		
 		if(!UserInfo.IsLogin)
 		{
@@ -392,7 +392,7 @@ public class UIARWordsList : UIBase
 				ARWordsListMsg msg = JsonUtility.FromJson<ARWordsListMsg>(text);
 				if(msg.status == 0)
 				{
-					listDatas[status].Add(msg);
+					listDatas[tab].Add(msg);
 					UpdateGold(msg.data.pay_balance);
 					scrollViewRefresh();
 				}
@@ -411,11 +411,11 @@ public class UIARWordsList : UIBase
 	
 	private void scrollViewRefresh()
 	{
-		int level = getCurrToggle();
+		int tab = getCurrToggle();
 		// Only tabs 0 and 1 have lists. With no tab on, the view keeps its current data.
-		if(level <0 || level >= 2)
+		if(tab <0 || tab >= 2)
 			return;
-		currData = listDatas[level];
+		currData = listDatas[tab];
 		
 		if(scrollView!=null && scrollView.IsInitialized)
 		{
