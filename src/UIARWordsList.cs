@@ -334,8 +334,8 @@ public class UIARWordsList : UIBase
 		{
 			// Row n covers entries 3n to 3n+2, and the last row is cut at Count. With 8 cards, row
 			// 2 gets 2 entries.
-			int iMinNum = _item.RealIndex * 3;
-			int iMaxNum = iMinNum + 3;
+			int iMinNum = _item.RealIndex * lineCount;
+			int iMaxNum = iMinNum + lineCount;
 			iMaxNum = iMaxNum >currData.data.list.Count ? currData.data.list.Count : iMaxNum;
 			
 			string[] imgs	= new string[iMaxNum - iMinNum];
