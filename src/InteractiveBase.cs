@@ -134,15 +134,14 @@ public class InteractiveBase : MonoBehaviour
         if (!IsActived)
             return;
 
-        string zipUrl = Arword_zip_url;
-        if (!zipUrl.Contains("http"))
+        if (!Arword_zip_url.Contains("http"))
         {
             MessageBox.ShowOnlyText("音频地址无效");
             return;
         }
 
-        string folderName = GUFunc.URLToFileName(Arword_zip_url);
-        string extractFolderName = folderName.Replace(".zip", string.Empty);
+        string zipFileName = GUFunc.URLToFileName(Arword_zip_url);
+        string extractFolderName = zipFileName.Replace(".zip", string.Empty);
         // Path pattern is ZipFilePath/<zip name without ".zip">/<mp3Name>.mp3. For example,
         // ".../words.zip" with "a" gives ".../words/a.mp3".
         string mp3filename = string.Format("{0}/{1}/{2}.mp3", AppConfig.ZipFilePath, extractFolderName, mp3Name);
