@@ -120,7 +120,7 @@ public class UICommonRecord : UIBase
                     {
                         if (succ)
                         {
-                            ChargeRecordMsg msg = (ChargeRecordMsg)JsonUtility.FromJson<ChargeRecordMsg>(text);
+                            ChargeRecordMsg msg = JsonUtility.FromJson<ChargeRecordMsg>(text);
                             if (msg.status == 0)
                             {
                                 // The page counter advances only when the page returned items, so
@@ -263,7 +263,7 @@ public class UICommonRecord : UIBase
         {
             if (succ)
             {
-                HttpMsgBase msg = (HttpMsgBase)JsonUtility.FromJson<HttpMsgBase>(text);
+                HttpMsgBase msg = JsonUtility.FromJson<HttpMsgBase>(text);
                 if (msg.status == 0)
                 {
                     AddMsgs(text);
