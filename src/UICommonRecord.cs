@@ -37,15 +37,15 @@ public class UICommonRecord : UIBase
         //消息对象
         public HttpMsgBase msg;
 
-        public RecordInfo(string _u,string _t, string _1, string _2, string _3, HttpMsgBase _m,string _p="")
+        public RecordInfo(string _url,string _title, string _top1, string _top2, string _top3, HttpMsgBase _msg,string _param="")
         {
-            URL = _u;
-            Title = _t;
-            top1 = _1;
-            top2 = _2;
-            top3 = _3;
-            msg=_m;
-            param = _p;
+            URL = _url;
+            Title = _title;
+            top1 = _top1;
+            top2 = _top2;
+            top3 = _top3;
+            msg=_msg;
+            param = _param;
         }
     }
 
@@ -68,10 +68,10 @@ public class UICommonRecord : UIBase
     //打开类型URL
     private string URL { get
     {
-        RecordInfo tempInfo = null;
-        if (recordInfos.TryGetValue(inType, out tempInfo))
+        RecordInfo recordInfo = null;
+        if (recordInfos.TryGetValue(inType, out recordInfo))
         {
-            return tempInfo.URL;
+            return recordInfo.URL;
         }
         return string.Empty;
     }
@@ -82,10 +82,10 @@ public class UICommonRecord : UIBase
     {
         get
         {
-            RecordInfo tempInfo = null;
-            if (recordInfos.TryGetValue(inType, out tempInfo))
+            RecordInfo recordInfo = null;
+            if (recordInfos.TryGetValue(inType, out recordInfo))
             {
-                return tempInfo.param;
+                return recordInfo.param;
             }
             return string.Empty;
         }
@@ -94,10 +94,10 @@ public class UICommonRecord : UIBase
     //得到当前打开的消息信息
     private RecordInfo GetCurrRecordInfo()
     {
-        RecordInfo tempInfo = null;
-        if (recordInfos.TryGetValue(inType, out tempInfo))
+        RecordInfo recordInfo = null;
+        if (recordInfos.TryGetValue(inType, out recordInfo))
         {
-            return tempInfo;
+            return recordInfo;
         }
         return null;
     }
@@ -175,22 +175,22 @@ public class UICommonRecord : UIBase
         currPn = 2;
         // All record types are emptied, not only the current one, so switching types never shows
         // stale rows.
-        foreach (RecordInfo val in recordInfos.Values)
+        foreach (RecordInfo recordInfo in recordInfos.Values)
         {
-            val.msg.Clear();
+            recordInfo.msg.Clear();
         }
         UpdateByType();
     }
 
     private void InitTxts()
     {
-        RecordInfo tempInfo = GetCurrRecordInfo();
-        if (tempInfo != null)
+        RecordInfo recordInfo = GetCurrRecordInfo();
+        if (recordInfo != null)
         {
-            titleTxt.text = tempInfo.Title;
-            top1Txt.text = tempInfo.top1;
-            top2Txt.text = tempInfo.top2;
-            top3Txt.text = tempInfo.top3;
+            titleTxt.text = recordInfo.Title;
+            top1Txt.text = recordInfo.top1;
+            top2Txt.text = recordInfo.top2;
+            top3Txt.text = recordInfo.top3;
         }
     }
 
@@ -211,31 +211,31 @@ public class UICommonRecord : UIBase
         UIChargeRecordItem item = _item as UIChargeRecordItem;
         if (item)
         {
-            RecordInfo tempInfo = GetCurrRecordInfo();
-            if (tempInfo == null)
+            RecordInfo recordInfo = GetCurrRecordInfo();
+            if (recordInfo == null)
                 return;
             switch (inType)
             {
                 case "ChargeRecord":
-                    ChargeRecordMsg cmsg = (ChargeRecordMsg)tempInfo.msg;
-                    var citem = cmsg.data.list[item.RealIndex];
-                    item.UpdateItem(citem.create_date, citem.money, citem.detail, null);
+                    ChargeRecordMsg chargeRecords = (ChargeRecordMsg)recordInfo.msg;
+                    var chargeItem = chargeRecords.data.list[item.RealIndex];
+                    item.UpdateItem(chargeItem.create_date, chargeItem.money, chargeItem.detail, null);
                     break;
                 case "ConsumeRecord":
-                    ConsumeRecordMsg msg = (ConsumeRecordMsg)tempInfo.msg;
-                    var mitem = msg.data.list[item.RealIndex];
+                    ConsumeRecordMsg consumeRecords = (ConsumeRecordMsg)recordInfo.msg;
+                    var consumeItem = consumeRecords.data.list[item.RealIndex];
                     // A target_type of "-1" is shown as an income (+); anything else is shown as
                     // spending (-).
-                    var title = (mitem.target_type == "-1") ? "+" : "-";
-                    item.UpdateItem(mitem.create_date, (title + mitem.coin_amount), mitem.title, null);
+                    var sign = (consumeItem.target_type == "-1") ? "+" : "-";
+                    item.UpdateItem(consumeItem.create_date, (sign + consumeItem.coin_amount), consumeItem.title, null);
                     break;
                 case "ChildrenVideoRecord1":
                 case "ChildrenVideoRecord2":
                 case "ChildrenVideoRecord3":
                 case "ARWordRecord":
-                    VideoARWordPlayRecordMsg msg2 = (VideoARWordPlayRecordMsg)tempInfo.msg;
-                    var item2 = msg2.data[item.RealIndex];
-                    item.UpdateItem(item2.create_date, item2.pay_desc, item2.details, null);
+                    VideoARWordPlayRecordMsg playRecords = (VideoARWordPlayRecordMsg)recordInfo.msg;
+                    var playItem = playRecords.data[item.RealIndex];
+                    item.UpdateItem(playItem.create_date, playItem.pay_desc, playItem.details, null);
                     break;
                 default:
                     break;
@@ -245,9 +245,9 @@ public class UICommonRecord : UIBase
 
     private void UpdateByType()
     {
-        RecordInfo tempInfo = GetCurrRecordInfo();
-        if (scrollView.IsInitialized && tempInfo != null)
-            scrollView.Refresh(tempInfo.msg.ItemCount());
+        RecordInfo recordInfo = GetCurrRecordInfo();
+        if (scrollView.IsInitialized && recordInfo != null)
+            scrollView.Refresh(recordInfo.msg.ItemCount());
     }
 
     private void GetHttpMsgs()
@@ -288,31 +288,31 @@ public class UICommonRecord : UIBase
     private  int AddMsgs(string text)
     {
         int count = 0;
-        RecordInfo tempInfo = GetCurrRecordInfo();
-        if (tempInfo != null)
+        RecordInfo recordInfo = GetCurrRecordInfo();
+        if (recordInfo != null)
         {
             switch (inType)
             {
                 case "ChargeRecord":
-                    ChargeRecordMsg cmsg = JsonUtility.FromJson<ChargeRecordMsg>(text);
-                    count = cmsg.data.list.Count;
-                    ChargeRecordMsg _cmsg = (ChargeRecordMsg)tempInfo.msg;
-                    _cmsg.Add(cmsg);
+                    ChargeRecordMsg chargePage = JsonUtility.FromJson<ChargeRecordMsg>(text);
+                    count = chargePage.data.list.Count;
+                    ChargeRecordMsg chargeRecords = (ChargeRecordMsg)recordInfo.msg;
+                    chargeRecords.Add(chargePage);
                     break;
                 case "ConsumeRecord":
-                    ConsumeRecordMsg msg = JsonUtility.FromJson<ConsumeRecordMsg>(text);
-                    count = msg.data.list.Count;
-                    ConsumeRecordMsg _msg = (ConsumeRecordMsg)tempInfo.msg;
-                    _msg.Add(msg);
+                    ConsumeRecordMsg consumePage = JsonUtility.FromJson<ConsumeRecordMsg>(text);
+                    count = consumePage.data.list.Count;
+                    ConsumeRecordMsg consumeRecords = (ConsumeRecordMsg)recordInfo.msg;
+                    consumeRecords.Add(consumePage);
                     break;
                 case "ChildrenVideoRecord1":
                 case "ChildrenVideoRecord2":
                 case "ChildrenVideoRecord3":
                 case "ARWordRecord":
-                    VideoARWordPlayRecordMsg msg2 = JsonUtility.FromJson<VideoARWordPlayRecordMsg>(text);
-                    count = msg2.data.Count;
-                    VideoARWordPlayRecordMsg _msg2 = (VideoARWordPlayRecordMsg)tempInfo.msg;
-                    _msg2.Add(msg2);
+                    VideoARWordPlayRecordMsg playPage = JsonUtility.FromJson<VideoARWordPlayRecordMsg>(text);
+                    count = playPage.data.Count;
+                    VideoARWordPlayRecordMsg playRecords = (VideoARWordPlayRecordMsg)recordInfo.msg;
+                    playRecords.Add(playPage);
                     break;
                 default:
                     break;
