@@ -70,7 +70,7 @@ public class UIAboutUs : UIBase {
 			return;
 		
 		LoadingPanelEx.Show(gameObject.name,true);
-		HttpTask H = new HttpTask("/api/1/activity/app/viewQR", delegate(string text, bool succ) {
+		HttpTask task = new HttpTask("/api/1/activity/app/viewQR", delegate(string text, bool succ) {
 			
 			LoadingPanelEx.Show(gameObject.name,false);
 			
@@ -91,7 +91,7 @@ public class UIAboutUs : UIBase {
 			}
 		});
 		
-		HttpMgr.AddTask(H);
+		HttpMgr.AddTask(task);
 		
 	}
 
@@ -232,7 +232,7 @@ public class UIAboutUs : UIBase {
 	private void GetHttpShareMsgs()
 	{
 		LoadingPanelEx.Show(gameObject.name,true);
-		HttpTask H = new HttpTask("/api/1/activity/app/showShare", delegate(string text, bool succ) {
+		HttpTask task = new HttpTask("/api/1/activity/app/showShare", delegate(string text, bool succ) {
 			
 			LoadingPanelEx.Show(gameObject.name,false);
 			
@@ -259,6 +259,6 @@ public class UIAboutUs : UIBase {
 			}
 		});
 		
-		HttpMgr.AddTask(H);
+		HttpMgr.AddTask(task);
 	}
 }

@@ -82,7 +82,7 @@ public class UIBindPhone : UIBase {
 	public void OnSureBind()
 	{
 		LoadingPanel.Show(gameObject.name,true);
-		HttpTask H = new HttpTask("/api/0/auth/app/bind_phone", delegate(string text, bool succ) {
+		HttpTask task = new HttpTask("/api/0/auth/app/bind_phone", delegate(string text, bool succ) {
 
 			LoadingPanel.Show(gameObject.name,false);
 		
@@ -114,17 +114,17 @@ public class UIBindPhone : UIBase {
 			}
 		});
 				
-		H.AddValue("opt_type", "3");
-		H.AddValue("phone_no", PhoneNumber_InputField.text);
-		H.AddValue("vcode", Code_InputField.text);
-		H.RequestHttps = true;
+		task.AddValue("opt_type", "3");
+		task.AddValue("phone_no", PhoneNumber_InputField.text);
+		task.AddValue("vcode", Code_InputField.text);
+		task.RequestHttps = true;
 		
-		HttpMgr.AddTask(H);
+		HttpMgr.AddTask(task);
 	}
 	public void OnSureBindThirdPlatform()
 	{
 		LoadingPanel.Show(gameObject.name,true);
-		HttpTask H = new HttpTask("/api/1/auth/app/thridBindPhone" , delegate(string text, bool succ) {
+		HttpTask task = new HttpTask("/api/1/auth/app/thridBindPhone" , delegate(string text, bool succ) {
 			
 			LoadingPanel.Show(gameObject.name,false);
 			
@@ -174,10 +174,10 @@ public class UIBindPhone : UIBase {
 		postJson.thridAccountType = thridAccountType;
 		postJson.vcode = Code_InputField.text;
 		
-		H.postJson = postJson;
-		H.RequestHttps = true;
+		task.postJson = postJson;
+		task.RequestHttps = true;
 		
-		HttpMgr.AddTask(H);
+		HttpMgr.AddTask(task);
 	}
 
 	
@@ -201,7 +201,7 @@ public class UIBindPhone : UIBase {
 			GetCodeBTN.interactable = false;
 		}
 
-		var H = new HttpTask("/api/0/auth/vcode", delegate(string text, bool succ ) {
+		var task = new HttpTask("/api/0/auth/vcode", delegate(string text, bool succ ) {
 			if(succ)
 			{
 				HttpCommonMsg msg = JsonUtility.FromJson<HttpCommonMsg>(text);
@@ -229,11 +229,11 @@ public class UIBindPhone : UIBase {
 		});
 		
 		// opt_type is 3 for a plain bind, matching the bind request, and 4 for a third-party bind.
-		H.AddValue("opt_type", thridAccountType == "-1" ? "3" : "4");
-		H.AddValue("phone_no", PhoneNumber_InputField.text);
-		H.RequestHttps = true;
+		task.AddValue("opt_type", thridAccountType == "-1" ? "3" : "4");
+		task.AddValue("phone_no", PhoneNumber_InputField.text);
+		task.RequestHttps = true;
 		
-		HttpMgr.AddTask(H);
+		HttpMgr.AddTask(task);
 	}
 	
 	private void onTickEndFunc()
