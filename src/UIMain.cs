@@ -136,9 +136,9 @@ public class UIMain : UIBase
             case "ToolTest_BTN":
                 using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
                 {
-                    using (AndroidJavaObject CurrentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+                    using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
                     {
-                        CurrentActivity.Call("unityCallJavaTest", "cc");
+                        currentActivity.Call("unityCallJavaTest", "cc");
                     }
                 }
                 break;
@@ -275,11 +275,11 @@ public class UIMain : UIBase
             // 判断是否有更新的AR认字
             foreach (var item in uiMainMsg.data.arwords)
             {
-                int count1 = UIDataMgr.GetCheck(item.cid, "UIARWordsClassify");                
+                int seenCount = UIDataMgr.GetCheck(item.cid, "UIARWordsClassify");                
 
                 // "New" means the stored seen count differs from the server amount, so a drop in
                 // amount also shows the badge.
-                if (count1 != item.amount)
+                if (seenCount != item.amount)
                 {
                     newsARWordPnl.gameObject.SetActive(true);
                     // One changed category is enough to show the badge.
@@ -293,24 +293,24 @@ public class UIMain : UIBase
             // 判断是否有新视频
             foreach (var item in uiMainMsg.data.video_supports)
             {
-                int count2 = UIDataMgr.GetCheck(item.video_type, "MainVideoClassify");
+                int seenCount = UIDataMgr.GetCheck(item.video_type, "MainVideoClassify");
                 if (item.video_type == "1") // 少儿视频
                 {
-                    if (count2 != item.amount)
+                    if (seenCount != item.amount)
                     {
                         newsVideoPnl.gameObject.SetActive(true);
                     }
                 }
                 else if (item.video_type == "2")  // 更多视频
                 {
-                    if (count2 != item.amount)
+                    if (seenCount != item.amount)
                     {
                         newsMoreVideoPnl.gameObject.SetActive(true);
                     }
                 }
                 else if (item.video_type == "3")  // AR导读视频
                 {
-                    if (count2 != item.amount)
+                    if (seenCount != item.amount)
                     {
                         newsMoreVideoPnl.gameObject.SetActive(true);
                     }
@@ -322,8 +322,8 @@ public class UIMain : UIBase
         // checkNewUIChildrenVideoARWord.
         if (uiMainMsg.data.childMessages != 0)
         {
-            int count3 = UIDataMgr.GetCheck("xxx", "UIChildEducation");
-            newsEducationPnl.gameObject.SetActive(count3 != uiMainMsg.data.childMessages);
+            int seenCount = UIDataMgr.GetCheck("xxx", "UIChildEducation");
+            newsEducationPnl.gameObject.SetActive(seenCount != uiMainMsg.data.childMessages);
         }
 
 
@@ -448,8 +448,8 @@ public class UIMain : UIBase
     /// Adds to the stored unread news count and refreshes the badge at once.
     /// </summary>
     public void AddNewsCount(int count = 1) {
-        int a = UIDataMgr.GetCheck("xxxx", "UINewsList");
-        UIDataMgr.SetCheck("xxxx", "UINewsList", a + count);
+        int unreadCount = UIDataMgr.GetCheck("xxxx", "UINewsList");
+        UIDataMgr.SetCheck("xxxx", "UINewsList", unreadCount + count);
 
 
         updateNewsCount();
@@ -649,14 +649,14 @@ public class UIMain : UIBase
 
         using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
-            using (AndroidJavaObject CurrentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
             {
                 string url = "http://shop.m.taobao.com/shop/shop_index.htm?shop_id=123456789";
                 
-                bool IsTaoBaoInstalled = CurrentActivity.Call<bool>("isTaoBaoAppInstalled");
+                bool IsTaoBaoInstalled = currentActivity.Call<bool>("isTaoBaoAppInstalled");
                 if (IsTaoBaoInstalled)
                 {
-                    CurrentActivity.Call("openTaobao", url, "com.taobao.android.shop.activity.ShopHomePageActivity");
+                    currentActivity.Call("openTaobao", url, "com.taobao.android.shop.activity.ShopHomePageActivity");
                 }
                 else
                 {
