@@ -431,10 +431,8 @@ public class UIMain : UIBase
     public static bool GetChildEducationNew()
     {
         // True only when the stored total equals 100.
-        int amount = 100;
-
         int childEducationVal = UIDataMgr.GetCheck("_total_", "UIChildEducation");
-        return childEducationVal == amount;
+        return childEducationVal == 100;
     }
     public static void SetChildEducationNew(int _count = 1)
     {
@@ -653,8 +651,7 @@ public class UIMain : UIBase
             {
                 string url = "http://shop.m.taobao.com/shop/shop_index.htm?shop_id=123456789";
                 
-                bool IsTaoBaoInstalled = currentActivity.Call<bool>("isTaoBaoAppInstalled");
-                if (IsTaoBaoInstalled)
+                if (currentActivity.Call<bool>("isTaoBaoAppInstalled"))
                 {
                     currentActivity.Call("openTaobao", url, "com.taobao.android.shop.activity.ShopHomePageActivity");
                 }
