@@ -24,9 +24,9 @@ public class PopUIParentalControl : PopUIBase
 
     protected override void _Start_()
     {
-        var level = transform.FindChild("[MainPanel]");
+        var mainPanel = transform.FindChild("[MainPanel]");
 
-        var itemPnl = level.FindChild("ItemPanel");
+        var itemPnl = mainPanel.FindChild("ItemPanel");
 
         for (int i = 0; i < Line1Count; i++)
         {
@@ -40,7 +40,7 @@ public class PopUIParentalControl : PopUIBase
             });
         }
 
-        var numberPnl = level.FindChild("NumberPanel");
+        var numberPnl = mainPanel.FindChild("NumberPanel");
 
         for (int i = 0; i < Line2Count; i++)
         {

@@ -23,18 +23,18 @@ public class PopUISignin : PopUIBase
 
     protected override void _Start_()
     {
-        var level = transform.FindChild("[MainPanel]");
+        var mainPanel = transform.FindChild("[MainPanel]");
 
         // The first four days are in ItemPanel1 and days 5 to 7 are in ItemPanel2. Children are
         // named Item1 to Item7.
         items = new Transform[Line1Count + Line2Count];
-        tfpnl1 = level.FindChild("ItemPanel1").GetComponent<RectTransform>();
+        tfpnl1 = mainPanel.FindChild("ItemPanel1").GetComponent<RectTransform>();
         for (int i = 0; i < Line1Count; i++)
         {
             items[i] = tfpnl1.FindChild("Item" + (i + 1).ToString());
         }
 
-        tfpnl2 = level.FindChild("ItemPanel2").GetComponent<RectTransform>();
+        tfpnl2 = mainPanel.FindChild("ItemPanel2").GetComponent<RectTransform>();
         for (int i = Line1Count; i < Line1Count+Line2Count; i++)
         {
             items[i] = tfpnl2.FindChild("Item" + (i + 1).ToString());
@@ -71,12 +71,12 @@ public class PopUISignin : PopUIBase
         signimgs = new Image[Line1Count + Line2Count];
         for (int i = 0; i < items.Length; i++)
         {
-            var obj = items[i];
+            var item = items[i];
             // Copy of the loop index for the listener. All buttons take the same sign-in path.
             int j = i;
-            obj.FindChild("Title").GetComponent<Text>().text = string.Format("第{0}天",i+1);
-            signimgs[i] = obj.FindChild("Image").GetComponent<Image>();
-            btns[i] = obj.FindChild("Btn").GetComponent<Button>();
+            item.FindChild("Title").GetComponent<Text>().text = string.Format("第{0}天",i+1);
+            signimgs[i] = item.FindChild("Image").GetComponent<Image>();
+            btns[i] = item.FindChild("Btn").GetComponent<Button>();
             btns[i].onClick.AddListener(delegate ()
             {
                 LocalAudioPlayer.PlayEFT(0);
