@@ -68,12 +68,10 @@ public class PopUISignin : PopUIBase
     {
         btns = new Button[Line1Count+Line2Count];
         signimgs = new Image[Line1Count + Line2Count];
-        signimgs = new Image[Line1Count + Line2Count];
         for (int i = 0; i < items.Length; i++)
         {
             var item = items[i];
-            // Copy of the loop index for the listener. All buttons take the same sign-in path.
-            int j = i;
+            // All buttons take the same sign-in path.
             item.FindChild("Title").GetComponent<Text>().text = string.Format("第{0}天",i+1);
             signimgs[i] = item.FindChild("Image").GetComponent<Image>();
             btns[i] = item.FindChild("Btn").GetComponent<Button>();
