@@ -219,9 +219,9 @@ public class UISetup : UIBase
 					try
 					{
 						DirectoryInfo[] dirs = dir.GetDirectories();
-						foreach ( DirectoryInfo temp in dirs ) 
+						foreach ( DirectoryInfo subDir in dirs ) 
 						{
-							ClearFileByPathe( temp.FullName );
+							ClearFileByPathe( subDir.FullName );
 						}
 						
 						ClearFileByPathe( dir.FullName );
@@ -239,13 +239,13 @@ public class UISetup : UIBase
 
 			try
 			{
-				foreach ( FileInfo temp in files ) 
+				foreach ( FileInfo file in files ) 
 				{
 					// Name matching covers only lowercase and uppercase ".apk" in
 					// persistentDataPath itself.
-					if (temp.Name.Contains(".apk") || temp.Name.Contains(".APK"))
+					if (file.Name.Contains(".apk") || file.Name.Contains(".APK"))
 					{
-						File.Delete( temp.FullName );
+						File.Delete( file.FullName );
 					}
 				}
 			}
@@ -255,15 +255,15 @@ public class UISetup : UIBase
 			}
 			
 			// 删除独立包下的所有文件
-			DirectoryInfo d = new DirectoryInfo(Application.persistentDataPath + "/PlanEgg");
-			if (d.Exists) 
+			DirectoryInfo planEggDir = new DirectoryInfo(Application.persistentDataPath + "/PlanEgg");
+			if (planEggDir.Exists) 
 			{
-				files = d.GetFiles();
+				files = planEggDir.GetFiles();
 				try
 				{
-					foreach ( FileInfo temp in files ) 
+					foreach ( FileInfo file in files ) 
 					{
-						File.Delete( temp.FullName );
+						File.Delete( file.FullName );
 					}
 				}
 				catch (System.Exception)
@@ -296,9 +296,9 @@ public class UISetup : UIBase
 
 		try
 		{
-			foreach( FileInfo temp in files ) 
+			foreach( FileInfo file in files ) 
 			{
-				File.Delete( temp.FullName );
+				File.Delete( file.FullName );
 			}
 		}
 		catch (System.Exception)
