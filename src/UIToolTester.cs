@@ -17,10 +17,10 @@ public class UIToolTester : UIBase
 		}
 		else 
 		{
-			Text ph = (Text)Url.placeholder;
-			if (!string.IsNullOrEmpty(ph.text)) 
+			Text placeholder = (Text)Url.placeholder;
+			if (!string.IsNullOrEmpty(placeholder.text)) 
 			{
-				Url.text = ph.text;
+				Url.text = placeholder.text;
 			}
 		}
 		
