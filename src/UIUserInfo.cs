@@ -24,7 +24,6 @@ public class UIUserInfo : UIBase
     {
         if (NickName.gameObject.activeSelf)
         {
-            float changedpos = Mathf.Ceil(NickName.preferredWidth * NickName.pixelsPerUnit);
             // Places the change button 10 units to the right of the nickname's preferred width so
             // it follows the text length.
             changeBtn.anchoredPosition = new Vector2(NickName.preferredWidth + 10f, changeBtn.anchoredPosition.y);
