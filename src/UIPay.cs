@@ -41,10 +41,10 @@ public class UIPay : UIBase
     string ChangePrice(string _src)
     {
 
-        string[] strs = _src.Split('.');
-        if (strs != null && strs.Length == 2 && strs[1].Length > 1)
+        string[] intDecimal = _src.Split('.');
+        if (intDecimal != null && intDecimal.Length == 2 && intDecimal[1].Length > 1)
         {
-            return strs[0] + "." + strs[1].Substring(0,2);
+            return intDecimal[0] + "." + intDecimal[1].Substring(0,2);
         }
         else
         {
