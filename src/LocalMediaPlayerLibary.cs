@@ -18,12 +18,12 @@ public class LocalMediaPlayerLibary : MonoBehaviour
 
     private void _Play(string url)
     {
-        string text = Utility.GUFunc.URLToLocalVideoPath(url);
-        if (File.Exists(text))
+        string localPath = Utility.GUFunc.URLToLocalVideoPath(url);
+        if (File.Exists(localPath))
         {
             if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.WindowsEditor)
             {
-                url = text;
+                url = localPath;
             }
             else if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
@@ -50,9 +50,9 @@ public class LocalMediaPlayerLibary : MonoBehaviour
         }
         else if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            AppStore.Play(url, delegate (string v1)
+            AppStore.Play(url, delegate (string result)
             {
-                ReceiveMessage(v1);
+                ReceiveMessage(result);
             });
         }
     }
