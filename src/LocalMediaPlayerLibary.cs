@@ -68,7 +68,7 @@ public class LocalMediaPlayerLibary : MonoBehaviour
 
     public static void Play(string url, VideoPlayRequestMsg msg)
     {
-        if ((bool)Self)
+        if (Self)
         {
             videoPlayRequestMsg = msg;
             Self._Play(url);

@@ -148,7 +148,7 @@ public class UIChildrenVideoList : UIBase
                         LoadingPanelEx.Show(gameObject.name, false);
                         if (succ)
                         {
-                            VideoListMsg msg = (VideoListMsg)JsonUtility.FromJson<VideoListMsg>(text);
+                            VideoListMsg msg = JsonUtility.FromJson<VideoListMsg>(text);
                             if (msg.status == 0)
                             {
                                 // Page 1 is merged by id into the list of the tab that asked, so a
@@ -176,7 +176,7 @@ public class UIChildrenVideoList : UIBase
                         LoadingPanelEx.Show(gameObject.name, false);
                         if (succ)
                         {
-                            VideoListMsg msg = (VideoListMsg)JsonUtility.FromJson<VideoListMsg>(text);
+                            VideoListMsg msg = JsonUtility.FromJson<VideoListMsg>(text);
                             // An empty page means the end was reached; the page counter only
                             // advances when data came back, so the same page is retried next time.
                             if (msg.status == 0 && msg.data.list.Count != 0)
@@ -431,7 +431,7 @@ public class UIChildrenVideoList : UIBase
             LoadingPanel.Show(gameObject.name, false);
             if (succ)
             {
-                VideoListMsg msg = (VideoListMsg)JsonUtility.FromJson<VideoListMsg>(text);
+                VideoListMsg msg = JsonUtility.FromJson<VideoListMsg>(text);
                 if (msg.status == 0)
                 {
                     listDatas[curridx].Add(msg);
