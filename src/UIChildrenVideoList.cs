@@ -62,7 +62,7 @@ public class UIChildrenVideoList : UIBase
     /// True until the first tab change, so the click sound is skipped for the toggle set
     /// programmatically when the screen opens.
     /// </summary>
-    private bool isfrisin = true;
+    private bool isFirstSelect = true;
 
     private VideoPlayRequestMsg videoPlayRequestMsg;
     #endregion
@@ -107,9 +107,9 @@ public class UIChildrenVideoList : UIBase
         int t = 0;
         if (toggles[t].isOn)
         {
-            if (!isfrisin)
+            if (!isFirstSelect)
                 LocalAudioPlayer.PlayEFT(1);
-            isfrisin = false;
+            isFirstSelect = false;
             // Refresh first so the view immediately shows the new tab's cached data while page 1
             // is requested.
             scrollViewRefresh();
@@ -121,9 +121,9 @@ public class UIChildrenVideoList : UIBase
         int t = 1;
         if (toggles[t].isOn)
         {
-            if (!isfrisin)
+            if (!isFirstSelect)
                 LocalAudioPlayer.PlayEFT(1);
-            isfrisin = false;
+            isFirstSelect = false;
             scrollViewRefresh();
             GetHttpVideos();
         }
@@ -419,7 +419,7 @@ public class UIChildrenVideoList : UIBase
     private void GetHttpVideos()
     {
         string url = getCurrUrl();
-        int curridx = getCurrToggle();
+        int tab = getCurrToggle();
         if (UserInfo.IsLogin == false)
         {
             Invoke("GetHttpVideos", 1f);
@@ -434,7 +434,7 @@ public class UIChildrenVideoList : UIBase
                 VideoListMsg msg = JsonUtility.FromJson<VideoListMsg>(text);
                 if (msg.status == 0)
                 {
-                    listDatas[curridx].Add(msg);
+                    listDatas[tab].Add(msg);
                     UpdateGold(msg.data.pay_balance);
                     scrollViewRefresh();
                 }
