@@ -104,8 +104,7 @@ public class UIChildrenVideoList : UIBase
     /// </summary>
     public void OnChangeValue0()
     {
-        int t = 0;
-        if (toggles[t].isOn)
+        if (toggles[0].isOn)
         {
             if (!isFirstSelect)
                 LocalAudioPlayer.PlayEFT(1);
@@ -118,8 +117,7 @@ public class UIChildrenVideoList : UIBase
     }
     public void OnChangeValue1()
     {
-        int t = 1;
-        if (toggles[t].isOn)
+        if (toggles[1].isOn)
         {
             if (!isFirstSelect)
                 LocalAudioPlayer.PlayEFT(1);

@@ -83,8 +83,7 @@ public class UIVideoTest : UIBase {
 		// Only looks the panels up once, since both _Start_ and _Open_ call this.
 		if(selectPnls[0]==null) {
 			for(int pi=0; pi<maxSelectCount; ++pi) {
-				string tn="Select"+pi;
-				selectPnls[pi] = testpanel.FindChild (tn);
+				selectPnls[pi] = testpanel.FindChild ("Select"+pi);
 				rimgs[pi] = selectPnls[pi].FindChild("rimg").GetComponent<Image>();
 				wimgs[pi] = selectPnls[pi].FindChild("wimg").GetComponent<Image>();
 				txtInfos[pi] = selectPnls[pi].FindChild("Info").GetComponent<Text>();
@@ -434,8 +433,7 @@ public class UIVideoTest : UIBase {
 	}
 
 	public bool HasNextTest() {
-		int index = currTestIdx + 1;
 		// Despite its name, this is true when the current question is the last one.
-		return index >= videoPlayRequestMsg.data.questions.Count;
+		return currTestIdx + 1 >= videoPlayRequestMsg.data.questions.Count;
 	}
 }
