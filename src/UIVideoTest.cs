@@ -35,7 +35,7 @@ public class UIVideoTest : UIBase {
 	// 两个 Audio
 	public AudioSource  audioInSource;
 	public AudioSource  audioOutSource;
-	private Dictionary<string,AudioClip> audioCs = new Dictionary<string, AudioClip>();
+	private Dictionary<string,AudioClip> voiceClips = new Dictionary<string, AudioClip>();
 	// 内置 audio
 	private Dictionary<string,AudioClip> resourceAudios = new Dictionary<string, AudioClip>();
 
@@ -69,10 +69,10 @@ public class UIVideoTest : UIBase {
 		for(int i=0;i<maxSelectCount;i++){
 			if(i < Answers.Count) {
 				RectTransform txtRect = txtInfos[i].GetComponent<RectTransform>();
-				RectTransform paRect = selectPnls[i].GetComponent<RectTransform>();
+				RectTransform panelRect = selectPnls[i].GetComponent<RectTransform>();
 				float lineCount = Mathf.Ceil (txtInfos[i].preferredWidth / txtRect.rect.size.x);
-				paRect.sizeDelta = new Vector2(paRect.sizeDelta.x, answerItemHeight*lineCount);
-				height += paRect.sizeDelta.y;
+				panelRect.sizeDelta = new Vector2(panelRect.sizeDelta.x, answerItemHeight*lineCount);
+				height += panelRect.sizeDelta.y;
 			}
 		}
 		
@@ -121,10 +121,10 @@ public class UIVideoTest : UIBase {
 
 		// Only clips fetched through GetAudio are destroyed; feedback clips in resourceAudios stay
 		// for the next opening.
-		foreach(var ac in audioCs.Values) {
+		foreach(var ac in voiceClips.Values) {
 			Destroy(ac);
 		}
-		audioCs.Clear ();
+		voiceClips.Clear ();
 	}
 
 	IEnumerator LoadResourceAudios() {
@@ -214,9 +214,9 @@ public class UIVideoTest : UIBase {
 		}
 		return false;
 	}
-	void ShowSumbitImgs(int idx, bool isr) {
-		rimgs[idx].gameObject.SetActive(isr);
-		wimgs[idx].gameObject.SetActive(!isr);
+	void ShowSumbitImgs(int idx, bool isRight) {
+		rimgs[idx].gameObject.SetActive(isRight);
+		wimgs[idx].gameObject.SetActive(!isRight);
 	}
 	
 	public void OnClickSumbit(int idx) {
@@ -236,8 +236,8 @@ public class UIVideoTest : UIBase {
 			// created.
 			isWaitting = true;
 
-			bool isr = IsRightSelects(idx);
-			if(isr) {
+			bool isRight = IsRightSelects(idx);
+			if(isRight) {
 				if(!HasNextTest()) {
 					showNextBtn.SetActive(true);
 				}
@@ -248,7 +248,7 @@ public class UIVideoTest : UIBase {
 				Invoke("ResetCurrTest", 2);
 				PlayInAudio(testSheet.wrong_dub, false);
 			}
-			ShowSumbitImgs(idx, isr);
+			ShowSumbitImgs(idx, isRight);
 		}
 	}
 
@@ -364,7 +364,7 @@ public class UIVideoTest : UIBase {
 
 		string fileName = GUFunc.URLToFileName(url);
 		AudioClip clip = null;
-		if(audioCs.TryGetValue (fileName, out clip)) {
+		if(voiceClips.TryGetValue (fileName, out clip)) {
 			return clip;
 		}
 
@@ -384,8 +384,8 @@ public class UIVideoTest : UIBase {
 		return clip;
 	}
 	void LoadedAudio(string fileName, AudioClip ac) {
-		if(!audioCs.ContainsKey (fileName)) {
-			audioCs.Add(fileName, ac);
+		if(!voiceClips.ContainsKey (fileName)) {
+			voiceClips.Add(fileName, ac);
 		}
 
 		// Plays the current question's prompt once it is cached, even if the user did not tap.
@@ -408,7 +408,7 @@ public class UIVideoTest : UIBase {
 			return ;
 		}
 		
-		HttpTask mdlTask = new HttpTask ("/api/0/video/get", delegate(string text, bool succ) {
+		HttpTask task = new HttpTask ("/api/0/video/get", delegate(string text, bool succ) {
 			if(succ) {
 				videoPlayRequestMsg = JsonUtility.FromJson<VideoPlayRequestMsg>(text);
 				
@@ -423,9 +423,9 @@ public class UIVideoTest : UIBase {
 			}
 		});
 
-		mdlTask.AddValue ("id", "1");
+		task.AddValue ("id", "1");
 
-		HttpMgr.AddTask (mdlTask);
+		HttpMgr.AddTask (task);
 	}
 
 	public void OnClickNextBtn() {
