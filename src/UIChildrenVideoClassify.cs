@@ -123,12 +123,12 @@ public class UIChildrenVideoClassify : UIBase
 
     public void OnUpdateItem(ScrollViewLoopUseItemBase _item)
     {
-        UIChildrenVideoClassifyItem itemGO = _item as UIChildrenVideoClassifyItem;
-        if (itemGO && saveData.data != null)
+        UIChildrenVideoClassifyItem item = _item as UIChildrenVideoClassifyItem;
+        if (item && saveData.data != null)
         {
             int realIndex = _item.RealIndex;
 
-            itemGO.UpdateItem(
+            item.UpdateItem(
                 saveData.data[realIndex].image_uri,
                 UIMain.GetVideoClassifyNewByCid(saveData.data[realIndex].id)
                 );

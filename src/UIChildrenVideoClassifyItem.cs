@@ -15,9 +15,9 @@ public class UIChildrenVideoClassifyItem : ScrollViewLoopUseItemBase
     {
     }
 
-    public void UpdateItem(string sp1,bool isnew1)
+    public void UpdateItem(string imageUrl,bool isNew)
     {
-        img1.URL = sp1 + ImgResizeH;
-        new1.SetActive(isnew1);
+        img1.URL = imageUrl + ImgResizeH;
+        new1.SetActive(isNew);
     }
 }

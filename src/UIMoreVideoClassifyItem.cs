@@ -19,12 +19,12 @@ public class UIMoreVideoClassifyItem : ScrollViewLoopUseItemBase
 
     }
 
-    public void UpdateItem(string sp1, bool isnew1)
+    public void UpdateItem(string imageUrl, bool isNew)
     {
-        // sp1 must have no query string of its own, or the added "?" makes an invalid URL.
-        img1.URL = sp1 + ImgResizeH;
+        // imageUrl must have no query string of its own, or the added "?" makes an invalid URL.
+        img1.URL = imageUrl + ImgResizeH;
        
-        new1.SetActive(isnew1);
+        new1.SetActive(isNew);
         
     }
 }
