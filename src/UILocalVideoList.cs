@@ -44,14 +44,14 @@ public class UILocalVideoList : UIBase
 		for( int i = items.Count; i < videoPaths.Length; ++i ) 
 		{
 			int selfIdx = i;
-			RectTransform rt = Instantiate<RectTransform>( TempItem );
-			rt.SetParent( TempItem.parent, false );
-			rt.anchoredPosition = new Vector2( TempItem.anchoredPosition.x, TempItem.anchoredPosition.y - i * TempItem.sizeDelta.y );
-			rt.GetComponent<Button>().onClick.AddListener( () => 
+			RectTransform row = Instantiate<RectTransform>( TempItem );
+			row.SetParent( TempItem.parent, false );
+			row.anchoredPosition = new Vector2( TempItem.anchoredPosition.x, TempItem.anchoredPosition.y - i * TempItem.sizeDelta.y );
+			row.GetComponent<Button>().onClick.AddListener( () => 
 			{
 				OnItemClicked( selfIdx );
 			});
-			items.Add( rt );
+			items.Add( row );
 		}
 		for( int i = 0; i < items.Count; ++i ) 
 		{
