@@ -15,15 +15,15 @@ public class UIMoreVideoList : UIBase
     const int lineCount = 1;
 
     public ScrollViewLoopUse scrollView;
-    private int InIdx;
+    private int catTypeIdx;
 
     /// <summary>
-    /// InIdx comes from the open parameter and indexes cat_type. 0 gives "3" and 1 gives "2"; any
+    /// catTypeIdx comes from the open parameter and indexes cat_type. 0 gives "3" and 1 gives "2"; any
     /// other value throws.
     /// </summary>
     private string Getcurr_cat_type()
     {
-        return cat_type[InIdx];
+        return cat_type[catTypeIdx];
     }
 
 
@@ -83,13 +83,13 @@ public class UIMoreVideoList : UIBase
                     {
                         if (succ)
                         {
-                            VideoListMsg datas = JsonUtility.FromJson<VideoListMsg>(text);
-                            if (datas.status == 0)
+                            VideoListMsg msg = JsonUtility.FromJson<VideoListMsg>(text);
+                            if (msg.status == 0)
                             {
                                 // The reloaded page 1 is appended to currData through Add, and PN
                                 // is not reset.
-                                currData.Add(datas);
-                                UpdateGold(datas.data.pay_balance);
+                                currData.Add(msg);
+                                UpdateGold(msg.data.pay_balance);
                                 scrollViewRefresh();
                             }
                         }
@@ -113,14 +113,14 @@ public class UIMoreVideoList : UIBase
                     {
                         if (succ)
                         {
-                            VideoListMsg datas = JsonUtility.FromJson<VideoListMsg>(text);
+                            VideoListMsg msg = JsonUtility.FromJson<VideoListMsg>(text);
                             // An empty page does not advance PN, so paging stops moving once the
                             // server runs out of items.
-                            if (datas.status == 0 && datas.data.list.Count != 0)
+                            if (msg.status == 0 && msg.data.list.Count != 0)
                             {
                                 AddCurrPN();
-                                currData.Add(datas);
-                                UpdateGold(datas.data.pay_balance);
+                                currData.Add(msg);
+                                UpdateGold(msg.data.pay_balance);
                                 scrollViewRefresh();
                             }
 
@@ -147,7 +147,7 @@ public class UIMoreVideoList : UIBase
     {
         // Reset happens before the fetch so the previous category's items and page counter never
         // mix with the new one.
-        InIdx = Convert.ToInt32(openParams[0].ToString());
+        catTypeIdx = Convert.ToInt32(openParams[0].ToString());
 
         cid = string.Empty;
         Clear();
@@ -420,7 +420,7 @@ public class UIMoreVideoList : UIBase
 
     void GetHttpVideos()
     {
-        var murl = getCurrUrl();
+        var url = getCurrUrl();
         // Until login this retries once a second through Invoke by name, so renaming the method
         // breaks the retry.
         if (!UserInfo.IsLogin)
@@ -430,17 +430,17 @@ public class UIMoreVideoList : UIBase
         }
 
         LoadingPanelEx.Show(gameObject.name, true);
-        var task = new HttpTask(murl, delegate (string text, bool succ)
+        var task = new HttpTask(url, delegate (string text, bool succ)
         {
             LoadingPanelEx.Show(gameObject.name, false);
             if (succ)
             {
-                VideoListMsg datas = JsonUtility.FromJson<VideoListMsg>(text);
-                if (datas.status == 0)
+                VideoListMsg msg = JsonUtility.FromJson<VideoListMsg>(text);
+                if (msg.status == 0)
                 {
-                    currData.Add(datas);
+                    currData.Add(msg);
 
-                    UpdateGold(datas.data.pay_balance);
+                    UpdateGold(msg.data.pay_balance);
 
                     scrollViewRefresh();
 
@@ -489,12 +489,12 @@ public class UIMoreVideoList : UIBase
             return dlPros[id];
         return 0;
     }
-    public static void SetPro(string id, float v)
+    public static void SetPro(string id, float progress)
     {
         if (dlPros.ContainsKey(id) == false)
-            dlPros.Add(id, v);
+            dlPros.Add(id, progress);
         else
-            dlPros[id] = v;
+            dlPros[id] = progress;
     }
 
     public static void CheckDownloaded(string id, string video_name)

@@ -83,13 +83,13 @@ public class UIMoreVideoSearchList : UIBase
                     {
                         if (succ)
                         {
-                            MoreVideoSearchListMsg datas = JsonUtility.FromJson<MoreVideoSearchListMsg>(text);
+                            MoreVideoSearchListMsg msg = JsonUtility.FromJson<MoreVideoSearchListMsg>(text);
                             // An empty page leaves currPN as it is, so the same page is requested
                             // again on the next scroll.
-                            if (datas.status == 0 && datas.data.list.Count != 0)
+                            if (msg.status == 0 && msg.data.list.Count != 0)
                             {
                                 AddCurrPN();
-                                moreVideoSearchListMsg.Add(datas);
+                                moreVideoSearchListMsg.Add(msg);
                                 scrollViewRefresh();
                             }
                         }
@@ -154,10 +154,10 @@ public class UIMoreVideoSearchList : UIBase
         {
             if (succ)
             {
-                MoreVideoSearchListMsg datas = JsonUtility.FromJson<MoreVideoSearchListMsg>(text);
-                if (datas.status == 0)
+                MoreVideoSearchListMsg msg = JsonUtility.FromJson<MoreVideoSearchListMsg>(text);
+                if (msg.status == 0)
                 {
-                    moreVideoSearchListMsg.Add(datas);
+                    moreVideoSearchListMsg.Add(msg);
                     scrollViewRefresh();
 
                 }
