@@ -38,18 +38,18 @@ public class UIMoreVideoListItem: ScrollViewLoopUseItemBase
         
     }
 
-    void UpdateItem(string _imgs, string _names, bool isnews, bool isplays, int psy_coin, bool candl, bool isplays2, int psy_coin2)
+    void UpdateItem(string imageUrl, string videoName, bool isNew, bool isPlayed, int playCoin, bool canDownload, bool isBoughtDown, int downCoin)
     {
         // A price of 0 or less shows the free label even when is_play is set. Otherwise a paid
         // video shows the play label and an unpaid one shows its price.
-        if (psy_coin <= 0)
+        if (playCoin <= 0)
         {
             plays.gameObject.SetActive(true);
             plays.text = "免费";
             golds.SetActive(false);
             prices.gameObject.SetActive(false);
         }
-        else if (isplays)
+        else if (isPlayed)
         {
             plays.gameObject.SetActive(true);
             plays.text = "播放";
@@ -61,14 +61,14 @@ public class UIMoreVideoListItem: ScrollViewLoopUseItemBase
             plays.gameObject.SetActive(false);
             golds.SetActive(true);
             prices.gameObject.SetActive(true);
-            prices.StrText = psy_coin.ToString();
+            prices.StrText = playCoin.ToString();
         }
         
         // When downloads are off the download price widgets keep their previous state; only dlbtn
         // is hidden below.
-        if (candl)
+        if (canDownload)
         {
-            if (isplays2 || psy_coin2 <= 0)
+            if (isBoughtDown || downCoin <= 0)
             {
                 plays2.gameObject.SetActive(true);
                 golds2.SetActive(false);
@@ -79,23 +79,23 @@ public class UIMoreVideoListItem: ScrollViewLoopUseItemBase
                 plays2.gameObject.SetActive(false);
                 golds2.SetActive(true);
                 price2.gameObject.SetActive(true);
-                price2.StrText = psy_coin2.ToString();
+                price2.StrText = downCoin.ToString();
             }
         }
 
-        imgs.URL = _imgs + ImgResizeH;
-        names.text = Utility.GUFunc.StringLimit_Len(_names, 25);
-        dlbtn.SetActive(candl);
-        newimgs.SetActive(isnews);
+        imgs.URL = imageUrl + ImgResizeH;
+        names.text = Utility.GUFunc.StringLimit_Len(videoName, 25);
+        dlbtn.SetActive(canDownload);
+        newimgs.SetActive(isNew);
     }
 
-    void UpdateProgress(float pro = -1)
+    void UpdateProgress(float progress = -1)
     {
         // 0 or less means idle and 1 or more means finished; both hide the bar. Values in between
         // show a truncated percent, so 0.374 shows "37%".
-        if (pro > 0)
+        if (progress > 0)
         {
-            if (pro >= 1)
+            if (progress >= 1)
             {
                 dlpro.SetActive(false);
                 dlbtn.SetActive(IsCanDownloadVideo);
@@ -104,8 +104,8 @@ public class UIMoreVideoListItem: ScrollViewLoopUseItemBase
             {
                 dlpro.SetActive(true);
                 dlbtn.SetActive(false);
-                int dlpro100 = (int)(pro * 100);
-                dlprotxt.text = dlpro100.ToString() + "%";
+                int percent = (int)(progress * 100);
+                dlprotxt.text = percent.ToString() + "%";
             }
         }
         else
@@ -127,10 +127,10 @@ public class UIMoreVideoListItem: ScrollViewLoopUseItemBase
         }
     }
 
-    public void UpdateItem(VideoListMsg.DataItem _dataItem, bool candl)
+    public void UpdateItem(VideoListMsg.DataItem _dataItem, bool canDownload)
     {
         this.DataItem = _dataItem;
-        IsCanDownloadVideo = candl;
+        IsCanDownloadVideo = canDownload;
         UpdateItem(_dataItem.image_uri, _dataItem.video_name,
             UIDataMgr.IsCheck(_dataItem.id, "UIMoreVideoList"),
             _dataItem.is_play == "1", _dataItem.psy_coin,

@@ -35,18 +35,18 @@ public class UIMoreVideoSearchListItem: ScrollViewLoopUseItemBase
         
     }
 
-    void UpdateItem(string _imgs, string _names, bool isnews, bool isplays, int psy_coin, bool candl, bool isplays2, int psy_coin2)
+    void UpdateItem(string imageUrl, string videoName, bool isNew, bool isPlayed, int playCoin, bool canDownload, bool isBoughtDown, int downCoin)
     {
         // A price of 0 or less shows the free label even when is_play is set. Otherwise a paid
         // video shows the play label and an unpaid one shows its price.
-        if (psy_coin <= 0)
+        if (playCoin <= 0)
         {
             plays.gameObject.SetActive(true);
             plays.text = "免费";
             golds.SetActive(false);
             prices.gameObject.SetActive(false);
         }
-        else if (isplays)
+        else if (isPlayed)
         {
             plays.gameObject.SetActive(true);
             plays.text = "播放";
@@ -58,12 +58,12 @@ public class UIMoreVideoSearchListItem: ScrollViewLoopUseItemBase
             plays.gameObject.SetActive(false);
             golds.SetActive(true);
             prices.gameObject.SetActive(true);
-            prices.StrText = psy_coin.ToString();
+            prices.StrText = playCoin.ToString();
         }
 
-        if (candl)
+        if (canDownload)
         {
-            if (isplays2 || psy_coin2 <= 0)
+            if (isBoughtDown || downCoin <= 0)
             {
                 plays2.gameObject.SetActive(true);
                 golds2.SetActive(false);
@@ -74,23 +74,23 @@ public class UIMoreVideoSearchListItem: ScrollViewLoopUseItemBase
                 plays2.gameObject.SetActive(false);
                 golds2.SetActive(true);
                 price2.gameObject.SetActive(true);
-                price2.StrText = psy_coin2.ToString();
+                price2.StrText = downCoin.ToString();
             }
         }
 
-        imgs.URL = _imgs + ImgResizeH;
-        names.text = Utility.GUFunc.StringLimit_Len(_names, 25);
-        dlbtn.SetActive(candl);
-        newimgs.SetActive(isnews);
+        imgs.URL = imageUrl + ImgResizeH;
+        names.text = Utility.GUFunc.StringLimit_Len(videoName, 25);
+        dlbtn.SetActive(canDownload);
+        newimgs.SetActive(isNew);
     }
 
-    void UpdateProgress(float pro = -1)
+    void UpdateProgress(float progress = -1)
     {
         // 0 or less means idle and 1 or more means finished; values in between show a truncated
         // percent, so 0.5 shows "50%".
-        if (pro > 0)
+        if (progress > 0)
         {
-            if (pro >= 1)
+            if (progress >= 1)
             {
                 dlpro.SetActive(false);
                 dlbtn.SetActive(IsCanDownloadVideo);
@@ -99,8 +99,8 @@ public class UIMoreVideoSearchListItem: ScrollViewLoopUseItemBase
             {
                 dlpro.SetActive(true);
                 dlbtn.SetActive(false);
-                int dlpro100 = (int)(pro * 100);
-                dlprotxt.text = dlpro100.ToString() + "%";
+                int percent = (int)(progress * 100);
+                dlprotxt.text = percent.ToString() + "%";
             }
         }
         else
