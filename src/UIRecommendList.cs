@@ -61,19 +61,19 @@ public class UIRecommendList : UIBase
         {
             scrollView.Initialize(
                 (_item) => {
-                    UIRecommendListItem __item = (UIRecommendListItem)_item;
-                    if (__item)
+                    UIRecommendListItem item = (UIRecommendListItem)_item;
+                    if (item)
                     {
                         // RealIndex indexes the combined list; items appended by later pages keep
                         // earlier indexes valid.
                         RecommendListMsg.DataItem dataItem = recommendListMsg.data.data_list[_item.RealIndex];
                         if (currSearchType == CommonSearchType.Video)
                         {
-                            __item.UpdateItem(dataItem.video_name, dataItem.create_date, dataItem.isChecked);
+                            item.UpdateItem(dataItem.video_name, dataItem.create_date, dataItem.isChecked);
                         }
                         else if (currSearchType == CommonSearchType.ARWord)
                         {
-                            __item.UpdateItem(dataItem.arword_name, dataItem.create_date, dataItem.isChecked);
+                            item.UpdateItem(dataItem.arword_name, dataItem.create_date, dataItem.isChecked);
                         }
                     }
                 },
@@ -102,25 +102,25 @@ public class UIRecommendList : UIBase
                     // search is used for later pages.
                     string q = inputField.text;
                 LoadingPanelEx.Show(gameObject.name);
-                HttpTask httpRmc = new HttpTask(url, (text, succ) => {
+                HttpTask task = new HttpTask(url, (text, succ) => {
                     if (succ)
                     {
-                        RecommendListMsg _recommendListMsg = JsonUtility.FromJson<RecommendListMsg>(text);
+                        RecommendListMsg msg = JsonUtility.FromJson<RecommendListMsg>(text);
                         // An empty page leaves the page number unchanged, so the next scroll asks
                         // for the same page again.
-                        if (_recommendListMsg.status == 0 && _recommendListMsg.data.data_list.Count != 0)
+                        if (msg.status == 0 && msg.data.data_list.Count != 0)
                         {
                             AddCurrPN();
-                            recommendListMsg.Add(_recommendListMsg);
+                            recommendListMsg.Add(msg);
                             scrollView.Refresh(recommendListMsg.data.data_list.Count);
                         }
                     }
                     LoadingPanelEx.Show(gameObject.name, false);
                 });
-                httpRmc.AddValue("cat_id", cid);
-                httpRmc.AddValue("q", q);
-                httpRmc.AddValue("pn", GetCurrPN());
-                HttpMgr.AddTask(httpRmc);
+                task.AddValue("cat_id", cid);
+                task.AddValue("q", q);
+                task.AddValue("pn", GetCurrPN());
+                HttpMgr.AddTask(task);
             });
         }
     }
@@ -190,21 +190,21 @@ public class UIRecommendList : UIBase
 
     void clearSelectedIds()
     {
-        List<string> list = new List<string>();
+        List<string> selectedIds = new List<string>();
         for (int i = 0; i < recommendListMsg.data.data_list.Count; ++i)
         {
             if (recommendListMsg.data.data_list[i].isChecked)
             {
-                list.Add(recommendListMsg.data.data_list[i].id);
+                selectedIds.Add(recommendListMsg.data.data_list[i].id);
             }
         }
         // Removes by id, one row per selected id; a duplicate id in the list removes only its
         // first match.
-        foreach (var item in list)
+        foreach (var id in selectedIds)
         {
             for (int j = 0; j < recommendListMsg.data.data_list.Count; ++j)
             {
-                if (recommendListMsg.data.data_list[j].id == item)
+                if (recommendListMsg.data.data_list[j].id == id)
                 {
                     recommendListMsg.data.data_list.RemoveAt(j);
                     break;
@@ -216,16 +216,16 @@ public class UIRecommendList : UIBase
 
     string GetSubmitURL()
     {
-        string url = string.Empty;
+        string submitUrl = string.Empty;
         if (currSearchType == CommonSearchType.Video)
         {
-            url = "/api/0/video/bp/rec_submit";
+            submitUrl = "/api/0/video/bp/rec_submit";
         }
         else if (currSearchType == CommonSearchType.ARWord)
         {
-            url = "/api/0/arw/bp/rec_submit";
+            submitUrl = "/api/0/arw/bp/rec_submit";
         }
-        return url;
+        return submitUrl;
     }
 
     public void OnClickSubmitBTN()
@@ -245,9 +245,9 @@ public class UIRecommendList : UIBase
         IsSubmitting = true;
 
         // An unknown search type gives an empty URL.
-        var url = GetSubmitURL();
+        var submitUrl = GetSubmitURL();
         LoadingPanelEx.Show(gameObject.name);
-        HttpTask httpSubmit = new HttpTask(url, (text, succ) =>
+        HttpTask httpSubmit = new HttpTask(submitUrl, (text, succ) =>
         {
             if (succ)
             {
@@ -311,7 +311,7 @@ public class UIRecommendList : UIBase
             return;
         }
         LoadingPanelEx.Show(gameObject.name);
-        HttpTask httpRmc = new HttpTask(url, (text, succ) => {
+        HttpTask task = new HttpTask(url, (text, succ) => {
             if (succ)
             {
                 // Replaces the list object; the load-more path appends to it instead.
@@ -327,10 +327,10 @@ public class UIRecommendList : UIBase
             }
             LoadingPanelEx.Show(gameObject.name, false);
         });
-        httpRmc.AddValue("cat_id", cid);
-        httpRmc.AddValue("q", q);
-        httpRmc.AddValue("pn", pn);
+        task.AddValue("cat_id", cid);
+        task.AddValue("q", q);
+        task.AddValue("pn", pn);
 
-        HttpMgr.AddTask(httpRmc);
+        HttpMgr.AddTask(task);
     }
 }
