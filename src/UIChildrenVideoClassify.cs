@@ -142,7 +142,7 @@ public class UIChildrenVideoClassify : UIBase
     /// <param name="realIndex"></param>
     private void OnItemClicked(int itemIndex, int realIndex)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         // The new mark is cleared before the video list opens.
         UIMain.SetVideoClassifyNewByCid(saveData.data[realIndex].id);
         UIManager.OpenUI("UIChildrenVideoList", saveData.data[realIndex].id);

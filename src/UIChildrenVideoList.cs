@@ -107,7 +107,7 @@ public class UIChildrenVideoList : UIBase
         if (toggles[0].isOn)
         {
             if (!isFirstSelect)
-                LocalAudioPlayer.PlayEFT(1);
+                LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
             isFirstSelect = false;
             // Refresh first so the view immediately shows the new tab's cached data while page 1
             // is requested.
@@ -120,7 +120,7 @@ public class UIChildrenVideoList : UIBase
         if (toggles[1].isOn)
         {
             if (!isFirstSelect)
-                LocalAudioPlayer.PlayEFT(1);
+                LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
             isFirstSelect = false;
             scrollViewRefresh();
             GetHttpVideos();
@@ -265,7 +265,7 @@ public class UIChildrenVideoList : UIBase
     /// </summary>
     void OnItemClicked(int itemIndex,int realIndex)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             MessageBox.ShowConfirm("当前无网络", string.Empty);
@@ -404,7 +404,7 @@ public class UIChildrenVideoList : UIBase
 
     public void OnClickBTN(int idx)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         if (idx == 0)
         {
             UIManager.OpenUI("UICommonSearchList", CommonSearchType.Video, "/api/0/video/list", cid);

@@ -70,7 +70,7 @@ public class UILocalVideoList : UIBase
 
 	public void OnItemClicked( int idx )
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT( (int)AudioLibary.EFT.Button );
 		// The path lies under VideoSavePath, so the player finds the file and plays it locally.
 		BlackPanel.Show( true );
 		LocalMediaPlayerLibary.Play( videoPaths[ idx ], new VideoPlayRequestMsg() );

@@ -31,7 +31,7 @@ public class UIMoreVideoClassify : UIBase
 
     public void OnItemClicked(int Idx)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 
         // Marks the kind as seen before opening its list, so the badge is gone on return.
         UIMain.SetMainVideoClassifyNewByType(cat_type[Idx]);

@@ -175,7 +175,7 @@ public class UIMoreVideoList : UIBase
     /// </summary>
     void OnItemClicked(int itemIndex, int realIndex)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             MessageBox.ShowConfirm("当前无网络", string.Empty, null, null, "确定");
@@ -404,7 +404,7 @@ public class UIMoreVideoList : UIBase
 
     public void OnClickBTN(int idx)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 
         if (idx == 0)
         {
