@@ -21,7 +21,7 @@ public class UIRecommendListItem : ScrollViewLoopUseItemBase
     public void UpdateItem(string _name, string _date, bool ischeck)
     {
         txtName.text = _name;
-        txtDate.text = _date; ;
+        txtDate.text = _date;
         // Setting isOn may fire the toggle's change event, which reports the same value back to
         // the list.
         toggleBox.isOn = ischeck;
