@@ -40,11 +40,11 @@ public class LocalMediaPlayerLibary : MonoBehaviour
         }
         else if (Application.platform == RuntimePlatform.Android)
         {
-            using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
-                    androidJavaObject.Call("PlayLocalMedia", "LocalMediaPlayerLibary", url);
+                    activity.Call("PlayLocalMedia", "LocalMediaPlayerLibary", url);
                 }
             }
         }
