@@ -18,12 +18,12 @@ public class LocalMediaPlayerLibary : MonoBehaviour
 
     private void _Play(string url)
     {
-        string text = Utility.GUFunc.URLToLocalVideoPath(url);
-        if (File.Exists(text))
+        string localPath = Utility.GUFunc.URLToLocalVideoPath(url);
+        if (File.Exists(localPath))
         {
             if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.WindowsEditor)
             {
-                url = text;
+                url = localPath;
             }
             else if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
@@ -40,19 +40,19 @@ public class LocalMediaPlayerLibary : MonoBehaviour
         }
         else if (Application.platform == RuntimePlatform.Android)
         {
-            using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
-                    androidJavaObject.Call("PlayLocalMedia", "LocalMediaPlayerLibary", url);
+                    activity.Call("PlayLocalMedia", "LocalMediaPlayerLibary", url);
                 }
             }
         }
         else if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            AppStore.Play(url, delegate (string v1)
+            AppStore.Play(url, delegate (string result)
             {
-                ReceiveMessage(v1);
+                ReceiveMessage(result);
             });
         }
     }
@@ -68,7 +68,7 @@ public class LocalMediaPlayerLibary : MonoBehaviour
 
     public static void Play(string url, VideoPlayRequestMsg msg)
     {
-        if ((bool)Self)
+        if (Self)
         {
             videoPlayRequestMsg = msg;
             Self._Play(url);

@@ -123,12 +123,12 @@ public class UIChildrenVideoClassify : UIBase
 
     public void OnUpdateItem(ScrollViewLoopUseItemBase _item)
     {
-        UIChildrenVideoClassifyItem itemGO = _item as UIChildrenVideoClassifyItem;
-        if (itemGO && saveData.data != null)
+        UIChildrenVideoClassifyItem item = _item as UIChildrenVideoClassifyItem;
+        if (item && saveData.data != null)
         {
             int realIndex = _item.RealIndex;
 
-            itemGO.UpdateItem(
+            item.UpdateItem(
                 saveData.data[realIndex].image_uri,
                 UIMain.GetVideoClassifyNewByCid(saveData.data[realIndex].id)
                 );
@@ -142,7 +142,7 @@ public class UIChildrenVideoClassify : UIBase
     /// <param name="realIndex"></param>
     private void OnItemClicked(int itemIndex, int realIndex)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         // The new mark is cleared before the video list opens.
         UIMain.SetVideoClassifyNewByCid(saveData.data[realIndex].id);
         UIManager.OpenUI("UIChildrenVideoList", saveData.data[realIndex].id);

@@ -62,7 +62,7 @@ public class UIChildrenVideoList : UIBase
     /// True until the first tab change, so the click sound is skipped for the toggle set
     /// programmatically when the screen opens.
     /// </summary>
-    private bool isfrisin = true;
+    private bool isFirstSelect = true;
 
     private VideoPlayRequestMsg videoPlayRequestMsg;
     #endregion
@@ -104,12 +104,11 @@ public class UIChildrenVideoList : UIBase
     /// </summary>
     public void OnChangeValue0()
     {
-        int t = 0;
-        if (toggles[t].isOn)
+        if (toggles[0].isOn)
         {
-            if (!isfrisin)
-                LocalAudioPlayer.PlayEFT(1);
-            isfrisin = false;
+            if (!isFirstSelect)
+                LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
+            isFirstSelect = false;
             // Refresh first so the view immediately shows the new tab's cached data while page 1
             // is requested.
             scrollViewRefresh();
@@ -118,12 +117,11 @@ public class UIChildrenVideoList : UIBase
     }
     public void OnChangeValue1()
     {
-        int t = 1;
-        if (toggles[t].isOn)
+        if (toggles[1].isOn)
         {
-            if (!isfrisin)
-                LocalAudioPlayer.PlayEFT(1);
-            isfrisin = false;
+            if (!isFirstSelect)
+                LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
+            isFirstSelect = false;
             scrollViewRefresh();
             GetHttpVideos();
         }
@@ -148,7 +146,7 @@ public class UIChildrenVideoList : UIBase
                         LoadingPanelEx.Show(gameObject.name, false);
                         if (succ)
                         {
-                            VideoListMsg msg = (VideoListMsg)JsonUtility.FromJson<VideoListMsg>(text);
+                            VideoListMsg msg = JsonUtility.FromJson<VideoListMsg>(text);
                             if (msg.status == 0)
                             {
                                 // Page 1 is merged by id into the list of the tab that asked, so a
@@ -176,7 +174,7 @@ public class UIChildrenVideoList : UIBase
                         LoadingPanelEx.Show(gameObject.name, false);
                         if (succ)
                         {
-                            VideoListMsg msg = (VideoListMsg)JsonUtility.FromJson<VideoListMsg>(text);
+                            VideoListMsg msg = JsonUtility.FromJson<VideoListMsg>(text);
                             // An empty page means the end was reached; the page counter only
                             // advances when data came back, so the same page is retried next time.
                             if (msg.status == 0 && msg.data.list.Count != 0)
@@ -267,7 +265,7 @@ public class UIChildrenVideoList : UIBase
     /// </summary>
     void OnItemClicked(int itemIndex,int realIndex)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             MessageBox.ShowConfirm("当前无网络", string.Empty);
@@ -406,7 +404,7 @@ public class UIChildrenVideoList : UIBase
 
     public void OnClickBTN(int idx)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         if (idx == 0)
         {
             UIManager.OpenUI("UICommonSearchList", CommonSearchType.Video, "/api/0/video/list", cid);
@@ -419,7 +417,7 @@ public class UIChildrenVideoList : UIBase
     private void GetHttpVideos()
     {
         string url = getCurrUrl();
-        int curridx = getCurrToggle();
+        int tab = getCurrToggle();
         if (UserInfo.IsLogin == false)
         {
             Invoke("GetHttpVideos", 1f);
@@ -431,10 +429,10 @@ public class UIChildrenVideoList : UIBase
             LoadingPanel.Show(gameObject.name, false);
             if (succ)
             {
-                VideoListMsg msg = (VideoListMsg)JsonUtility.FromJson<VideoListMsg>(text);
+                VideoListMsg msg = JsonUtility.FromJson<VideoListMsg>(text);
                 if (msg.status == 0)
                 {
-                    listDatas[curridx].Add(msg);
+                    listDatas[tab].Add(msg);
                     UpdateGold(msg.data.pay_balance);
                     scrollViewRefresh();
                 }

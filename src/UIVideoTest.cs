@@ -35,7 +35,7 @@ public class UIVideoTest : UIBase {
 	// 两个 Audio
 	public AudioSource  audioInSource;
 	public AudioSource  audioOutSource;
-	private Dictionary<string,AudioClip> audioCs = new Dictionary<string, AudioClip>();
+	private Dictionary<string,AudioClip> voiceClips = new Dictionary<string, AudioClip>();
 	// 内置 audio
 	private Dictionary<string,AudioClip> resourceAudios = new Dictionary<string, AudioClip>();
 
@@ -69,10 +69,10 @@ public class UIVideoTest : UIBase {
 		for(int i=0;i<maxSelectCount;i++){
 			if(i < Answers.Count) {
 				RectTransform txtRect = txtInfos[i].GetComponent<RectTransform>();
-				RectTransform paRect = selectPnls[i].GetComponent<RectTransform>();
+				RectTransform panelRect = selectPnls[i].GetComponent<RectTransform>();
 				float lineCount = Mathf.Ceil (txtInfos[i].preferredWidth / txtRect.rect.size.x);
-				paRect.sizeDelta = new Vector2(paRect.sizeDelta.x, answerItemHeight*lineCount);
-				height += paRect.sizeDelta.y;
+				panelRect.sizeDelta = new Vector2(panelRect.sizeDelta.x, answerItemHeight*lineCount);
+				height += panelRect.sizeDelta.y;
 			}
 		}
 		
@@ -83,8 +83,7 @@ public class UIVideoTest : UIBase {
 		// Only looks the panels up once, since both _Start_ and _Open_ call this.
 		if(selectPnls[0]==null) {
 			for(int pi=0; pi<maxSelectCount; ++pi) {
-				string tn="Select"+pi;
-				selectPnls[pi] = testpanel.FindChild (tn);
+				selectPnls[pi] = testpanel.FindChild ("Select"+pi);
 				rimgs[pi] = selectPnls[pi].FindChild("rimg").GetComponent<Image>();
 				wimgs[pi] = selectPnls[pi].FindChild("wimg").GetComponent<Image>();
 				txtInfos[pi] = selectPnls[pi].FindChild("Info").GetComponent<Text>();
@@ -122,10 +121,10 @@ public class UIVideoTest : UIBase {
 
 		// Only clips fetched through GetAudio are destroyed; feedback clips in resourceAudios stay
 		// for the next opening.
-		foreach(var ac in audioCs.Values) {
+		foreach(var ac in voiceClips.Values) {
 			Destroy(ac);
 		}
-		audioCs.Clear ();
+		voiceClips.Clear ();
 	}
 
 	IEnumerator LoadResourceAudios() {
@@ -215,9 +214,9 @@ public class UIVideoTest : UIBase {
 		}
 		return false;
 	}
-	void ShowSumbitImgs(int idx, bool isr) {
-		rimgs[idx].gameObject.SetActive(isr);
-		wimgs[idx].gameObject.SetActive(!isr);
+	void ShowSumbitImgs(int idx, bool isRight) {
+		rimgs[idx].gameObject.SetActive(isRight);
+		wimgs[idx].gameObject.SetActive(!isRight);
 	}
 	
 	public void OnClickSumbit(int idx) {
@@ -237,8 +236,8 @@ public class UIVideoTest : UIBase {
 			// created.
 			isWaitting = true;
 
-			bool isr = IsRightSelects(idx);
-			if(isr) {
+			bool isRight = IsRightSelects(idx);
+			if(isRight) {
 				if(!HasNextTest()) {
 					showNextBtn.SetActive(true);
 				}
@@ -249,7 +248,7 @@ public class UIVideoTest : UIBase {
 				Invoke("ResetCurrTest", 2);
 				PlayInAudio(testSheet.wrong_dub, false);
 			}
-			ShowSumbitImgs(idx, isr);
+			ShowSumbitImgs(idx, isRight);
 		}
 	}
 
@@ -365,7 +364,7 @@ public class UIVideoTest : UIBase {
 
 		string fileName = GUFunc.URLToFileName(url);
 		AudioClip clip = null;
-		if(audioCs.TryGetValue (fileName, out clip)) {
+		if(voiceClips.TryGetValue (fileName, out clip)) {
 			return clip;
 		}
 
@@ -385,8 +384,8 @@ public class UIVideoTest : UIBase {
 		return clip;
 	}
 	void LoadedAudio(string fileName, AudioClip ac) {
-		if(!audioCs.ContainsKey (fileName)) {
-			audioCs.Add(fileName, ac);
+		if(!voiceClips.ContainsKey (fileName)) {
+			voiceClips.Add(fileName, ac);
 		}
 
 		// Plays the current question's prompt once it is cached, even if the user did not tap.
@@ -409,7 +408,7 @@ public class UIVideoTest : UIBase {
 			return ;
 		}
 		
-		HttpTask mdlTask = new HttpTask ("/api/0/video/get", delegate(string text, bool succ) {
+		HttpTask task = new HttpTask ("/api/0/video/get", delegate(string text, bool succ) {
 			if(succ) {
 				videoPlayRequestMsg = JsonUtility.FromJson<VideoPlayRequestMsg>(text);
 				
@@ -424,9 +423,9 @@ public class UIVideoTest : UIBase {
 			}
 		});
 
-		mdlTask.AddValue ("id", "1");
+		task.AddValue ("id", "1");
 
-		HttpMgr.AddTask (mdlTask);
+		HttpMgr.AddTask (task);
 	}
 
 	public void OnClickNextBtn() {
@@ -434,8 +433,7 @@ public class UIVideoTest : UIBase {
 	}
 
 	public bool HasNextTest() {
-		int index = currTestIdx + 1;
 		// Despite its name, this is true when the current question is the last one.
-		return index >= videoPlayRequestMsg.data.questions.Count;
+		return currTestIdx + 1 >= videoPlayRequestMsg.data.questions.Count;
 	}
 }
