@@ -15,11 +15,11 @@ public class UploadImgs2AliyunossLibary : BaseLibary
                 stringBuilder.Append(urls[i] + ",");
             }
         }
-        string text = stringBuilder.ToString();
-        if (!string.IsNullOrEmpty(text))
+        string joinedUrls = stringBuilder.ToString();
+        if (!string.IsNullOrEmpty(joinedUrls))
         {
-            text = text.Remove(text.Length - 1);
-            Call("uploadImgs", text, urls.Length.ToString(), _OnCallBack);
+            joinedUrls = joinedUrls.Remove(joinedUrls.Length - 1);
+            Call("uploadImgs", joinedUrls, urls.Length.ToString(), _OnCallBack);
         }
     }
 
