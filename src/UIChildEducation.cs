@@ -204,14 +204,14 @@ public class UIChildEducation : UIBase
 
     public void OnUpdateItem(ScrollViewLoopUseItemBase _item)
     {
-        UIChildEducationItem itemGO = _item as UIChildEducationItem;
-        if (itemGO && saveData.data != null)
+        UIChildEducationItem item = _item as UIChildEducationItem;
+        if (item && saveData.data != null)
         {
-            int realIndex = itemGO.RealIndex;
+            int realIndex = item.RealIndex;
 
             ChildEducationMsg.DataItem data = saveData.data[realIndex];
 
-            itemGO.UpdateItem(
+            item.UpdateItem(
                 data.title,
                 data.createDate,
                 data.summary,

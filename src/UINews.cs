@@ -97,10 +97,10 @@ public class UINews : UIBase
         {
             if (succ)
             {
-                NewsLeftCountMsg newLeftCountMsg = JsonUtility.FromJson<NewsLeftCountMsg>(text);
-                if (newLeftCountMsg.status == 0)
+                NewsLeftCountMsg newsLeftCountMsg = JsonUtility.FromJson<NewsLeftCountMsg>(text);
+                if (newsLeftCountMsg.status == 0)
                 {
-                    leftGoodNewsCount = newLeftCountMsg.data;
+                    leftGoodNewsCount = newsLeftCountMsg.data;
                     UpdateGoodNewsCount();
                 }
             }

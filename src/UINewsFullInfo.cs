@@ -56,9 +56,9 @@ public class UINewsFullInfo : UIBase
                 RectTransform rt = txtInfo.GetComponent<RectTransform>();
                 // Line count estimate: preferred width divided by box width, rounded up, plus 2
                 // lines of margin. For example, 1900 wide text in a 400 box gives 5 + 2 = 7 lines.
-                float len = Mathf.Ceil(txtInfo.preferredWidth / rt.rect.size.x) + 2;
-                float max = len * fontHeight;
-                scrollRect.content.sizeDelta = new Vector2(scrollRect.content.sizeDelta.x, max);
+                float lineCount = Mathf.Ceil(txtInfo.preferredWidth / rt.rect.size.x) + 2;
+                float contentHeight = lineCount * fontHeight;
+                scrollRect.content.sizeDelta = new Vector2(scrollRect.content.sizeDelta.x, contentHeight);
             }
         }
     }

@@ -39,8 +39,8 @@ public class UINewsListItem : ScrollViewLoopUseItemBase
     /// </summary>
     public string checkPicture(string _url)
     {
-        string stings = Utility.GUFunc.URLToFileName(_url);
-        if (stings.Contains("."))
+        string fileName = Utility.GUFunc.URLToFileName(_url);
+        if (fileName.Contains("."))
         {
             return _url;
 
