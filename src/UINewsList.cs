@@ -25,7 +25,7 @@ public class UINewsList : UIBase
     /// True until the first tab change, so the programmatic toggle set on open plays no click
     /// sound.
     /// </summary>
-    private bool isfrisin = true;
+    private bool isFirstIn = true;
 
     private VideoPlayRequestMsg videoPlayRequestMsg;
 
@@ -230,19 +230,19 @@ public class UINewsList : UIBase
             int currToggle = getCurrToggle();
             if (currToggle == 0)
             {
-                NewsListMsg.DataItem msgIte = newsListMsgSchool.data[item.RealIndex];
+                NewsListMsg.DataItem dataitem = newsListMsgSchool.data[item.RealIndex];
                 // On the school tab, items show no coin price and use -1 for the price.
-                item.UpdateItem(msgIte.title, msgIte.content, msgIte.create_date, 
-                    msgIte.ImageUrl, IsCheck(msgIte.id), false, false, -1);
+                item.UpdateItem(dataitem.title, dataitem.content, dataitem.create_date, 
+                    dataitem.ImageUrl, IsCheck(dataitem.id), false, false, -1);
             }
             else if(currToggle == 1)
             {
-                NewsListMsg.DataItem msgIte = newsListMsgAll.data[item.RealIndex];
-                item.UpdateItem(msgIte.title, msgIte.content, msgIte.create_date,
-                    msgIte.ImageUrl, IsCheck(msgIte.id),
-                    msgIte.type == "VIDEO_1" || msgIte.type == "VIDEO_2" 
-                    || msgIte.type == "VIDEO_3" || msgIte.type == "AR_WORD", 
-                    msgIte.is_play == "1", msgIte.psy_coin);
+                NewsListMsg.DataItem dataitem = newsListMsgAll.data[item.RealIndex];
+                item.UpdateItem(dataitem.title, dataitem.content, dataitem.create_date,
+                    dataitem.ImageUrl, IsCheck(dataitem.id),
+                    dataitem.type == "VIDEO_1" || dataitem.type == "VIDEO_2" 
+                    || dataitem.type == "VIDEO_3" || dataitem.type == "AR_WORD", 
+                    dataitem.is_play == "1", dataitem.psy_coin);
             }
         }
     }
@@ -270,11 +270,11 @@ public class UINewsList : UIBase
         int t = 0;
         if (toggles[t].isOn)
         {
-            if(!this.isfrisin)
+            if(!this.isFirstIn)
             {
                 LocalAudioPlayer.PlayEFT(1);
             }
-            this.isfrisin = false;
+            this.isFirstIn = false;
             UpdateByType();
             GetHttpMsgs();
         }
@@ -285,11 +285,11 @@ public class UINewsList : UIBase
         int t = 1;
         if (toggles[t].isOn)
         {
-            if (!this.isfrisin)
+            if (!this.isFirstIn)
             {
                 LocalAudioPlayer.PlayEFT(1);
             }
-            this.isfrisin = false;
+            this.isFirstIn = false;
             UpdateByType();
             GetHttpMsgs();
         }
@@ -314,13 +314,13 @@ public class UINewsList : UIBase
 
     private string getCurrUrl()
     {
-        int t = getCurrToggle();
-        if(t<0)
+        int currToggle = getCurrToggle();
+        if(currToggle<0)
         {
             // When no tab is selected, the school URL is used.
-            t = 0;
+            currToggle = 0;
         }
-        return URLS[t];
+        return URLS[currToggle];
     }
 
     private void UpdateByType()
