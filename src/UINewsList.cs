@@ -267,8 +267,7 @@ public class UINewsList : UIBase
 
     public void OnChangeValue0()
     {
-        int t = 0;
-        if (toggles[t].isOn)
+        if (toggles[0].isOn)
         {
             if(!this.isFirstIn)
             {
@@ -282,8 +281,7 @@ public class UINewsList : UIBase
 
     public void OnChangeValue1()
     {
-        int t = 1;
-        if (toggles[t].isOn)
+        if (toggles[1].isOn)
         {
             if (!this.isFirstIn)
             {
