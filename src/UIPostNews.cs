@@ -112,9 +112,9 @@ public class UIPostNews : UIBase
         // the upload callbacks still read.
         if (isPostting == false)
         {
-            foreach (var item in dicSpritesCache.Values)
+            foreach (var sprite in dicSpritesCache.Values)
             {
-                GameObject.DestroyObject(item);
+                GameObject.DestroyObject(sprite);
             }
             dicSpritesCache.Clear();
             thumbnail_paths.Clear();
@@ -196,7 +196,7 @@ public class UIPostNews : UIBase
             {
                 string path = image_paths[i];
                 string file_ext = path.Substring(path.LastIndexOf('.') + 1);
-                HttpTask ht = new HttpTask("/api/0/sts/get", (string text, bool succ) =>
+                HttpTask task = new HttpTask("/api/0/sts/get", (string text, bool succ) =>
                 {
                     if (succ)
                     {
@@ -240,8 +240,8 @@ public class UIPostNews : UIBase
                         LoadingPanel.Show(gameObject.name, false);
                     }
                 });
-                ht.AddValue("file_ext", file_ext);
-                HttpMgr.AddTask(ht);
+                task.AddValue("file_ext", file_ext);
+                HttpMgr.AddTask(task);
             }
         }
         else
@@ -254,12 +254,12 @@ public class UIPostNews : UIBase
     void Post2Server(string[] images)
     {
         LoadingPanelEx.Show(gameObject.name);
-        HttpTask ht = new HttpTask("/api/0/school_message/publish_message", (string text, bool succ) =>
+        HttpTask task = new HttpTask("/api/0/school_message/publish_message", (string text, bool succ) =>
         {
             if (succ)
             {
-                NewsPostMessageMsg bb = JsonUtility.FromJson<NewsPostMessageMsg>(text);
-                if (bb.status == 0)
+                NewsPostMessageMsg msg = JsonUtility.FromJson<NewsPostMessageMsg>(text);
+                if (msg.status == 0)
                 {
                     MessageBox.ShowConfirm("发送成功", string.Empty, null, null, "确定");
                     OnBack();
@@ -267,8 +267,8 @@ public class UIPostNews : UIBase
                 }
                 else
                 {
-                    // The failure prompt keeps its text as is; bb.msg carries the server's reason.
-                    MessageBox.ShowConfirm("发送成功失败：images " + bb.msg, string.Empty, null, null, "确定");
+                    // The failure prompt keeps its text as is; msg.msg carries the server's reason.
+                    MessageBox.ShowConfirm("发送成功失败：images " + msg.msg, string.Empty, null, null, "确定");
                 }
             }
             else
@@ -279,10 +279,10 @@ public class UIPostNews : UIBase
             isPostting = false;
             LoadingPanelEx.Show(gameObject.name, false);
         });
-        ht.AddValue("content", Info_InputField.text);
-        ht.AddValue("images", Utility.GUFunc.mergeStringsByTarget(images,","));
-        ht.AddValue("title", Title_InputField.text);
-        HttpMgr.AddTask(ht);
+        task.AddValue("content", Info_InputField.text);
+        task.AddValue("images", Utility.GUFunc.mergeStringsByTarget(images,","));
+        task.AddValue("title", Title_InputField.text);
+        HttpMgr.AddTask(task);
     }
 
     public void OnClickAddImg(int idx)
@@ -380,18 +380,18 @@ public class UIPostNews : UIBase
             selectformPnl.gameObject.SetActive(false);
             takePhotoLibary.Call("TakePhotoThumbnails", (maxSelPicCount - image_paths.Count).ToString(), (arg) =>
             {
-                DataItems items = JsonUtility.FromJson<DataItems>(arg);
+                DataItems picked = JsonUtility.FromJson<DataItems>(arg);
                 // Clamps to both the remaining room and the returned count, since the picker may
                 // return more than asked.
-                int len = maxSelPicCount - image_paths.Count;//max remain select count
-                len = (len > items.items.Length) ? items.items.Length : len;
-                for (int i = 0; i < len; ++i)
+                int loadCount = maxSelPicCount - image_paths.Count;//max remain select count
+                loadCount = (loadCount > picked.items.Length) ? picked.items.Length : loadCount;
+                for (int i = 0; i < loadCount; ++i)
                 {
                     // image_paths grows only after each coroutine finishes loading, so this check
                     // does not stop several loads started in the same loop.
                     if (image_paths.Count < maxSelPicCount)
                     {
-                        StartCoroutine(LoadTexture(items.items[i].thumbnail_path, items.items[i].image_path));
+                        StartCoroutine(LoadTexture(picked.items[i].thumbnail_path, picked.items[i].image_path));
                     }
                 }
             });
@@ -408,11 +408,11 @@ public class UIPostNews : UIBase
         yield return null;
         if (t2dPhoto != null)
         {
-            byte[] bdata = t2dPhoto.EncodeToJPG();
+            byte[] jpgBytes = t2dPhoto.EncodeToJPG();
             // The name has one-second resolution ("ms" here formats minutes), so two captures in
             // the same second overwrite one file.
             string path = string.Format("{0}/{1}.jpg", AppConfig.ImageSavePath, DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss-ms"));
-            File.WriteAllBytes(path, bdata);
+            File.WriteAllBytes(path, jpgBytes);
             Debug.Log(path);
             // The sprite is built from the in-memory texture; the saved file is what gets
             // uploaded.
