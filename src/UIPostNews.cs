@@ -53,8 +53,7 @@ public class UIPostNews : UIBase
         items = new Item[view.childCount];
         for (int i = 0; i < items.Length; ++i)
         {
-            string sname = "Item" + i;
-            items[i].photosPanel = view.FindChild(sname).GetComponent<Transform>();
+            items[i].photosPanel = view.FindChild("Item" + i).GetComponent<Transform>();
             items[i].Img = items[i].photosPanel.FindChild("Image").GetComponent<Image>();
             items[i].AddBtn = items[i].photosPanel.FindChild("Add_BTN").GetComponent<Button>();
             items[i].DelBtn = items[i].photosPanel.FindChild("Del_BTN").GetComponent<Button>();
