@@ -29,7 +29,7 @@ public class UIARWordsList : UIBase
 	/// for page 1.
 	/// </summary>
 	private int[] PNs = new int[]{2, 2};
-	private bool isfrisin = true;
+	private bool isFirstSelect = true;
 	
 	private string GetCurrPN()
 	{
@@ -70,16 +70,15 @@ public class UIARWordsList : UIBase
 	}
 	public void OnChangeValue0()
 	{
-		int tab = 0;
-		if(toggles[tab].isOn)
+		if(toggles[0].isOn)
 		{
-			// isfrisin skips the click sound for the first selection, which comes from _Open_
+			// isFirstSelect skips the click sound for the first selection, which comes from _Open_
 			// setting isOn rather than from a tap.
-			if(!isfrisin)
+			if(!isFirstSelect)
 			{
 				LocalAudioPlayer.PlayEFT(1);
 			}
-			isfrisin = false;
+			isFirstSelect = false;
 			// Refresh before fetching so the view switches at once to the selected tab's cached
 			// list.
 			scrollViewRefresh();
@@ -89,14 +88,13 @@ public class UIARWordsList : UIBase
 	}
 	public void OnChangeValue1()
 	{
-		int tab = 1;
-		if(toggles[tab].isOn)
+		if(toggles[1].isOn)
 		{
-			if(!isfrisin)
+			if(!isFirstSelect)
 			{
 				LocalAudioPlayer.PlayEFT(1);
 			}
-			isfrisin = false;
+			isFirstSelect = false;
 			scrollViewRefresh();
 			GetHttpMsgs();
 		} 

@@ -42,7 +42,7 @@ public class UICharge : UIBase
     /// True until the first toggle change, so the click sound is skipped when the panel itself
     /// turns a toggle on.
     /// </summary>
-    bool isfrisin = true;
+    bool isFirstSelect = true;
     protected override void _Start_()
     {
         if (scrollView)
@@ -171,11 +171,11 @@ public class UICharge : UIBase
         {
             return;
         }
-        if (!isfrisin)
+        if (!isFirstSelect)
         {
             LocalAudioPlayer.PlayEFT(1);
         }
-        isfrisin = false;
+        isFirstSelect = false;
 
         UpdateByType();
         GetHttpMsgs();
@@ -186,11 +186,11 @@ public class UICharge : UIBase
         {
             return;
         }
-        if (!isfrisin)
+        if (!isFirstSelect)
         {
             LocalAudioPlayer.PlayEFT(1);
         }
-        isfrisin = false;
+        isFirstSelect = false;
         UpdateByType();
         GetHttpMsgs();
     }

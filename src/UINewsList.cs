@@ -25,7 +25,7 @@ public class UINewsList : UIBase
     /// True until the first tab change, so the programmatic toggle set on open plays no click
     /// sound.
     /// </summary>
-    private bool isFirstIn = true;
+    private bool isFirstSelect = true;
 
     private VideoPlayRequestMsg videoPlayRequestMsg;
 
@@ -269,11 +269,11 @@ public class UINewsList : UIBase
     {
         if (toggles[0].isOn)
         {
-            if(!this.isFirstIn)
+            if(!this.isFirstSelect)
             {
                 LocalAudioPlayer.PlayEFT(1);
             }
-            this.isFirstIn = false;
+            this.isFirstSelect = false;
             UpdateByType();
             GetHttpMsgs();
         }
@@ -283,11 +283,11 @@ public class UINewsList : UIBase
     {
         if (toggles[1].isOn)
         {
-            if (!this.isFirstIn)
+            if (!this.isFirstSelect)
             {
                 LocalAudioPlayer.PlayEFT(1);
             }
-            this.isFirstIn = false;
+            this.isFirstSelect = false;
             UpdateByType();
             GetHttpMsgs();
         }
