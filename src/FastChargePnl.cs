@@ -42,7 +42,7 @@ public class FastChargePnl : MonoBehaviour {
 	}
 
 	public void OnCharge(){
-		LocalAudioPlayer.PlayEFT(1);
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		UIManager.OpenUI("UICharge", null);
 	}
 

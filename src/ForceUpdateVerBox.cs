@@ -42,7 +42,7 @@ public class ForceUpdateVerBox : MonoBehaviour
 
     public void OnConfirm()
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 
         // 直接进行安装，安装需要检查手机设置
         string apkPath = Utility.GUFunc.GetApkPathByVersionCode(versionInfo.data.version_code);
@@ -60,7 +60,7 @@ public class ForceUpdateVerBox : MonoBehaviour
 
     public void OnCancel()
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         // Cancelling quits the app, so the update cannot be skipped.
         UIAppQuiter.Quit();
     }

@@ -72,7 +72,7 @@ public class MessageBox : MonoBehaviour {
 	}
 
 	public void OnConfirm(){
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		// Hide before the callback runs, so a callback that opens another dialog does not have it
 		// hidden right away.
 		HideMsgBox();
@@ -81,7 +81,7 @@ public class MessageBox : MonoBehaviour {
 		}
 	}
 	public void OnCancel(){
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		HideMsgBox();
 		if ( OnCancelFunc != null ) {
 			OnCancelFunc( inParams );		

@@ -39,7 +39,7 @@ public class PopUIBase : MonoBehaviour
         {
             btnClose.onClick.AddListener(() =>
             {
-                LocalAudioPlayer.PlayEFT(0);
+                LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Back);
 
                 _Close_();
             });

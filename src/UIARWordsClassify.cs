@@ -41,7 +41,7 @@ public class UIARWordsClassify : UIBase
                         // as it is recycled.
                         item.onItemClicked =(int wrapIndex, int realIndex) =>
                         {
-                            LocalAudioPlayer.PlayEFT(1);
+                            LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
                             ARWordsClassifyMsg.DataItem d = saveData.data[item.RealIndex];
                             UIMain.SetARWordClassifyNewByCid(d.id);
                             UIManager.OpenUI("UIARWordsList", d.id);

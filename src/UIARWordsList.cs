@@ -76,7 +76,7 @@ public class UIARWordsList : UIBase
 			// setting isOn rather than from a tap.
 			if(!isFirstSelect)
 			{
-				LocalAudioPlayer.PlayEFT(1);
+				LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 			}
 			isFirstSelect = false;
 			// Refresh before fetching so the view switches at once to the selected tab's cached
@@ -92,7 +92,7 @@ public class UIARWordsList : UIBase
 		{
 			if(!isFirstSelect)
 			{
-				LocalAudioPlayer.PlayEFT(1);
+				LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 			}
 			isFirstSelect = false;
 			scrollViewRefresh();
@@ -241,7 +241,7 @@ public class UIARWordsList : UIBase
 	
 	private void OnItemClicked(int itemIndex, int realIndex)
 	{
-		LocalAudioPlayer.PlayEFT(1);
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		
 		// Each row holds three cards: itemIndex is the column and realIndex the row. Row 4, column
 		// 2 gives list index 14.
@@ -357,7 +357,7 @@ public class UIARWordsList : UIBase
 	
 	public void OnClickBTN(int idx)
 	{
-		LocalAudioPlayer.PlayEFT(1);
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		if(idx == 0)
 		{
 			//搜索

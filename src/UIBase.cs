@@ -130,7 +130,7 @@ public class UIBase:MonoBehaviour
 		// Removes "(Clone)" so that instantiated panels match their registered name.
 		string StrUIName = gameObject.name.Replace("(Clone)", string.Empty);
         UIManager.PopCloseUI(StrUIName,isDestroyWhenClose);
-		LocalAudioPlayer.PlayEFT(0);
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Back);
     }
     protected virtual void _OnHelp_()
     {

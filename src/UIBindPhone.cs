@@ -50,7 +50,7 @@ public class UIBindPhone : UIBase {
 
 	public void OnSure()
 	{
-		LocalAudioPlayer.PlayEFT(1);
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		// Only the lengths are checked: 11 characters for the phone and 6 for the code.
 		if(PhoneNumber_InputField.text.Length != 11){
 			
@@ -183,7 +183,7 @@ public class UIBindPhone : UIBase {
 	
 	public void OnGetCode()
 	{
-		LocalAudioPlayer.PlayEFT(1);
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		if(PhoneNumber_InputField.text.Length != 11){
 			
 			MessageBox.ShowOnlyText("请输入11位手机号");

@@ -101,7 +101,7 @@ public class UICharge : UIBase
             // realIndex is the index into currData, not into the recycled item array.
             scrollView.Items[i].onItemClicked = (wrapIndex, realIndex) =>
             {
-                LocalAudioPlayer.PlayEFT(1);
+                LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
                 CallPayMsg(realIndex);
             };
         }
@@ -173,7 +173,7 @@ public class UICharge : UIBase
         }
         if (!isFirstSelect)
         {
-            LocalAudioPlayer.PlayEFT(1);
+            LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         }
         isFirstSelect = false;
 
@@ -188,7 +188,7 @@ public class UICharge : UIBase
         }
         if (!isFirstSelect)
         {
-            LocalAudioPlayer.PlayEFT(1);
+            LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         }
         isFirstSelect = false;
         UpdateByType();
@@ -600,7 +600,7 @@ public class UICharge : UIBase
     #region 按钮回调
     public void OnClickBTN(int idx)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         if (idx == 0) //停留时长详情（关于娃币）
         {
             UIManager.OpenUI("UIGoldInstruction", null);

@@ -228,7 +228,7 @@ public class UIChildEducation : UIBase
     /// <param name="realIndex"></param>
     private void OnItemClicked(int itemIndex, int realIndex)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         ChildEducationMsg.DataItem data = saveData.data[realIndex];
 
         // Marked read before opening, and the refresh at the end clears the new badge.

@@ -200,7 +200,7 @@ public class UICommonRecord : UIBase
         {
             scrollView.Items[i].onItemClicked = (int wrapIndex, int realIndex) =>
             {
-                LocalAudioPlayer.PlayEFT(1);
+                LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
             };
         }
         UpdateByType();

@@ -258,7 +258,7 @@ public class UICommonSearchList : UIBase
     /// </summary>
     void OnItemClicked(int itemIndex, int realIndex)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         if (currSearchType == CommonSearchType.ARWord)
         {
             RealOnItemClicked(itemIndex, realIndex);

@@ -36,7 +36,7 @@ public class UILogin : UIBase
 	// 登录
 	public void OnLogin() 
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 
 		if (string.IsNullOrEmpty( PhoneNumber_InputField.text )) 
 		{
@@ -68,14 +68,14 @@ public class UILogin : UIBase
 	// 注册
 	public void OnRegister() 
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		UIManager.OpenUI("UIRegister", null);
 	}
 
 	// 忘记密码
 	public void OnForgetPassword() 
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		UIManager.OpenUI("UIResetPassword", new object[]{ 0 }); // 0为忘记密码 1为重置密码
 	}
 
@@ -85,7 +85,7 @@ public class UILogin : UIBase
 	/// </summary>
 	public void OnThirdPlatformLogin( string platform ) 
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		ThirdPlatformLoginLibary.Login( platform, ( object value ) => 
 		{
 			UserInfo.SendMsg( "OnThirdPlatformLoginSucc", value );

@@ -88,7 +88,7 @@ public class UIMain : UIBase
 
     public void OnClickBTN(string type)
     {
-        LocalAudioPlayer.PlayEFT(1);
+        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         switch (type)
         {
             case "Infomation_BTN":

@@ -157,7 +157,7 @@ public class UINewsFullInfo : UIBase
                         // idx comes from the item itself, not the loop variable, so the viewer
                         // opens on the image that was tapped.
                         UIManager.OpenUI("UIImageViewer", idx, cacheData.data.image_uris.ToArray());
-                        LocalAudioPlayer.PlayEFT(1);
+                        LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
                     };
                     item.UpdateItem(cacheData.data.image_uris[i] + ImgResizeH480);
                 }

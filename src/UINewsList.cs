@@ -169,7 +169,7 @@ public class UINewsList : UIBase
             scrollView.Items[i].onItemClicked =
             delegate (int wrapIndex, int realIndex)
             {
-                LocalAudioPlayer.PlayEFT(1);
+                LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
                 int currToggle = getCurrToggle();
                 NewsListMsg.DataItem dataitem = null;
                 if (currToggle == 0)
@@ -271,7 +271,7 @@ public class UINewsList : UIBase
         {
             if(!this.isFirstSelect)
             {
-                LocalAudioPlayer.PlayEFT(1);
+                LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
             }
             this.isFirstSelect = false;
             UpdateByType();
@@ -285,7 +285,7 @@ public class UINewsList : UIBase
         {
             if (!this.isFirstSelect)
             {
-                LocalAudioPlayer.PlayEFT(1);
+                LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
             }
             this.isFirstSelect = false;
             UpdateByType();

@@ -75,7 +75,7 @@ public class UIRegister : UIBase
 	// 下一步
 	public void OnNext() 
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		
 		if (PhoneNumber_InputField.text.Length != 11) 
 		{
@@ -128,7 +128,7 @@ public class UIRegister : UIBase
 	// 确定
 	public void OnSure() 
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 		
 		// Each password must be 6 to 18 characters and both must match before anything is sent.
 		if (Password1_InputField.text.Length < 6 || Password1_InputField.text.Length > 18) 
@@ -187,7 +187,7 @@ public class UIRegister : UIBase
 	// 获取验证码
 	public void OnGetCode() 
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 
 		if (PhoneNumber_InputField.text.Length != 11) 
 		{

@@ -111,7 +111,7 @@ public class UIResetPassword : UIBase
 	// 下一步
 	public void OnNext() 
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 
 		if (PhoneNumber_InputField.text.Length != 11) 
 		{
@@ -158,7 +158,7 @@ public class UIResetPassword : UIBase
 	// 保存密码
 	public void OnSure() 
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 
 		if (Password1_InputField.text.Length < 6 || Password1_InputField.text.Length > 18) 
 		{
@@ -232,7 +232,7 @@ public class UIResetPassword : UIBase
 	// 获取验证码
 	public void OnGetCode() 
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
 
 		if (PhoneNumber_InputField.text.Length != 11) 
 		{

@@ -83,7 +83,7 @@ public class UISetup : UIBase
 	
 	public void OnClickBTN( string type )
 	{
-		LocalAudioPlayer.PlayEFT( 1 );
+		LocalAudioPlayer.PlayEFT((int)AudioLibary.EFT.Button);
         switch( type ) 
         {
             case "Personal_BTN":
